@@ -1,0 +1,357 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Text;
+
+namespace QUATEVIA.API.Joins
+{
+    public partial class HadControl : IHadController
+    {
+        #region Methodes
+
+        /// <summary>
+        /// The entry copies Count and Checksum from the full record only; the compact record
+        /// supplies no values to the message.
+        /// </summary>
+        private static TrailerRecordLayout.TrailerRecord BuildFirstMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
+            message.RecordCount = pair.a.Count;
+            message.HashTotal = pair.a.Checksum;
+            // Each builder differs only in this encoded footer, which identifies the error kind.
+            // The literal must be passed to the decoder unchanged.
+            message.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADUAMQA=");
+            return message;
+        }
+
+        private static int GetSourceKey(Ordering.FullRecord source)
+        {
+            // The pairing key is Count on the full side and Level on the compact side (see
+            // GetFirstRecordKey). Both must stay int so the join compares them by value.
+            return source.Count;
+        }
+
+        private static int GetFirstRecordKey(Details.CompactRecord record)
+        {
+            return record.Level;
+        }
+
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeFirstPair(Ordering.FullRecord source, Details.CompactRecord record)
+        {
+            return new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(source, record);
+        }
+
+        private static bool IsFirstMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        {
+            // The casts make == and != compare string values rather than object references. Two
+            // null fields count as equal, but null and an empty string do not. The pair is flagged
+            // only when the reference matches and the amount differs.
+            return (string)pair.a.Reference == (string)pair.b.Name && (string)pair.a.Amount != (string)pair.b.Label;
+        }
+
+        private static TrailerRecordLayout.TrailerRecord BuildSecondMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
+            message.RecordCount = pair.a.Count;
+            message.HashTotal = pair.a.Checksum;
+            message.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADUAMgA=");
+            return message;
+        }
+
+        /// <summary>
+        /// These key selectors match GetSourceKey and GetFirstRecordKey, so every check pairs
+        /// records the same way.
+        /// </summary>
+        private static int GetSecondSourceKey(Ordering.FullRecord source)
+        {
+            return source.Count;
+        }
+
+        private static int GetSecondRecordKey(Details.CompactRecord record)
+        {
+            return record.Level;
+        }
+
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeSecondPair(Ordering.FullRecord source, Details.CompactRecord record)
+        {
+            return new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(source, record);
+        }
+
+        private static bool IsSecondMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        {
+            // This is the same rule as the amount check, applied to Quantity against Tag. A pair
+            // whose references differ is never flagged, whatever its quantities.
+            return (string)pair.a.Reference == (string)pair.b.Name && (string)pair.a.Quantity != (string)pair.b.Tag;
+        }
+
+        private static TrailerRecordLayout.TrailerRecord BuildThirdMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
+            message.RecordCount = pair.a.Count;
+            message.HashTotal = pair.a.Checksum;
+            message.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADUAMwA=");
+            return message;
+        }
+
+        private static int GetThirdSourceKey(Ordering.FullRecord source)
+        {
+            return source.Count;
+        }
+
+        private static int GetThirdRecordKey(Details.CompactRecord record)
+        {
+            return record.Level;
+        }
+
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeThirdPair(Ordering.FullRecord source, Details.CompactRecord record)
+        {
+            return new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(source, record);
+        }
+
+        private static bool IsThirdMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        {
+            // This is the same rule, applied to Description against Origin. The comparison is
+            // ordinal and case-sensitive, so text that differs only in case or trailing spaces is
+            // flagged.
+            return (string)pair.a.Reference == (string)pair.b.Name && (string)pair.a.Description != (string)pair.b.Origin;
+        }
+
+        private static TrailerRecordLayout.TrailerRecord BuildFourthMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
+            message.RecordCount = pair.a.Count;
+            message.HashTotal = pair.a.Checksum;
+            message.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADUANAA=");
+            return message;
+        }
+
+        private static int GetFourthSourceKey(Ordering.FullRecord source)
+        {
+            return source.Count;
+        }
+
+        private static int GetFourthRecordKey(Details.CompactRecord record)
+        {
+            return record.Level;
+        }
+
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeFourthPair(Ordering.FullRecord source, Details.CompactRecord record)
+        {
+            return new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(source, record);
+        }
+
+        private static bool IsFourthMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        {
+            // This is the same rule, applied to Flag against Destination.
+            return (string)pair.a.Reference == (string)pair.b.Name && (string)pair.a.Flag != (string)pair.b.Destination;
+        }
+
+        private static TrailerRecordLayout.TrailerRecord BuildFifthMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
+            message.RecordCount = pair.a.Count;
+            message.HashTotal = pair.a.Checksum;
+            message.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADUANQA=");
+            return message;
+        }
+
+        private static int GetFifthSourceKey(Ordering.FullRecord source)
+        {
+            return source.Count;
+        }
+
+        private static int GetFifthRecordKey(Details.CompactRecord record)
+        {
+            return record.Level;
+        }
+
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeFifthPair(Ordering.FullRecord source, Details.CompactRecord record)
+        {
+            return new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(source, record);
+        }
+
+        private static bool IsSpecialSlotMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        {
+            // Only records whose Checksum leaves a remainder of 1 modulo 10000 are checked for the
+            // special slot, e.g. 30001 qualifies but 30010 does not. A negative Checksum never
+            // qualifies, since C# gives -30001 % 10000 == -1. The date test uses DateTime
+            // inequality, which compares ticks only and ignores Kind.
+            return (string)pair.a.Reference == (string)pair.b.Name && pair.a.Checksum % 10000 == 1 && pair.a.UPerxD9fB != pair.b.OpeningDate;
+        }
+
+        private static TrailerRecordLayout.TrailerRecord BuildSixthMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
+            message.RecordCount = pair.a.Count;
+            message.HashTotal = pair.a.Checksum;
+            // This footer is the one error kind whose entry follows the special-slot date check
+            // rather than a field comparison.
+            message.Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAANwA=");
+            return message;
+        }
+
+        internal static bool AlwaysTrue()
+        {
+            return true;
+        }
+
+        internal static bool AlwaysFalse()
+        {
+            return false;
+        }
+
+        internal static object GetDefaultEncoding()
+        {
+            // On .NET Framework this is the system ANSI code page, so reading the same file on
+            // machines with different settings can decode accented characters differently.
+            return Encoding.Default;
+        }
+
+        internal static object ReadAllLinesWithEncoding(object path, object encoding)
+        {
+            // The whole file is read into memory at once. A missing path throws instead of
+            // returning an empty array.
+            return File.ReadAllLines((string)path, (Encoding)encoding);
+        }
+
+        internal static object SubstringText(object text, int startIndex, int length)
+        {
+            // Substring throws if startIndex plus length runs past the end of the text, so short
+            // or truncated lines fail here rather than yielding a partial field.
+            return ((string)text).Substring(startIndex, length);
+        }
+
+        internal static int ParseInt(object text)
+        {
+            // Convert.ToInt32 returns 0 for null but throws for empty or non-numeric text, so ""
+            // and null behave differently.
+            return Convert.ToInt32((string)text);
+        }
+
+        internal static object TrimText(object text)
+        {
+            // Trim removes whitespace at both ends only; interior spaces stay.
+            return ((string)text).Trim();
+        }
+
+        internal static bool MoveNextEnumerator(object enumerator)
+        {
+            return ((IEnumerator)enumerator).MoveNext();
+        }
+
+        internal static void DisposeObject(object disposable)
+        {
+            ((IDisposable)disposable).Dispose();
+        }
+
+        internal static void ResetBatchParseCount()
+        {
+            Entries.BatchRecord.ResetParseCount();
+        }
+
+        internal static bool IsNullOrEmptyText(object text)
+        {
+            return string.IsNullOrEmpty((string)text);
+        }
+
+        internal static bool FileExists(object path)
+        {
+            return File.Exists((string)path);
+        }
+
+        internal static object FormatText(object format, object argument)
+        {
+            // A null argument is formatted as an empty string. Placeholders above {0} throw a
+            // FormatException.
+            return string.Format((string)format, argument);
+        }
+
+        internal static object PadLeftText(object text, int totalWidth, char paddingChar)
+        {
+            // PadLeft never truncates. Text longer than totalWidth comes back unchanged, so the
+            // output can exceed the intended fixed width.
+            return ((string)text).PadLeft(totalWidth, paddingChar);
+        }
+
+        /// <summary>
+        /// The arguments must be an object[]. Any other type fails the cast before anything is
+        /// written.
+        /// </summary>
+        internal static void WriteFormattedArgs(object writer, object format, object arguments)
+        {
+            ((TextWriter)writer).Write((string)format, (object[])arguments);
+        }
+
+        internal static void WriteFormattedValue(object writer, object format, object argument)
+        {
+            ((TextWriter)writer).Write((string)format, argument);
+        }
+
+        internal static void WriteEmptyLine(object writer)
+        {
+            ((TextWriter)writer).WriteLine();
+        }
+
+        /// <summary>
+        /// Close also disposes the writer and flushes buffered text, so nothing written after this
+        /// call reaches the file.
+        /// </summary>
+        internal static void CloseWriter(object writer)
+        {
+            ((TextWriter)writer).Close();
+        }
+
+        internal static void WriteFormattedLine(object writer, object format, object argument)
+        {
+            ((TextWriter)writer).WriteLine((string)format, argument);
+        }
+
+        internal static void WriteTextLine(object writer, object text)
+        {
+            ((TextWriter)writer).WriteLine((string)text);
+        }
+
+        internal static object ReadTextLine(object reader)
+        {
+            // ReadLine returns null at end of input; callers rely on that to stop reading.
+            return ((TextReader)reader).ReadLine();
+        }
+
+        internal static void CloseReader(object reader)
+        {
+            ((TextReader)reader).Close();
+        }
+
+        internal static bool DatesDiffer(DateTime first, DateTime second)
+        {
+            return first != second;
+        }
+
+        internal static object LookupValue(object line)
+        {
+            return Entries.BatchRecord.ParseLine((string)line);
+        }
+
+        internal static object ResolveDisplayValue(object line)
+        {
+            return Customers.SummaryRecord.Parse((string)line);
+        }
+
+        internal static object ResolveSecondValue(object line)
+        {
+            return Records.ExtendedRecord.ParseExtended((string)line);
+        }
+
+        internal static DateTime GetPeriodEnd(int year, int month)
+        {
+            return QUATEVIA.API.PP.COMMUN.Utils.LastDayOfPeriod(year, month);
+        }
+
+        internal static bool IsAfter(DateTime first, DateTime second)
+        {
+            // The comparison is strict, so a date equal to the period end is not after it.
+            return first > second;
+        }
+        #endregion
+    }
+}

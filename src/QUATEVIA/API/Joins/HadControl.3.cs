@@ -1,0 +1,242 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace QUATEVIA.API.Joins
+{
+    public partial class HadControl : IHadController
+    {
+        private void ReadLegErrors()
+        {
+            object lines = ReadAllLinesWithEncoding(LegFile, GetEncoding());
+            if (LegLineSelector == null)
+            {
+                LegLineSelector = new Func<string, LegLine<string, string[]>>(ParseLine);
+            }
+            IEnumerable<LegLine<string, string[]>> legLines = ((IEnumerable<string>)lines).Select(LegLineSelector);
+            foreach (LegLine<string, string[]> legLine in legLines)
+            {
+                int recordCount = ParseInt(SubstringText(legLine.ID, 15, 5));
+                int hashTotal = ParseInt(SubstringText(legLine.ID, 20, 8));
+                string[] codes = legLine.LOF;
+                for (int i = 0; i < codes.Length; i++)
+                {
+                    string code = codes[i];
+                    TrailerRecordLayout.TrailerRecord record = new TrailerRecordLayout.TrailerRecord();
+                    record.RecordCount = recordCount;
+                    record.HashTotal = hashTotal;
+                    record.Footer = TrimText(code);
+                    ((List<TrailerRecordLayout.TrailerRecord>)output).Add(record);
+                }
+            }
+        }
+
+        private void LoadData()
+        {
+            BeginLoad();
+            if (isLoaded)
+            {
+                return;
+            }
+            if (cacheOne == null)
+            {
+                object traLines = ReadAllLinesWithEncoding(TraFile, GetEncoding());
+                if (ToRecord == null)
+                {
+                    ToRecord = new Func<string, Entries.BatchRecord>(ToDetail);
+                }
+                cacheOne = ((IEnumerable<string>)traLines).Select(ToRecord).OfType<Entries.BatchRecord>().ToArray();
+            }
+            if (anoRecords == null)
+            {
+                object anoLines = ReadAllLinesWithEncoding(AnoFile, GetEncoding());
+                if (AnoRecordSelector == null)
+                {
+                    AnoRecordSelector = new Func<string, Customers.SummaryRecord>(ToHadItem);
+                }
+                anoRecords = ((IEnumerable<string>)anoLines).Select(AnoRecordSelector).OfType<Customers.SummaryRecord>().ToArray();
+            }
+            if (cacheThree == null)
+            {
+                object rapssLines = ReadAllLinesWithEncoding(RapssFile, GetEncoding());
+                if (RapssRecordSelector == null)
+                {
+                    RapssRecordSelector = new Func<string, Records.ExtendedRecord>(ToReference);
+                }
+                cacheThree = ((IEnumerable<string>)rapssLines).Select(RapssRecordSelector).OfType<Records.ExtendedRecord>().ToArray();
+            }
+            if (cacheFour == null)
+            {
+                LoadCacheFour();
+            }
+            if (legRecords == null)
+            {
+                LoadLegRecords();
+            }
+            if (firstSource == null)
+            {
+                LoadFirstSource();
+            }
+            if (output == null)
+            {
+                output = new List<TrailerRecordLayout.TrailerRecord>();
+                ReadLegErrors();
+            }
+            isLoaded = true;
+        }
+
+        private void CheckFiles()
+        {
+            try
+            {
+                if (IsNullOrEmptyText(RapssFile) || !FileExists(RapssFile))
+                {
+                    throw new FileNotFoundException(TextDecoder.DecodeBase64Unicode("RgBpAGMAaABpAGUAcgAgAFIAQQBQAFMAUwAgAG4AbwBuACAAdAByAG8AdQB2AOkA"), RapssFile);
+                }
+                if (IsNullOrEmptyText(TraFile) || !FileExists(TraFile))
+                {
+                    throw new FileNotFoundException(TextDecoder.DecodeBase64Unicode("RgBpAGMAaABpAGUAcgAgAFQAUgBBACAAbgBvAG4AIAB0AHIAbwB1AHYA6QA="), TraFile);
+                }
+                if (IsNullOrEmptyText(LegFile) || !FileExists(LegFile))
+                {
+                    throw new FileNotFoundException(TextDecoder.DecodeBase64Unicode("RgBpAGMAaABpAGUAcgAgAEwARQBHACAAbgBvAG4AIAB0AHIAbwB1AHYA6QA="), LegFile);
+                }
+                if (IsNullOrEmptyText(AnoFile) || !FileExists(AnoFile))
+                {
+                    throw new FileNotFoundException(TextDecoder.DecodeBase64Unicode("RgBpAGMAaABpAGUAcgAgAEEATgBPACAAbgBvAG4AIAB0AHIAbwB1AHYA6QA="), AnoFile);
+                }
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        private void WriteResults()
+        {
+            StreamWriter writer = null;
+            StreamWriter logWriter = null;
+            try
+            {
+                writer = new StreamWriter(ResultFile, false, (Encoding)GetEncoding());
+                logWriter = new StreamWriter((string)FormatText(TextDecoder.DecodeBase64Unicode("ewAwAH0ALgBsAG8AZwAuAHQAeAB0AA=="), ResultFile), false, (Encoding)GetEncoding());
+
+                if (AdmissionWeight == null)
+                {
+                    AdmissionWeight = new Func<TrailerRecordLayout.TrailerRecord, int>(GetLineCode);
+                }
+                if (CodeRecordKeySelector == null)
+                {
+                    CodeRecordKeySelector = new Func<Ordering.FullRecord, int>(GetRecordPeriod);
+                }
+                if (JoinResultSelector == null)
+                {
+                    JoinResultSelector = new Func<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord, JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>>(PairLines);
+                }
+                IEnumerable<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>> pairs = ((IEnumerable<TrailerRecordLayout.TrailerRecord>)output).Join((IEnumerable<Ordering.FullRecord>)firstSource, AdmissionWeight, CodeRecordKeySelector, JoinResultSelector);
+
+                if (HasMatchFilter == null)
+                {
+                    HasMatchFilter = new Func<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>, bool>(MatchesYear);
+                }
+                if (AdmissionGroupKey == null)
+                {
+                    AdmissionGroupKey = new Func<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>, Composite<int, int, string, string, string>>(BuildSequenceKey);
+                }
+                if (AdmissionFromJoin == null)
+                {
+                    AdmissionFromJoin = new Func<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>, TrailerRecordLayout.TrailerRecord>(SelectLine);
+                }
+                if (AdmissionGroupPick == null)
+                {
+                    AdmissionGroupPick = new Func<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>, IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>>(PassThroughGroup);
+                }
+                if (AdmissionGroupCount == null)
+                {
+                    AdmissionGroupCount = new Func<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>, int>(GetKeyNumber);
+                }
+                if (AdmissionGroupLabel == null)
+                {
+                    AdmissionGroupLabel = new Func<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>, string>(GetSequence);
+                }
+                if (AdmissionGroupName == null)
+                {
+                    AdmissionGroupName = new Func<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>, string>(GetSubSequence);
+                }
+                IEnumerable<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>> groups = pairs
+                    .Where(HasMatchFilter)
+                    .GroupBy(AdmissionGroupKey, AdmissionFromJoin)
+                    .Select(AdmissionGroupPick)
+                    .Distinct()
+                    .OrderBy(AdmissionGroupCount)
+                    .ThenBy(AdmissionGroupLabel)
+                    .ThenBy(AdmissionGroupName);
+
+                foreach (IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord> group in groups)
+                {
+                    object[] resultArgs = new object[7];
+                    resultArgs[0] = Finess;
+                    resultArgs[1] = PadLeftText(Period.ToString(), 2, '0');
+                    resultArgs[2] = Year;
+                    resultArgs[3] = PadLeftText(group.Key.NO_SEJ.ToString(), 5, '0');
+                    resultArgs[4] = group.Key.NO_SEQ;
+                    resultArgs[5] = group.Key.NO_SOUS_SEQ;
+                    if (AdmissionCode == null)
+                    {
+                        AdmissionCode = new Func<TrailerRecordLayout.TrailerRecord, string>(GetLineText);
+                    }
+                    resultArgs[6] = group.Select(AdmissionCode).Distinct().Count();
+                    WriteFormattedArgs(writer, TextDecoder.DecodeBase64Unicode(""), resultArgs);
+
+                    object[] logArgs = new object[7];
+                    logArgs[0] = Finess;
+                    logArgs[1] = PadLeftText(Period.ToString(), 2, '0');
+                    logArgs[2] = Year;
+                    logArgs[3] = group.Key.NO_SEJ_HAD;
+                    logArgs[4] = group.Key.NO_SEQ;
+                    logArgs[5] = group.Key.NO_SOUS_SEQ;
+                    if (AdmissionTitle == null)
+                    {
+                        AdmissionTitle = new Func<TrailerRecordLayout.TrailerRecord, string>(GetLineValue);
+                    }
+                    logArgs[6] = group.Select(AdmissionTitle).Distinct().Count();
+                    WriteFormattedArgs(logWriter, TextDecoder.DecodeBase64Unicode(""), logArgs);
+
+                    if (AdmissionOption == null)
+                    {
+                        AdmissionOption = new Func<TrailerRecordLayout.TrailerRecord, CodeBox<string>>(WrapError);
+                    }
+                    IEnumerable<CodeBox<string>> codes = group.Select(AdmissionOption).Distinct();
+                    if (AdmissionOptionValue == null)
+                    {
+                        AdmissionOptionValue = new Func<CodeBox<string>, string>(GetErrorCode);
+                    }
+                    foreach (CodeBox<string> code in codes.OrderBy(AdmissionOptionValue))
+                    {
+                        WriteFormattedValue(writer, TextDecoder.DecodeBase64Unicode("OwB7ADAAfQA="), code.CODE_ERR);
+                        WriteFormattedValue(logWriter, TextDecoder.DecodeBase64Unicode("OwB7ADAAfQA="), code.CODE_ERR);
+                    }
+                    WriteEmptyLine(writer);
+                    WriteEmptyLine(logWriter);
+                }
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                if (writer != null)
+                {
+                    CloseWriter(writer);
+                }
+                if (logWriter != null)
+                {
+                    CloseWriter(logWriter);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,186 @@
+using QUATEVIA.API.PP.COMMUN;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using System.IO;
+using System.Runtime.CompilerServices;
+using TrailerRecordLayout;
+
+namespace QUATEVIA.API.Joins
+{
+    public partial class HadControl : IHadController
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void ConvertFileLines()
+        {
+            StreamReader fi = null;
+            StreamWriter fo = null;
+            try
+            {
+                fi = new StreamReader(RapssFile, (Encoding)UTF8NoBOMEntteAnsi7bits());
+                // The second argument false truncates any existing output file rather than
+                // appending to it.
+                fo = new StreamWriter((string)FormatText(TextDecoder.DecodeBase64Unicode("ewAwAH0ALgBkAGUAZgAuAHQAeAB0AA=="), RapssFile), false, (Encoding)UTF8NoBOMEntteAnsi7bits());
+                // This is an inner join, so output records with no matching cacheOne entry produce
+                // nothing.
+                var erreurs = (from e in (IEnumerable<TrailerRecord>)output join f in (IEnumerable<Entries.BatchRecord>)cacheOne on GetLineIndex(e) equals GetDetailNumber(f) select PairLineDetail(e, f)).Where(IsActiveDetail).Select(BuildErrorLine);
+                // ToList runs the deferred join here, once, before the file loop starts.
+                List<int> indexe = erreurs.Where(IsNotBlockingError).Select(WrapLineNumber).Select(GetLineNumber).ToList();
+                string lignesholder = (string)ReadTextLine(fi);
+                int j = 0;
+                while (lignesholder != null)
+                {
+                    // The counter is incremented before the lookup, so line numbering starts at 1
+                    // and must match what GetLineNumber yields.
+                    j++;
+                    // This is a linear search for each input line; a number listed twice still
+                    // rewrites that line only once.
+                    if (indexe.IndexOf(j) > -1)
+                    {
+                        // An unparsable count becomes 0, which shortens every offset built from it
+                        // instead of throwing.
+                        int gpm2 = Utils.SafeConvert<int>((string)SubstringText(lignesholder, 104, 2), 0);
+                        int lpp = Utils.SafeConvert<int>((string)SubstringText(lignesholder, 132, 3), 0);
+                        // The tail offset depends on two counts read from the line itself. With
+                        // gpm2 = 2 and lpp = 1, it is 135 + 12 + 17 + 12 = 176, and one character
+                        // is read there.
+                        int ppi = Utils.SafeConvert<int>((string)SubstringText(lignesholder, 135 + gpm2 * 6 + lpp * 17 + 12, 1), 0);
+                        // The kept head ends after the ppi block plus two characters. With the
+                        // numbers above and ppi = 3, it is 176 + 1 + 15 + 2 = 194 characters long.
+                        WriteFormattedLine(fo, TextDecoder.DecodeBase64Unicode("ewAwAH0AOQA5ADkAOQA5ADkAOQAxADkAOQAwADAAMAA="), SubstringText(lignesholder, 0, 135 + gpm2 * 6 + lpp * 17 + 12 + 1 + ppi * 5 + 2));
+                    }
+                    else
+                    {
+                        WriteTextLine(fo, lignesholder);
+                    }
+                    lignesholder = (string)ReadTextLine(fi);
+                }
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                // Both streams are closed even when reading or writing throws; a null check covers
+                // a failure while opening.
+                if (fi != null) CloseReader(fi);
+                if (fo != null) CloseWriter(fo);
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void RunQueryPipeline()
+        {
+            // Report lines are appended to output in exactly this call order, so reordering the
+            // calls reorders the report.
+            try
+            {
+                AppendJoinedMatches();
+                AppendFilteredJoinMatches();
+                AppendJoinedKeyMatches();
+                JoinAndCollectA();
+                JoinAndCollectB();
+                JoinAndCollectC();
+                JoinAndCollectD();
+                GroupAndCollect();
+                JoinFirstPass();
+                JoinAndCollectE();
+                JoinAndCollect();
+                JoinFilterAndCollect();
+                CollectFilteredItems();
+                CollectConditionalItems();
+                JoinAndCollectF();
+                JoinSecondPass();
+                JoinThirdPass();
+                JoinFourthPass();
+                JoinFifthPass();
+                JoinSixthPass();
+                BuildFirstJoin();
+                BuildSecondJoin();
+                BuildRecordEntries();
+                JoinAndCollectAlternate();
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void CollectFilteredItems()
+        {
+            try
+            {
+                // The query is deferred and is evaluated only by AddRange.
+                IEnumerable<TrailerRecord> lignes = from r in (IEnumerable<Ordering.FullRecord>)firstSource where IsSelectedRecord(r) select BuildLine(r);
+                ((List<TrailerRecord>)output).AddRange(lignes);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void CollectConditionalItems()
+        {
+            try
+            {
+                // Records outside the period are dropped; the rest are appended after the lines
+                // from CollectFilteredItems.
+                IEnumerable<TrailerRecord> lignes = from r in (IEnumerable<Ordering.FullRecord>)firstSource where IsInPeriodOfOrigin(r) select BuildFilteredLine(r);
+                ((List<TrailerRecord>)output).AddRange(lignes);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void AppendJoinedMatches()
+        {
+            try
+            {
+                // Each matching pair gives one line, so duplicate keys in cacheFour yield several
+                // lines for the same record.
+                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)firstSource join i in (IEnumerable<Keys.LineRecord>)cacheFour on GetRecordNumber(e) equals GetComparePeriod(i) select PairByPeriod(e, i)).Where(DiffersByName).Select(CreateStatusLineFirst);
+                ((List<TrailerRecord>)output).AddRange(lignes);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void AppendFilteredJoinMatches()
+        {
+            try
+            {
+                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)firstSource join i in (IEnumerable<Keys.LineRecord>)cacheFour on GetRecordCount(e) equals GetCompareNumber(i) select PairByCode(e, i)).Where(DiffersByKind).Select(CreateStatusLineSecond);
+                ((List<TrailerRecord>)output).AddRange(lignes);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        void AppendJoinedKeyMatches()
+        {
+            try
+            {
+                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)firstSource join i in (IEnumerable<Keys.LineRecord>)cacheFour on GetRecordIndex(e) equals GetCompareIndex(i) select PairByIndex(e, i)).Where(DiffersByCode).Select(CreateStatusLineThird);
+                ((List<TrailerRecord>)output).AddRange(lignes);
+            }
+            catch
+            {
+                throw;
+            }
+        }
+    }
+}

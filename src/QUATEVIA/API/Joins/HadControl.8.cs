@@ -1,0 +1,377 @@
+using System;
+using System.Linq;
+using System.Xml.Serialization;
+using System.Collections.Generic;
+namespace QUATEVIA.API.Joins
+{	public partial class HadControl : IHadController
+	{
+		/// <summary>
+		/// Adds to output one message per stay and detail pair that shares the fourth key but fails
+		/// the match test. The selector delegates are cached in fields on first use, so later runs
+		/// reuse them.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void BuildFirstJoin()
+		{	try 
+			{	var sources = (IEnumerable<Ordering.FullRecord>)firstSource;
+				var details = (IEnumerable<Details.CompactRecord>)legRecords;
+				if(VisitShift == null)
+				{	VisitShift = new Func<Ordering.FullRecord, int>(GetFourthSourceKey); }
+				Func<Ordering.FullRecord, int> sourceKey = VisitShift;
+				if(DetailShift == null)
+				{	DetailShift = new Func<Details.CompactRecord, int>(GetFourthRecordKey); }
+				Func<Details.CompactRecord, int> detailKey = DetailShift;
+				if(VisitDetailShift == null)
+				{	VisitDetailShift = new Func<Ordering.FullRecord, Details.CompactRecord, JoinedPair<Ordering.FullRecord, Details.CompactRecord>>(MakeFourthPair); }
+				// Inner join on the fourth key pair: stays with no matching detail record yield no
+				// pair and so no message, and a key matched by several details yields one pair per
+				// detail.
+				IEnumerable<JoinedPair<Ordering.FullRecord, Details.CompactRecord>> joined = sources.Join(details, sourceKey, detailKey, VisitDetailShift);
+				if(VisitDetailShiftMatch == null)
+				{	VisitDetailShiftMatch = new Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, bool>(IsFourthMismatch); }
+				// Only pairs the mismatch test flags become messages; pairs whose linked data
+				// agree are dropped here.
+				IEnumerable<JoinedPair<Ordering.FullRecord, Details.CompactRecord>> mismatches = joined.Where(VisitDetailShiftMatch);
+				if(VisitDetailShiftAdmission == null)
+				{	VisitDetailShiftAdmission = new Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, TrailerRecordLayout.TrailerRecord>(BuildFifthMessage); }
+				// Select is lazy, so the message builder runs only when AddRange enumerates; an
+				// exception from any selector surfaces at that call.
+				IEnumerable<TrailerRecordLayout.TrailerRecord> messages = mismatches.Select(VisitDetailShiftAdmission);
+				((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(messages);
+			}
+			catch
+			{	throw; }
+		}
+
+
+		/// <summary>
+		/// Adds to output one message per stay and detail pair that shares the fifth key but fails
+		/// the special-slot test. It reads the same firstSource and legRecords as the first join.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private void BuildSecondJoin()
+		{	try 
+			{	var sources = (IEnumerable<Ordering.FullRecord>)firstSource;
+				var details = (IEnumerable<Details.CompactRecord>)legRecords;
+				if(VisitQueue == null)
+				{	VisitQueue = new Func<Ordering.FullRecord, int>(GetFifthSourceKey); }
+				Func<Ordering.FullRecord, int> sourceKey = VisitQueue;
+				if(DetailQueue == null)
+				{	DetailQueue = new Func<Details.CompactRecord, int>(GetFifthRecordKey); }
+				Func<Details.CompactRecord, int> detailKey = DetailQueue;
+				if(VisitDetailQueue == null)
+				{	VisitDetailQueue = new Func<Ordering.FullRecord, Details.CompactRecord, JoinedPair<Ordering.FullRecord, Details.CompactRecord>>(MakeFifthPair); }
+				// Same shape as the first join but keyed on the fifth key pair, with its own
+				// mismatch test and message builder.
+				IEnumerable<JoinedPair<Ordering.FullRecord, Details.CompactRecord>> joined = sources.Join(details, sourceKey, detailKey, VisitDetailQueue);
+				if(VisitDetailQueueMatch == null)
+				{	VisitDetailQueueMatch = new Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, bool>(IsSpecialSlotMismatch); }
+				IEnumerable<JoinedPair<Ordering.FullRecord, Details.CompactRecord>> mismatches = joined.Where(VisitDetailQueueMatch);
+				if(VisitDetailQueueAdmission == null)
+				{	VisitDetailQueueAdmission = new Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, TrailerRecordLayout.TrailerRecord>(BuildSixthMessage); }
+				IEnumerable<TrailerRecordLayout.TrailerRecord> messages = mismatches.Select(VisitDetailQueueAdmission);
+				((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(messages);
+			}
+			catch
+			{	throw; }
+		}
+
+
+		/// <summary>
+		/// Runs the whole pipeline in a fixed order: sources must be loaded and prepared before the
+		/// queries run, and outputs must exist before file lines are converted.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		public void Process()
+		{	try 
+			{	LoadSources();
+				PrepareSources();
+				RunQueryPipeline();
+				BuildOutputs();
+				ConvertFileLines();
+			}
+			catch
+			{	throw; }
+			finally 
+			{	cacheOne = null;
+				anoRecords = null;
+				cacheThree = null;
+				legRecords = null;
+				cacheFour = null;
+				firstSource = null;
+				output = null; }
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetSubSequenceEnd(Entries.BatchRecord record)
+		{	return record.Index;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static IntPair<int, int> BuildMaxSequenceGroup(System.Linq.IGrouping<int, Entries.BatchRecord> group)
+		{	if(RecordGroupRank == null)
+			{	RecordGroupRank = new Func<Entries.BatchRecord, int>(GetSubSequenceNumber); }
+			// The cached selector picks Checksum, so the pair holds the highest Checksum for each
+			// Index key; Max throws on an empty group, but GroupBy never yields one.
+			return new IntPair<int, int>(group.Key, group.Max(RecordGroupRank));
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetSubSequenceEndValue(Entries.BatchRecord record)
+		{	return record.Index;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetPairFirst(IntPair<int, int> pair)
+		{	return pair.NO_SEJ;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static JoinedPair<Entries.BatchRecord, IntPair<int, int>> PairWithMaxSequence(Entries.BatchRecord record, IntPair<int, int> maximum)
+		{	return new JoinedPair<Entries.BatchRecord, IntPair<int, int>>(record, maximum);
+		}
+
+		/// <summary>
+		/// Keeps only the sequence rows whose Checksum equals their group's maximum, so each
+		/// sequence key is left with its latest sub-sequence; ties on that maximum keep every tied
+		/// row.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static bool MatchesMaxSequence(JoinedPair<Entries.BatchRecord, IntPair<int, int>> pair)
+		{	return (pair.a.Checksum == pair.b.NO_SEQ_SOUSEQ_MAX);
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static ImportRow<string, int, int, string, DateTime, DateTime, string, DateTime, string, string> ToMergedRecord(JoinedPair<Entries.BatchRecord, IntPair<int, int>> pair)
+		{	return new ImportRow <string,int,int,string,System.DateTime,System.DateTime,string,System.DateTime,string,string>(pair.a.RecordNumber, pair.a.Index, pair.a.Checksum, pair.a.Description, pair.a.StartDate, pair.a.EndDate, pair.a.Suffix, pair.a.ValidTo, pair.a.Destination, pair.a.Flag);
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetMergedRecordFirst(ImportRow<string, int, int, string, DateTime, DateTime, string, DateTime, string, string> row)
+		{	return row.NO_SEJ;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetDestinationCode(Records.ExtendedRecord record)
+		{	return record.Level;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static JoinedPair<ImportRow<string, int, int, string, DateTime, DateTime, string, DateTime, string, string>, Records.ExtendedRecord> PairMergedWithSubStay(ImportRow<string, int, int, string, DateTime, DateTime, string, DateTime, string, string> row, Records.ExtendedRecord record)
+		{	return new JoinedPair <ImportRow<string,int,int,string,System.DateTime,System.DateTime,string,System.DateTime,string,string>,Records.ExtendedRecord>(row, record);
+		}
+
+		/// <summary>
+		/// Drops a merged row unless its sub-sequence number equals the joined record's Checksum; a
+		/// Level match alone is not enough.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static bool MatchesMergedSequence(JoinedPair<ImportRow<string, int, int, string, DateTime, DateTime, string, DateTime, string, string>, Records.ExtendedRecord> pair)
+		{	return (pair.a.NO_SEQ_SOUSEQ == pair.b.Checksum);
+		}
+
+		/// <summary>
+		/// Fills an export row: the stay and sequence fields come from the merged row, and only
+		/// Status comes from the sub-stay record.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static Keys.LineRecord MapToExportRow(JoinedPair<ImportRow<string, int, int, string, DateTime, DateTime, string, DateTime, string, string>, Records.ExtendedRecord> pair)
+		{	Keys.LineRecord line;
+					line = new Keys.LineRecord();
+					line.Header = pair.a.NO_SEJ_HAD;
+					line.Index = pair.a.NO_SEJ;
+					line.Length = pair.a.NO_SEQ_SOUSEQ;
+					line.Reference = pair.a.IPP;
+					line.Status = pair.b.Flag;
+					line.BeginDate = pair.a.DAT_NAISS;
+					line.EndDate = pair.a.DAT_ENT;
+					line.Tag = pair.a.MODENT_PROV;
+					line.OpeningDate = pair.a.DAT_SOR;
+					line.Destination = pair.a.MODSOR_DEST;
+					line.Note = pair.a.DER_SOUS_SEQ;
+			return line;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetSubSequenceNumber(Entries.BatchRecord record)
+		{	return record.Checksum;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static GroupKey2<int, string> ToKeyPair(Records.ExtendedRecord record)
+		{	return new GroupKey2 <int,string>(record.Level, record.Code);
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static GroupRow<int, string, string> BuildMaxTextGroup(System.Linq.IGrouping<GroupKey2<int, string>, Records.ExtendedRecord> group)
+		{	if(RowLabel == null)
+			{	RowLabel = new Func<Records.ExtendedRecord, string>(GetSourceName); }
+			// The maximum here is ordinal string comparison on Reference, not numeric: "9" beats
+			// "10", so zero-padded values are needed for the largest to be the latest.
+			return new GroupRow <int,string,string>(group.Key.NO_SEJ, group.Key.NO_SEQ, group.Max(RowLabel));
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetCodeValue(Records.ExtendedRecord record)
+		{	return record.Level;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetGroupCode(GroupRow<int, string, string> row)
+		{	return row.NO_SEJ;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static JoinedPair<Records.ExtendedRecord, GroupRow<int, string, string>> PairWithGroup(Records.ExtendedRecord record, GroupRow<int, string, string> row)
+		{	return new JoinedPair <Records.ExtendedRecord,GroupRow<int,string,string>>(record, row);
+		}
+
+		/// <summary>
+		/// Both Code and Reference must equal the group's values, so a record survives only if it
+		/// carries the largest Reference within its own Level and Code pair.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static bool MatchesGroupBounds(JoinedPair<Records.ExtendedRecord, GroupRow<int, string, string>> pair)
+		{	return ((string)pair.a.Code == pair.b.NO_SEQ && (string)pair.a.Reference == pair.b.SOUSEQ_MAX);
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static DetailRow<int, string, int, string, string, string, string, string> ToWideRecord(JoinedPair<Records.ExtendedRecord, GroupRow<int, string, string>> pair)
+		{	return new DetailRow <int,string,int,string,string,string,string,string>(pair.a.Level, pair.a.Code, pair.a.Checksum, pair.a.Label, pair.a.Destination, pair.a.Category, pair.a.Amount, pair.a.Quantity);
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetWideRecordCode(DetailRow<int, string, int, string, string, string, string, string> row)
+		{	return row.NO_SEJ;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetSubSequenceEndCode(Entries.BatchRecord record)
+		{	return record.Index;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static JoinedPair<DetailRow<int, string, int, string, string, string, string, string>, Entries.BatchRecord> PairWideWithSequence(DetailRow<int, string, int, string, string, string, string, string> row, Entries.BatchRecord record)
+		{	return new JoinedPair <DetailRow<int,string,int,string,string,string,string,string>,Entries.BatchRecord>(row, record);
+		}
+
+		/// <summary>
+		/// A detail row is kept only when its sub-sequence number equals the sequence record's
+		/// Checksum.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static bool MatchesWideSequence(JoinedPair<DetailRow<int, string, int, string, string, string, string, string>, Entries.BatchRecord> pair)
+		{	return (pair.a.NO_SEQ_SOUSEQ == pair.b.Checksum);
+		}
+
+		/// <summary>
+		/// Fills a sequence detail row: the opening and closing dates come from the sequence
+		/// record, and the rest from the detail row.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static Details.CompactRecord MapToSequenceRow(JoinedPair<DetailRow<int, string, int, string, string, string, string, string>, Entries.BatchRecord> pair)
+		{	Details.CompactRecord row;
+					row = new Details.CompactRecord();
+					row.Level = pair.a.NO_SEJ;
+					row.Name = pair.a.NO_SEQ;
+					row.Index = pair.a.NO_SEQ_SOUSEQ;
+					row.OpeningDate = pair.b.OpeningDate;
+					row.ClosingDate = pair.b.ClosingDate;
+					row.Label = pair.a.MPP;
+					row.Tag = pair.a.MPA;
+					row.Origin = pair.a.IK;
+					row.Destination = pair.a.AVQ;
+					row.Note = pair.a.DP;
+			return row;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static string GetSourceName(Records.ExtendedRecord record)
+		{	return record.Reference;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetSubSequenceEndIndex(Entries.BatchRecord record)
+		{	return record.Index;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetDestinationIndex(Records.ExtendedRecord record)
+		{	return record.Level;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static JoinedPair<Entries.BatchRecord, Records.ExtendedRecord> PairSequenceWithRecord(Entries.BatchRecord sequence, Records.ExtendedRecord record)
+		{	return new JoinedPair <Entries.BatchRecord,Records.ExtendedRecord>(sequence, record);
+		}
+
+		/// <summary>
+		/// Level has already matched by the join key; this also requires the Checksum on both sides
+		/// to agree.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static bool MatchesRecordStart(JoinedPair<Entries.BatchRecord, Records.ExtendedRecord> pair)
+		{	return (pair.a.Checksum == pair.b.Checksum);
+		}
+
+		/// <summary>
+		/// The result mixes sources: Flag and the last five text fields come from the extended
+		/// record, and the rest from the sequence record.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static FullRecord<string, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> ToJoinedRecord(JoinedPair<Entries.BatchRecord, Records.ExtendedRecord> pair)
+		{	return new FullRecord <string,int,string,string,int,string,string,System.DateTime,System.DateTime,string,System.DateTime,string,System.DateTime,System.DateTime,System.DateTime,System.DateTime,string,string,string,string,string,string>(pair.a.RecordNumber, pair.a.Index, pair.a.Group, pair.a.Code, pair.a.Checksum, pair.a.Description, pair.b.Flag, pair.a.StartDate, pair.a.EndDate, pair.a.Suffix, pair.a.ValidTo, pair.a.Destination, pair.a.OpeningDate, pair.a.ClosingDate, pair.a.ReviewDate, pair.a.FinishDate, pair.a.Flag, pair.b.Label, pair.b.Destination, pair.b.Category, pair.b.Amount, pair.b.Quantity);
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetJoinedRecordCode(FullRecord<string, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> record)
+		{	return record.NO_SEJ;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetSex(Customers.SummaryRecord summary)
+		{	return summary.Total;
+		}
+
+		/// <summary>
+		/// Builds the stay record from the joined row plus three fields of the summary record:
+		/// Description, Count and Period.
+		/// </summary>
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static Ordering.FullRecord MapToStayRecord(FullRecord<string, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> joined, Customers.SummaryRecord summary)
+		{	Ordering.FullRecord stay;
+					stay = new Ordering.FullRecord();
+					stay.Header = joined.NO_SEJ_HAD;
+					stay.Count = joined.NO_SEJ;
+					stay.Reference = joined.NO_SEQ;
+					stay.Code = joined.NO_SOUS_SEQ;
+					stay.Checksum = joined.NO_SEQ_SOUSEQ;
+					stay.Label = joined.IPP;
+					stay.Tag = joined.SEXE;
+					stay.BeginDate = joined.DAT_NAISS;
+					stay.EndDate = joined.DAT_ENT;
+					stay.Status = joined.MODENT_PROV;
+					stay.ReviewDate = joined.DAT_SOR;
+					stay.Suffix = joined.MODSOR_DEST;
+					stay.OpeningDate = joined.DAT_DEB_SEQ;
+					stay.ClosingDate = joined.DAT_FIN_SEQ;
+					stay.StartDate = joined.DAT_DEB_SOUS_SEQ;
+					stay.ValidTo = joined.DAT_FIN_SOUS_SEQ;
+					stay.Category = joined.DER_SOUS_SEQ;
+					stay.Amount = joined.MPP;
+					stay.Quantity = joined.MPA;
+					stay.Description = joined.IK;
+					stay.Flag = joined.AVQ;
+					stay.Remark = joined.DP;
+					stay.Comment = summary.Description;
+					stay.Version = summary.Count;
+					stay.Extra = summary.Period;
+			return stay;
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static int GetStayCode(Ordering.FullRecord stay)
+		{	return stay.Count;
+		}
+	}
+}

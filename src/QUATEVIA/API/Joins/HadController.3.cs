@@ -1,0 +1,184 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Accounts;
+using Billing;
+using Finance;
+using Inner;
+
+namespace QUATEVIA.API.Joins
+{
+  public partial class HadController : IHadController
+  {
+    /// <summary>
+    /// Each of the five collectors runs one inner join of the account records against a second
+    /// source and appends the stay records from the surviving pairs to outputRecords.
+    /// </summary>
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void CollectFirstJoin()
+    {
+      try
+      {
+        // Casts from the object fields; a field that does not hold a matching sequence throws
+        // InvalidCastException here, before any join work.
+        var accounts = (IEnumerable<DataRecord>)errorSink;
+        var sequences = (IEnumerable<SequenceRecord>)connectionHandle;
+        // Delegates are created on first use and cached in fields, so later calls reuse the same
+        // instances.
+        if (accountChannelKey == null)
+          accountChannelKey = SelectAccountChannelKey;
+        if (innerKeySelectorA == null)
+          innerKeySelectorA = SelectInnerKeyA;
+        if (joinAccountByChannel == null)
+          joinAccountByChannel = PairByChannel;
+        // Join is lazy: no key is read and no pair is formed until AddRange enumerates the query,
+        // so a throwing selector or filter surfaces from that call.
+        var joined = accounts.Join(sequences, accountChannelKey,
+                                   innerKeySelectorA, joinAccountByChannel);
+        if (joinedChannelFilter == null)
+          joinedChannelFilter = FilterChannelPair;
+        var filtered = joined.Where(joinedChannelFilter);
+        if (selectProjectorA == null)
+          selectProjectorA = ProjectChannelPair;
+        var records = filtered.Select(selectProjectorA);
+
+        // The append order follows the order the collectors are called; records from each join
+        // keep account order.
+        if (AlwaysTrueFlag())
+          ((List<SejourRecord>)outputRecords).AddRange(records);
+      }
+      catch
+      {
+        // Rethrowing with a bare throw keeps the original stack trace.
+        throw;
+      }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void CollectSecondJoin()
+    {
+      try
+      {
+        var accounts = (IEnumerable<DataRecord>)errorSink;
+        var sequences = (IEnumerable<SequenceRecord>)connectionHandle;
+        if (accountBatchKey == null)
+          accountBatchKey = SelectAccountBatchKey;
+        if (innerKeySelectorB == null)
+          innerKeySelectorB = SelectInnerKeyB;
+        if (joinAccountByBatch == null)
+          joinAccountByBatch = PairByBatch;
+        var joined = accounts.Join(sequences, accountBatchKey,
+                                   innerKeySelectorB, joinAccountByBatch);
+        if (joinedBatchFilter == null)
+          joinedBatchFilter = FilterBatchPair;
+        var filtered = joined.Where(joinedBatchFilter);
+        if (selectProjectorB == null)
+          selectProjectorB = ProjectBatchPair;
+        var records = filtered.Select(selectProjectorB);
+
+        if (AlwaysTrueFlag())
+          ((List<SejourRecord>)outputRecords).AddRange(records);
+      }
+      catch
+      {
+        throw;
+      }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void CollectThirdJoin()
+    {
+      try
+      {
+        var accounts = (IEnumerable<DataRecord>)errorSink;
+        var sequences = (IEnumerable<SequenceRecord>)connectionHandle;
+        if (accountGroupKey == null)
+          accountGroupKey = SelectAccountGroupKey;
+        if (innerKeySelectorC == null)
+          innerKeySelectorC = SelectInnerKeyC;
+        if (joinAccountByGroup == null)
+          joinAccountByGroup = PairByGroup;
+        var joined = accounts.Join(sequences, accountGroupKey,
+                                   innerKeySelectorC, joinAccountByGroup);
+        if (joinedGroupFilter == null)
+          joinedGroupFilter = FilterGroupPair;
+        var filtered = joined.Where(joinedGroupFilter);
+        if (selectProjectorC == null)
+          selectProjectorC = ProjectGroupPair;
+        var records = filtered.Select(selectProjectorC);
+
+        if (AlwaysTrueFlag())
+          ((List<SejourRecord>)outputRecords).AddRange(records);
+      }
+      catch
+      {
+        throw;
+      }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void CollectFourthJoin()
+    {
+      try
+      {
+        var accounts = (IEnumerable<DataRecord>)errorSink;
+        var sequences = (IEnumerable<SequenceRecord>)connectionHandle;
+        if (accountLaneKey == null)
+          accountLaneKey = SelectAccountLaneKey;
+        if (innerKeySelectorD == null)
+          innerKeySelectorD = SelectInnerKeyD;
+        if (joinAccountByLane == null)
+          joinAccountByLane = PairByLane;
+        var joined = accounts.Join(sequences, accountLaneKey,
+                                   innerKeySelectorD, joinAccountByLane);
+        if (joinedLaneFilter == null)
+          joinedLaneFilter = FilterLanePair;
+        var filtered = joined.Where(joinedLaneFilter);
+        if (selectProjectorD == null)
+          selectProjectorD = ProjectLanePair;
+        var records = filtered.Select(selectProjectorD);
+
+        // Negated test on the opposite flag; the append still takes place when the flag reports
+        // false.
+        if (!AlwaysFalseFlag())
+          ((List<SejourRecord>)outputRecords).AddRange(records);
+      }
+      catch
+      {
+        throw;
+      }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private void CollectFifthJoin()
+    {
+      try
+      {
+        var accounts = (IEnumerable<DataRecord>)errorSink;
+        // The fifth join pairs accounts with header records rather than sequence records.
+        var headers = (IEnumerable<HeaderRecord>)innerSourceAlt;
+        if (accountSlotKey == null)
+          accountSlotKey = SelectAccountSlotKey;
+        if (innerKeySelectorE == null)
+          innerKeySelectorE = SelectInnerKeyE;
+        if (joinAccountByInvoice == null)
+          joinAccountByInvoice = PairRecords;
+        var joined = accounts.Join(headers, accountSlotKey,
+                                   innerKeySelectorE, joinAccountByInvoice);
+        if (joinedInvoiceFilter == null)
+          joinedInvoiceFilter = IsPrimaryCodeMatch;
+        var filtered = joined.Where(joinedInvoiceFilter);
+        if (selectProjectorE == null)
+          selectProjectorE = BuildSourceSummary;
+        var records = filtered.Select(selectProjectorE);
+
+        if (AlwaysTrueFlag())
+          ((List<SejourRecord>)outputRecords).AddRange(records);
+      }
+      catch
+      {
+        throw;
+      }
+    }
+  }
+}

@@ -1,0 +1,401 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+
+using Accounts;
+using QUATEVIA.API.PP.COMMUN;
+using Billing;
+using Customers;
+using Finance;
+using Inner;
+using Orders;
+using Reporting;
+
+namespace QUATEVIA.API.Joins
+{
+    public partial class HadController : IHadController
+    {
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool IsSequenceMatch(JoinedPair<ExportRow<string, string, int, int, int, string, DateTime, DateTime, string, DateTime, string, string>, ReportRecord> pair) {
+            // This is the join filter. A pair is kept only when the export row's combined sequence
+            // number equals the report record's Status value.
+            return pair.a.NO_SEQ_SOUSEQ == pair.b.Status;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static SequenceRecord CreateEntryRecord(JoinedPair<ExportRow<string, string, int, int, int, string, DateTime, DateTime, string, DateTime, string, string>, ReportRecord> pair) {
+            // The Note field is the only value taken from the report record; every other field
+            // comes from the export row.
+            return new SequenceRecord{
+                Identifier = pair.a.NO_ENTREE,
+                Label = pair.a.NO_FACT,
+                LineCount = pair.a.NO_SEQ_ENT,
+                TotalCount = pair.a.NO_SEQ_FACT,
+                StatusCode = pair.a.NO_SEQ_SOUSEQ,
+                Comment = pair.a.IPP,
+                Note = pair.b.UPerxD9fB,
+                StartDate = pair.a.DAT_NAISS,
+                EndDate = pair.a.DAT_ENT,
+                Reference = pair.a.MODENT_PROV,
+                ExitDate = pair.a.DAT_SOR,
+                Destination = pair.a.MODSOR_DEST,
+                Origin = pair.a.DER_SOUS_SEQ
+            };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetSubStayNumber(PageRecord subStay) {
+            return subStay.Checksum;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static CompositeKey<int, string> MakeModeKey(ReportRecord record) {
+            // The group key is the entry code plus the sequence text, so sub-sequences are grouped
+            // per sequence within one entry.
+            return new CompositeKey<int, string>(record.Code, (string)record.Date);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static GroupSummary<int, string, string> BuildGroupSummary(IGrouping<CompositeKey<int, string>, ReportRecord> group) {
+            // The key's members are read by position, so NO_SEQ_ENT holds the record's Code and
+            // NO_SEQ holds its Date text.
+            int entryNumber = group.Key.NO_SEQ_ENT;
+            string sequence = group.Key.NO_SEQ;
+            // The selector delegate is created on the first call and kept in a static field, so
+            // later groups reuse the same instance.
+            if (maxSequenceSelector == null) {
+                maxSequenceSelector = new Func<ReportRecord, string>(GetDestinationText);
+            }
+            // Max over strings uses the default string comparer and skips null values. It returns
+            // null only when every record in the group has a null destination text. A group from
+            // GroupBy always has at least one element, so Max does not throw here.
+            return new GroupSummary<int, string, string>(entryNumber, sequence, Enumerable.Max<ReportRecord, string>((IEnumerable<ReportRecord>)group, maxSequenceSelector));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetAdmissionCode(ReportRecord record) {
+            return record.Code;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetGroupSequenceNumber(GroupSummary<int, string, string> summary) {
+            return summary.NO_SEQ_ENT;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static JoinedPair<ReportRecord, GroupSummary<int, string, string>> PairWithGroup(ReportRecord record, GroupSummary<int, string, string> summary) {
+            return new JoinedPair<ReportRecord, GroupSummary<int, string, string>>(record, summary);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool IsSameDestination(JoinedPair<ReportRecord, GroupSummary<int, string, string>> pair) {
+            // Keeps only the records whose sub-sequence text equals the group's maximum, which is
+            // the last sub-sequence of each sequence. If several records share that maximum, all
+            // of them pass and each yields a summary row.
+            return (string)pair.a.Date == pair.b.NO_SEQ && (string)pair.a.Reference == pair.b.SOUSEQ_MAX;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static DetailRecord<int, string, int, string, string, string, string, string> CreateSummaryRow(JoinedPair<ReportRecord, GroupSummary<int, string, string>> pair) {
+            // The arguments map by position to the detail record's members. NO_SEQ_SOUSEQ is taken
+            // from Status and is used by the sub-stay join.
+            return new DetailRecord<int, string, int, string, string, string, string, string>(pair.a.Code, (string)pair.a.Date, pair.a.Status, (string)pair.a.Label, (string)pair.a.Region, (string)pair.a.Branch, (string)pair.a.Owner, (string)pair.a.Comment);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetSummarySequenceNumber(DetailRecord<int, string, int, string, string, string, string, string> row) {
+            return row.NO_SEQ_ENT;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetSubStayDuration(PageRecord subStay) {
+            return subStay.Level;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static JoinedPair<DetailRecord<int, string, int, string, string, string, string, string>, PageRecord> PairWithSubStay(DetailRecord<int, string, int, string, string, string, string, string> row, PageRecord subStay) {
+            return new JoinedPair<DetailRecord<int, string, int, string, string, string, string, string>, PageRecord>(row, subStay);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool IsSubStaySequenceMatch(JoinedPair<DetailRecord<int, string, int, string, string, string, string, string>, PageRecord> pair) {
+            // A summary row joins a sub-stay only when its combined sequence number equals the
+            // sub-stay's Checksum.
+            return pair.a.NO_SEQ_SOUSEQ == pair.b.Checksum;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static HeaderRecord CreateSubStayRecord(JoinedPair<DetailRecord<int, string, int, string, string, string, string, string>, PageRecord> pair) {
+            // Sub-stay values fill the first six fields, and the last five are copied from the
+            // summary row.
+            return new HeaderRecord{
+                RecordType = pair.b.Level,
+                SequenceNumber = pair.b.Amount,
+                Title = pair.b.Category,
+                Revision = pair.b.Checksum,
+                CreatedOn = pair.b.OpeningDate,
+                ExpiresOn = pair.b.ClosingDate,
+                Sender = pair.a.MPP,
+                Receiver = pair.a.MPA,
+                Notes = pair.a.IK,
+                Signature = pair.a.AVQ,
+                Checksum = pair.a.DP
+            };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static string GetDestinationText(ReportRecord record) {
+            return (string)record.Reference;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetSubStayDays(PageRecord subStay) {
+            return subStay.Level;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetEntryCode(ReportRecord record) {
+            return record.Code;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static JoinedPair<PageRecord, ReportRecord> PairSubStayWithStay(PageRecord subStay, ReportRecord record) {
+            return new JoinedPair<PageRecord, ReportRecord>(subStay, record);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool IsStayMatch(JoinedPair<PageRecord, ReportRecord> pair) {
+            // This is the mirror of the stay join: the sub-stay's Checksum must equal the stay's
+            // Status.
+            return pair.a.Checksum == pair.b.Status;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> CreateExportRow(JoinedPair<PageRecord, ReportRecord> pair) {
+            // The constructor arguments are positional. Reordering them shifts every field that
+            // CreatePatientStayRecord later reads by name.
+            return new DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string>((string)pair.a.UPerxD9fB, (string)pair.a.Code, pair.a.Level, pair.a.Amount, (string)pair.a.Category, (string)pair.a.Status, pair.a.Checksum, (string)pair.a.Label, (string)pair.b.UPerxD9fB, pair.a.CreatedOn, pair.a.ValidFrom, (string)pair.a.Suffix, pair.a.ImVal5CGC, (string)pair.a.Destination, pair.a.OpeningDate, pair.a.ClosingDate, pair.a.BeginDate, pair.a.FinishDate, (string)pair.a.Flag, (string)pair.b.Label, (string)pair.b.Region, (string)pair.b.Branch, (string)pair.b.Owner, (string)pair.b.Comment);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetExportSequenceNumber(DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> row) {
+            return row.NO_SEQ_ENT;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetPatientProvenance(SummaryRecord summary) {
+            return summary.Total;
+        }
+
+        /// <summary>
+        /// Fields from the export row and the patient summary are merged into one stay record. The
+        /// last three fields come from the summary, the rest from the row.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static DataRecord CreatePatientStayRecord(DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> row, SummaryRecord summary) {
+            return new DataRecord{
+                Identifier = row.NO_ENTREE,
+                Category = row.NO_FACT,
+                Quantity = row.NO_SEQ_ENT,
+                Priority = row.NO_SEQ_FACT,
+                Description = row.NO_SEQ,
+                Location = row.NO_SOUS_SEQ,
+                Units = row.NO_SEQ_SOUSEQ,
+                Customer = row.IPP,
+                Supplier = row.SEXE,
+                OrderDate = row.DAT_NAISS,
+                ShipDate = row.DAT_ENT,
+                Tracking = row.MODENT_PROV,
+                ReceivedDate = row.DAT_SOR,
+                Channel = row.MODSOR_DEST,
+                UPerxD9fB = row.DAT_DEB_SEQ,
+                EndDate = row.DAT_FIN_SEQ,
+                DueDate = row.DAT_DEB_SOUS_SEQ,
+                PaidDate = row.DAT_FIN_SOUS_SEQ,
+                Contact = row.DER_SOUS_SEQ,
+                Remarks = row.MPP,
+                Currency = row.MPA,
+                Tax = row.IK,
+                Discount = row.AVQ,
+                Subtotal = row.DP,
+                Memo = summary.Description,
+                ImVal5CGC = summary.Count,
+                Extra = summary.Period
+            };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetStayEntrySequence(DataRecord stay) {
+            return stay.Quantity;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetStayEntryMode(DataRecord stay) {
+            return stay.Units;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static LegLine<string, string[]> SplitSequenceText(string text) {
+            // The text must contain the first separator: element [1] of the split throws
+            // IndexOutOfRangeException when it is missing. Only the part before the first
+            // separator becomes the key, and only the part after it is split again by the second
+            // separator into the value list. Text after a second occurrence of the first separator
+            // is dropped.
+            return new LegLine<string, string[]>(text.Split(TextDecoder.DecodeBase64Unicode("fAA=").ToCharArray())[0], text.Split(TextDecoder.DecodeBase64Unicode("fAA=").ToCharArray())[1].Split(TextDecoder.DecodeBase64Unicode("OwA=").ToCharArray()));
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static PageRecord ParseSubStay(string text) {
+            // The resolved value must be a PageRecord, or the cast throws InvalidCastException. A
+            // null result passes through as null.
+            return (PageRecord)ResolveValue(text);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static SummaryRecord ParsePatientStay(string text) {
+            // The cast throws if the looked-up value is not a SummaryRecord.
+            return (SummaryRecord)LookupFirstValue(text);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static ReportRecord ParseStay(string text) {
+            // The cast throws if the looked-up value is not a ReportRecord.
+            return (ReportRecord)LookupSecondValue(text);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool HasOpenEndSequence(DataRecord stay) {
+            // Both conditions must hold. A record still carrying the default end date is treated
+            // as open, not as ending after the period. Only a real exit date later than the
+            // period's last day marks the sequence.
+            return DateNotEqual(stay.ReceivedDate, Utils.DATE_FIN_DEFAUT) && IsAfter(stay.ReceivedDate, GetLastDayOfPeriod(Period, Year));
+        }
+
+        /// <summary>
+        /// The event code tells this entry-side result apart from the exit-side one built by
+        /// BuildExitState. Both copy the same four sequence numbers.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static SejourRecord BuildEntryState(DataRecord stay) {
+            return new SejourRecord{
+                SeqEntryNumber = stay.Quantity,
+                SeqFactNumber = stay.Priority,
+                SeqNumber = stay.Description,
+                SousSeqNumber = stay.Location,
+                EventCode = TextDecoder.DecodeBase64Unicode("UgA4ADAAMwA=")
+            };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool HasOpenEndSubSequence(DataRecord stay) {
+            // This uses the same rule as HasOpenEndSequence but tests the sub-sequence end date. A
+            // stay can match one check, both or neither.
+            return DateNotEqual(stay.EndDate, Utils.DATE_FIN_DEFAUT) && IsAfter(stay.EndDate, GetLastDayOfPeriod(Period, Year));
+        }
+
+        /// <summary>
+        /// This shares its key fields with BuildEntryState and differs only in the event code, so
+        /// downstream checks rely on the code alone to tell the two apart.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static SejourRecord BuildExitState(DataRecord stay) {
+            return new SejourRecord{
+                SeqEntryNumber = stay.Quantity,
+                SeqFactNumber = stay.Priority,
+                SeqNumber = stay.Description,
+                SousSeqNumber = stay.Location,
+                EventCode = TextDecoder.DecodeBase64Unicode("UgA4ADAANAA=")
+            };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetStayEntryDate(DataRecord stay) {
+            return stay.Quantity;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetRecordEntryDate(SequenceRecord record) {
+            return record.LineCount;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static JoinedPair<DataRecord, SequenceRecord> PairStayWithRecord(DataRecord stay, SequenceRecord record) {
+            return new JoinedPair<DataRecord, SequenceRecord>(stay, record);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool IsDifferentSource(JoinedPair<DataRecord, SequenceRecord> pair) {
+            // The casts make this a string comparison, so the values are compared, not the
+            // references. Two nulls count as equal, and a null against a non-null counts as
+            // different.
+            return (string)pair.a.Customer != (string)pair.b.Comment;
+        }
+
+        /// <summary>
+        /// Built only for pairs that IsDifferentSource accepts. The event code separates this
+        /// result from the entry-mode mismatch produced by CreateTransferState.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static SejourRecord CreateOpenStayState(JoinedPair<DataRecord, SequenceRecord> pair) {
+            return new SejourRecord{
+                SeqEntryNumber = pair.a.Quantity,
+                SeqFactNumber = pair.a.Priority,
+                SeqNumber = pair.a.Description,
+                SousSeqNumber = pair.a.Location,
+                EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADAAMAA=")
+            };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetStayEntryCode(DataRecord stay) {
+            return stay.Quantity;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetRecordEntryCode(SequenceRecord record) {
+            return record.LineCount;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static JoinedPair<DataRecord, SequenceRecord> PairStayWithRecordDate(DataRecord stay, SequenceRecord record) {
+            return new JoinedPair<DataRecord, SequenceRecord>(stay, record);
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static bool IsDifferentEntryMode(JoinedPair<DataRecord, SequenceRecord> pair) {
+            // The two DateTime values are compared by value, and a difference in the time part
+            // alone already counts as a mismatch.
+            return pair.a.OrderDate != pair.b.StartDate;
+        }
+
+        /// <summary>
+        /// Built only for pairs whose dates differ according to IsDifferentEntryMode.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static SejourRecord CreateTransferState(JoinedPair<DataRecord, SequenceRecord> pair) {
+            return new SejourRecord{
+                SeqEntryNumber = pair.a.Quantity,
+                SeqFactNumber = pair.a.Priority,
+                SeqNumber = pair.a.Description,
+                SousSeqNumber = pair.a.Location,
+                EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADAAMQA=")
+            };
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetStayExitCode(DataRecord stay) {
+            return stay.Quantity;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static int GetRecordExitCode(SequenceRecord record) {
+            return record.LineCount;
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static JoinedPair<DataRecord, SequenceRecord> PairStayWithExitRecord(DataRecord stay, SequenceRecord record) {
+            return new JoinedPair<DataRecord, SequenceRecord>(stay, record);
+        }
+    }
+}

@@ -1,0 +1,330 @@
+using System;
+using System.Linq;
+using Accounts;
+using QUATEVIA.API.PP.COMMUN;
+using Billing;
+using Finance;
+using Inner;
+
+namespace QUATEVIA.API.Joins
+{
+  public partial class HadController : IHadController
+  {
+    private static JoinedPair<DataRecord, HeaderRecord> PairRecords(DataRecord record, HeaderRecord header)
+    {
+      return new JoinedPair<DataRecord, HeaderRecord>(record, header);
+    }
+    /// <summary>
+    /// Pairs from the join are flagged only when the description equals the header title, so a row
+    /// matched by number alone with a different title is ignored.
+    /// </summary>
+    private static bool IsPrimaryCodeMatch(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      // The units test keeps only values whose last four digits are 0001, so 20001 passes and
+      // 10002 does not. The row is flagged when the due date differs from the header's creation
+      // date.
+      return (string)pair.a.Description == (string)pair.b.Title && pair.a.Units % 10000 == 1 && pair.a.DueDate != pair.b.CreatedOn;
+    }
+    private static SejourRecord BuildSourceSummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      // Every summary row copies the same four identifying fields from the source row. Only the
+      // event code differs, which lets later grouping treat the rows alike.
+      return new SejourRecord()
+      {
+        SeqEntryNumber = pair.a.Quantity,
+        SeqFactNumber = pair.a.Priority,
+        SeqNumber = pair.a.Description,
+        SousSeqNumber = pair.a.Location,
+        EventCode = TextDecoder.DecodeBase64Unicode("RQA3ADAANwA=")
+      };
+    }
+    /// <summary>
+    /// Each key selector pair in this class must return comparable ints for the join: the source
+    /// Quantity on one side, and the header RecordType or sequence LineCount on the other.
+    /// </summary>
+    private static int GetSourceSequence(DataRecord record)
+    {
+      return record.Quantity;
+    }
+    private static int GetOtherSequence(SequenceRecord sequence)
+    {
+      return sequence.LineCount;
+    }
+    private static JoinedPair<DataRecord, SequenceRecord> PairSourceWithOther(DataRecord record, SequenceRecord sequence)
+    {
+      return new JoinedPair<DataRecord, SequenceRecord>(record, sequence);
+    }
+    private static bool IsBlankOtherRecord(JoinedPair<DataRecord, SequenceRecord> pair)
+    {
+      // A null channel is turned into an empty string before trimming, so null, empty and
+      // whitespace-only channels all count as blank. The contact must also equal the decoded
+      // value, and the units must equal the sequence status code.
+      return (string)pair.a.Contact == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Units == pair.b.StatusCode && string.IsNullOrEmpty(((string)pair.a.Channel ?? string.Empty).Trim());
+    }
+    private static SejourRecord BuildBlankOtherSummary(JoinedPair<DataRecord, SequenceRecord> pair)
+    {
+      return new SejourRecord()
+      {
+        SeqEntryNumber = pair.a.Quantity,
+        SeqFactNumber = pair.a.Priority,
+        SeqNumber = pair.a.Description,
+        SousSeqNumber = pair.a.Location,
+        EventCode = TextDecoder.DecodeBase64Unicode("UgA4ADAAMgA=")
+      };
+    }
+    private static int GetSourceRecordNumber(DataRecord record)
+    {
+      return record.Quantity;
+    }
+    private static int GetTargetEntryId(HeaderRecord header)
+    {
+      return header.RecordType;
+    }
+    private static JoinedPair<DataRecord, HeaderRecord> PairTargetEntries(DataRecord record, HeaderRecord header)
+    {
+      return new JoinedPair<DataRecord, HeaderRecord>(record, header);
+    }
+    private static bool IsUpdatedDifferently(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      return (string)pair.a.Description == (string)pair.b.Title && pair.a.UpdatedOn != pair.b.CreatedOn;
+    }
+    private static SejourRecord BuildTotalSummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      return new SejourRecord()
+      {
+        SeqEntryNumber = pair.a.Quantity,
+        SeqFactNumber = pair.a.Priority,
+        SeqNumber = pair.a.Description,
+        SousSeqNumber = pair.a.Location,
+        EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADUAMAA=")
+      };
+    }
+    private static int GetSourceNumber(DataRecord record)
+    {
+      return record.Quantity;
+    }
+    private static int GetTargetNumber(HeaderRecord header)
+    {
+      return header.RecordType;
+    }
+    private static JoinedPair<DataRecord, HeaderRecord> PairSourceEntries(DataRecord record, HeaderRecord header)
+    {
+      return new JoinedPair<DataRecord, HeaderRecord>(record, header);
+    }
+    private static bool HasExpiryChanged(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      // Rows still carrying the default end date are skipped, so an open-ended record is never
+      // reported as having a changed expiry.
+      return pair.a.EndDate != Utils.DATE_FIN_DEFAUT && (string)pair.a.Description == (string)pair.b.Title && pair.a.EndDate != pair.b.ExpiresOn;
+    }
+    private static SejourRecord BuildExpirySummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      return new SejourRecord()
+      {
+        SeqEntryNumber = pair.a.Quantity,
+        SeqFactNumber = pair.a.Priority,
+        SeqNumber = pair.a.Description,
+        SousSeqNumber = pair.a.Location,
+        EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADUAMQA=")
+      };
+    }
+    private static int GetSourceKeyNumber(DataRecord record)
+    {
+      return record.Quantity;
+    }
+    private static int GetTargetKeyNumber(HeaderRecord header)
+    {
+      return header.RecordType;
+    }
+    private static JoinedPair<DataRecord, HeaderRecord> PairSourceTargetKeys(DataRecord record, HeaderRecord header)
+    {
+      return new JoinedPair<DataRecord, HeaderRecord>(record, header);
+    }
+    private static bool HasDifferentCategory(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      // The casts make == and != compare strings. Two null strings count as equal, and a null on
+      // only one side counts as different.
+      return (string)pair.a.Description == (string)pair.b.Title && (string)pair.a.Remarks != (string)pair.b.Sender;
+    }
+    private static SejourRecord BuildCategorySummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      return new SejourRecord()
+      {
+        SeqEntryNumber = pair.a.Quantity,
+        SeqFactNumber = pair.a.Priority,
+        SeqNumber = pair.a.Description,
+        SousSeqNumber = pair.a.Location,
+        EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADUAMgA=")
+      };
+    }
+    private static int GetSourceBatch(DataRecord record)
+    {
+      return record.Quantity;
+    }
+    private static int GetTargetBatch(HeaderRecord header)
+    {
+      return header.RecordType;
+    }
+    private static JoinedPair<DataRecord, HeaderRecord> PairSourceBatches(DataRecord record, HeaderRecord header)
+    {
+      return new JoinedPair<DataRecord, HeaderRecord>(record, header);
+    }
+    private static bool HasDifferentStatus(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      return (string)pair.a.Description == (string)pair.b.Title && (string)pair.a.Currency != (string)pair.b.Receiver;
+    }
+    private static SejourRecord BuildStatusSummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      return new SejourRecord()
+      {
+        SeqEntryNumber = pair.a.Quantity,
+        SeqFactNumber = pair.a.Priority,
+        SeqNumber = pair.a.Description,
+        SousSeqNumber = pair.a.Location,
+        EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADUAMwA=")
+      };
+    }
+    private static int GetSourceGroupNumber(DataRecord record)
+    {
+      return record.Quantity;
+    }
+    private static int GetTargetGroupNumber(HeaderRecord header)
+    {
+      return header.RecordType;
+    }
+    private static JoinedPair<DataRecord, HeaderRecord> PairSourceGroups(DataRecord record, HeaderRecord header)
+    {
+      return new JoinedPair<DataRecord, HeaderRecord>(record, header);
+    }
+    private static bool HasDifferentGroup(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      return (string)pair.a.Description == (string)pair.b.Title && (string)pair.a.Tax != (string)pair.b.Notes;
+    }
+    private static SejourRecord BuildGroupSummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      return new SejourRecord()
+      {
+        SeqEntryNumber = pair.a.Quantity,
+        SeqFactNumber = pair.a.Priority,
+        SeqNumber = pair.a.Description,
+        SousSeqNumber = pair.a.Location,
+        EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADUANAA=")
+      };
+    }
+    private static int GetSourceOrdinal(DataRecord record)
+    {
+      return record.Quantity;
+    }
+    private static int GetTargetOrdinal(HeaderRecord header)
+    {
+      return header.RecordType;
+    }
+    private static JoinedPair<DataRecord, HeaderRecord> PairSourceOrdinals(DataRecord record, HeaderRecord header)
+    {
+      return new JoinedPair<DataRecord, HeaderRecord>(record, header);
+    }
+    private static bool HasDifferentNote(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      return (string)pair.a.Description == (string)pair.b.Title && (string)pair.a.Discount != (string)pair.b.Signature;
+    }
+    private static SejourRecord BuildNoteSummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    {
+      return new SejourRecord()
+      {
+        SeqEntryNumber = pair.a.Quantity,
+        SeqFactNumber = pair.a.Priority,
+        SeqNumber = pair.a.Description,
+        SousSeqNumber = pair.a.Location,
+        EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADUANQA=")
+      };
+    }
+    /// <summary>
+    /// Duplicates are rows sharing all four of Quantity, Priority, Description and Location. A row
+    /// that differs in any one of them falls into its own group.
+    /// </summary>
+    private static CompositeKey2<int, int, string, string> GetDuplicateKey(DataRecord record)
+    {
+      return new CompositeKey2<int, int, string, string>(record.Quantity, record.Priority, (string)record.Description, (string)record.Location);
+    }
+    private static CountedGroup<IGrouping<CompositeKey2<int, int, string, string>, DataRecord>, int> CreateGroupCount(IGrouping<CompositeKey2<int, int, string, string>, DataRecord> group)
+    {
+      // The count is taken once here so the filter and projection reuse it instead of enumerating
+      // the group again.
+      return new CountedGroup<IGrouping<CompositeKey2<int, int, string, string>, DataRecord>, int>(group, group.Count());
+    }
+    private static bool HasMultipleGroupMembers(CountedGroup<IGrouping<CompositeKey2<int, int, string, string>, DataRecord>, int> counted)
+    {
+      // Groups of one are normal rows and are not reported. A group of three rows yields a single
+      // summary, not three.
+      return counted.DoublonsCount > 1;
+    }
+    private static SejourRecord BuildDuplicateSummary(CountedGroup<IGrouping<CompositeKey2<int, int, string, string>, DataRecord>, int> counted)
+    {
+      // The duplicate summary takes its identifying fields from the grouping key rather than from
+      // any member row, because all members share those values.
+      return new SejourRecord()
+      {
+        SeqEntryNumber = counted.g.Key.NO_SEQ_ENT,
+        SeqFactNumber = counted.g.Key.NO_SEQ_FACT,
+        SeqNumber = counted.g.Key.NO_SEQ,
+        SousSeqNumber = counted.g.Key.NO_SOUS_SEQ,
+        EventCode = TextDecoder.DecodeBase64Unicode("UgA4ADAAMAA=")
+      };
+    }
+    private static int GetSummaryEntryNumber(SejourRecord summary)
+    {
+      return summary.SeqEntryNumber;
+    }
+    private static int GetSourceDetailNumber(DataRecord record)
+    {
+      return record.Quantity;
+    }
+    private static JoinedPair<SejourRecord, DataRecord> PairSummaryWithSource(SejourRecord summary, DataRecord record)
+    {
+      return new JoinedPair<SejourRecord, DataRecord>(summary, record);
+    }
+    private static bool IsSameSummaryGroup(JoinedPair<SejourRecord, DataRecord> pair)
+    {
+      // The join matches only on the entry number. This check also requires the fact number to
+      // agree, so details from another fact with the same entry number are dropped.
+      return pair.a.SeqFactNumber == pair.b.Priority;
+    }
+    private static ExtendedKey<int, int, string, string, string> GetSummaryGroupKey(JoinedPair<SejourRecord, DataRecord> pair)
+    {
+      // The key mixes the summary's entry and fact numbers with the detail row's identifier,
+      // description and location. A summary joined to several detail rows can therefore land in
+      // several groups.
+      return new ExtendedKey<int, int, string, string, string>(pair.a.SeqEntryNumber, pair.a.SeqFactNumber, (string)pair.b.Identifier, (string)pair.b.Description, (string)pair.b.Location);
+    }
+    private static SejourRecord GetSummaryRow(JoinedPair<SejourRecord, DataRecord> pair)
+    {
+      return pair.a;
+    }
+    /// <summary>
+    /// Each group is passed through unchanged so that the later ordering can read the key.
+    /// </summary>
+    private static IGrouping<ExtendedKey<int, int, string, string, string>, SejourRecord> SelectSummaryGroup(IGrouping<ExtendedKey<int, int, string, string, string>, SejourRecord> group)
+    {
+      return group;
+    }
+    private static int GetSummaryKeyEntryNumber(IGrouping<ExtendedKey<int, int, string, string, string>, SejourRecord> group)
+    {
+      return group.Key.NO_SEQ_ENT;
+    }
+    private static int GetSummaryKeyFactNumber(IGrouping<ExtendedKey<int, int, string, string, string>, SejourRecord> group)
+    {
+      return group.Key.NO_SEQ_FACT;
+    }
+    /// <summary>
+    /// The code and the description are both read from EventCode.
+    /// </summary>
+    private static string GetSummaryCode(SejourRecord summary)
+    {
+      return (string)summary.EventCode;
+    }
+    private static string GetSummaryDescription(SejourRecord summary)
+    {
+      return (string)summary.EventCode;
+    }
+  }
+}

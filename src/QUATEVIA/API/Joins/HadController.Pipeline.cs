@@ -1,0 +1,229 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Accounts;
+using Customers;
+using Finance;
+using Inner;
+using Orders;
+using Reporting;
+
+namespace QUATEVIA.API.Joins
+{
+    public partial class HadController : IHadController
+    {
+        private void ReadLegacyRecords()
+        {
+            var lines = (IEnumerable<string>)ReadAllLinesWithEncoding(LegFile, GetDefaultEncoding());
+            if (rapssLineParser == null)
+                rapssLineParser = SplitSequenceText;
+            var legLines = lines.Select(rapssLineParser);
+
+            string[] codes;
+            foreach (var legLine in legLines)
+            {
+                // The ID is read as fixed-width fields: entry number at 15–19, fact number at
+                // 20–24, sequence at 25–28 and sub-sequence at 29–32, so an ID shorter than 33
+                // characters cannot supply all four.
+                var seqEntryNumber = ToInt32(SubstringOf(legLine.ID, 15, 5));
+                var seqFactNumber = ToInt32(SubstringOf(legLine.ID, 20, 5));
+                var seqNumber = (string)SubstringOf(legLine.ID, 25, 4);
+                var sousSeqNumber = (string)SubstringOf(legLine.ID, 29, 4);
+
+                codes = legLine.LOF;
+                // One SejourRecord is produced per event code, so a line with three codes yields
+                // three records sharing the same identifiers, and a line with an empty code array
+                // yields none.
+                for (var i = 0; i < codes.Length; i++)
+                {
+                    var code = codes[i];
+                    ((List<SejourRecord>)outputRecords).Add(new SejourRecord
+                    {
+                        SeqEntryNumber = seqEntryNumber,
+                        SeqFactNumber = seqFactNumber,
+                        SeqNumber = seqNumber,
+                        SousSeqNumber = sousSeqNumber,
+                        EventCode = TrimString(code)
+                    });
+                }
+            }
+        }
+        private void RunPipeline()
+        {
+            InvokeReset();
+
+            // RunPipeline is a no-op once it has completed: isDirty is set only at the very end,
+            // so a failed run leaves it false and the next call retries, skipping any stage whose
+            // result field is already filled.
+            if (isDirty)
+                return;
+
+            // ЧТЕНИЕ ФАЙЛОВ
+            if (retryPolicy == null)
+            {
+                var traLines = (IEnumerable<string>)ReadAllLinesWithEncoding(TraFile, GetDefaultEncoding());
+                if (parseRow == null)
+                    parseRow = ParseSubStay;
+                // OfType drops lines whose parse result is null or not a PageRecord, so malformed
+                // lines vanish silently rather than failing the run.
+                retryPolicy = traLines.Select(parseRow).OfType<PageRecord>().ToArray();
+            }
+            if (anoRecords == null)
+            {
+                var anoLines = (IEnumerable<string>)ReadAllLinesWithEncoding(AnoFile, GetDefaultEncoding());
+                if (anoLineParser == null)
+                    anoLineParser = ParsePatientStay;
+                anoRecords = anoLines.Select(anoLineParser).OfType<SummaryRecord>().ToArray();
+            }
+            if (auditLog == null)
+            {
+                var rapssLines = (IEnumerable<string>)ReadAllLinesWithEncoding(RapssFile, GetDefaultEncoding());
+                if (parseOrderLine == null)
+                    parseOrderLine = ParseStay;
+                auditLog = rapssLines.Select(parseOrderLine).OfType<ReportRecord>().ToArray();
+            }
+
+            // These three stages run in this order because each builds a field that later stages
+            // read; a stage is skipped when its output field already exists.
+            if (connectionHandle == null)
+                ProcessRecords();
+            if (innerSourceAlt == null)
+                MatchEpisodes();
+            if (errorSink == null)
+                SortRecords();
+
+            // The output list is created here, before any stage appends to it; ReadLegacyRecords
+            // and every Append or Join stage cast outputRecords to List and would throw if it were
+            // still null.
+            if (outputRecords == null)
+            {
+                outputRecords = new List<SejourRecord>();
+                ReadLegacyRecords();
+            }
+
+            isDirty = true;
+        }
+        private void EnsureInputFilesExist()
+        {
+            // Files are checked in a fixed order and the first missing or empty path throws,
+            // naming that file.
+            if (IsNullOrEmptyString(RapssFile) || !FileExists(RapssFile))
+                throw new FileNotFoundException(TextDecoder.DecodeBase64Unicode("RgBpAGMAaABpAGUAcgAgAFIAQQBQAFMAUwAgAG4AbwBuACAAdAByAG8AdQB2AOkA"), RapssFile);
+            if (IsNullOrEmptyString(TraFile) || !FileExists(TraFile))
+                throw new FileNotFoundException(TextDecoder.DecodeBase64Unicode("RgBpAGMAaABpAGUAcgAgAFQAUgBBACAAbgBvAG4AIAB0AHIAbwB1AHYA6QA="), TraFile);
+            if (IsNullOrEmptyString(LegFile) || !FileExists(LegFile))
+                throw new FileNotFoundException(TextDecoder.DecodeBase64Unicode("RgBpAGMAaABpAGUAcgAgAEwARQBHACAAbgBvAG4AIAB0AHIAbwB1AHYA6QA="), LegFile);
+            if (IsNullOrEmptyString(AnoFile) || !FileExists(AnoFile))
+                throw new FileNotFoundException(TextDecoder.DecodeBase64Unicode("RgBpAGMAaABpAGUAcgAgAEEATgBPACAAbgBvAG4AIAB0AHIAbwB1AHYA6QA="), AnoFile);
+        }
+        /// <summary>
+        /// Stages append to outputRecords in this sequence, so the order of calls fixes the order
+        /// of the resulting records.
+        /// </summary>
+        private void ExecuteStages()
+        {
+            JoinPrimaryWithSecondary();
+            JoinFallbackRecords();
+
+            AppendJoinedRowsA();
+            AppendJoinedRowsB();
+            AppendJoinedRowsC();
+            AppendJoinedRowsD();
+            AppendJoinedRowsE();
+            AppendIntermediateRows();
+            AppendJoinedRowsF();
+
+            CollectFirstJoin();
+            CollectThirdJoin();
+            CollectFourthJoin();
+
+            AppendPrimaryRecords();
+
+            AddMatchedRecordsSecond();
+            AddMatchedRecordsThird();
+            AddMatchedRecordsFourth();
+            AddMatchedRecordsFifth();
+
+            AppendJoinedSourceRows();
+            AppendFilteredJoinRows();
+            CollectFifthJoin();
+
+            AppendSecondaryRecords();
+
+            CollectSecondJoin();
+            BuildDateRangeRecords();
+            AddMatchedRecordsFirst();
+        }
+
+        private void AppendPrimaryRecords()
+        {
+            var stays = ((IEnumerable<DataRecord>)errorSink).Where(p => HasOpenEndSequence(p));
+            if (itemToRecord == null)
+                itemToRecord = BuildEntryState;
+            var records = stays.Select(itemToRecord);
+
+            ((List<SejourRecord>)outputRecords).AddRange(records);
+        }
+        private void AppendSecondaryRecords()
+        {
+            var stays = ((IEnumerable<DataRecord>)errorSink).Where(p => HasOpenEndSubSequence(p));
+            if (itemSelector == null)
+                itemSelector = BuildExitState;
+            var records = stays.Select(itemSelector);
+
+            ((List<SejourRecord>)outputRecords).AddRange(records);
+        }
+        private void JoinPrimaryWithSecondary()
+        {
+            if (accountSequenceKey == null)
+                accountSequenceKey = GetStayEntryDate;
+            if (lookupKey == null)
+                lookupKey = GetRecordEntryDate;
+            if (joinAccountWithShipment == null)
+                joinAccountWithShipment = PairStayWithRecord;
+            // Join is an inner join: stays whose entry date has no matching sequence record
+            // produce nothing here, and a key matching several records yields one pair per match.
+            var joined = ((IEnumerable<DataRecord>)errorSink).Join(
+                (IEnumerable<SequenceRecord>)connectionHandle,
+                accountSequenceKey,
+                lookupKey,
+                joinAccountWithShipment);
+
+            if (isJoinedMatch == null)
+                isJoinedMatch = IsDifferentSource;
+            var matched = joined.Where(isJoinedMatch);
+
+            if (joinedToRecord == null)
+                joinedToRecord = CreateOpenStayState;
+            var records = matched.Select(joinedToRecord);
+
+            ((List<SejourRecord>)outputRecords).AddRange(records);
+        }
+        private void JoinFallbackRecords()
+        {
+            if (accountRegionKey == null)
+                accountRegionKey = GetStayEntryCode;
+            if (lookupKeyOf == null)
+                lookupKeyOf = GetRecordEntryCode;
+            if (joinAccountByRegion == null)
+                joinAccountByRegion = PairStayWithRecordDate;
+            // Same inner join as above but keyed on entry code, keeping only pairs whose entry
+            // mode differs.
+            var joined = ((IEnumerable<DataRecord>)errorSink).Join(
+                (IEnumerable<SequenceRecord>)connectionHandle,
+                accountRegionKey,
+                lookupKeyOf,
+                joinAccountByRegion);
+
+            if (isJoinedValid == null)
+                isJoinedValid = IsDifferentEntryMode;
+            var matched = joined.Where(isJoinedValid);
+
+            if (joinedToRecordAlt == null)
+                joinedToRecordAlt = CreateTransferState;
+            var records = matched.Select(joinedToRecordAlt);
+
+            ((List<SejourRecord>)outputRecords).AddRange(records);
+        }
+    }
+}

@@ -1,0 +1,43 @@
+using System;
+
+namespace Records.Profiles
+{
+    /// <summary>
+    /// Unset fields keep language defaults: null strings, zero numbers and DateTime.MinValue times,
+    /// which look the same as values deliberately stored.
+    /// </summary>
+    internal class ProfileRecord
+    {
+        public int Version;
+        public string Title;
+        public int Priority;
+        public DateTime InstTime;
+        public DateTime UpdatedAt;
+        public string Owner;
+        public string Region;
+        public string Category;
+        public string Summary;
+        public string Notes;
+    }
+}
+
+namespace Records.Archive
+{
+    /// <summary>
+    /// The same defaults hold here, so ArchivedAt reads DateTime.MinValue until assigned.
+    /// </summary>
+    internal class ProfileArchive
+    {
+        public int Version;
+        public int Rank;
+        public string Label;
+        public int Flags;
+        public DateTime ArchivedAt;
+        public DateTime CreatedAt;
+        public string Region;
+        public string Category;
+        public string Summary;
+        public string Notes;
+        public string Reference;
+    }
+}
