@@ -84,7 +84,7 @@ namespace Reporting
             record.Suffix = line.Substring(72, 2);
             record.ValidTo = Utils.Parse2DateTimeOrDefault(line.Substring(74, 8), Utils.DATE_FIN_DEFAUT);
 
-            string destination = line.Substring(79, 2);
+            string destination = line.Substring(82, 2);
             // A blank destination is replaced by the shared default value.
             if (destination != TextDecoder.DecodeBase64Unicode("IAAgAA=="))
                 record.Destination = destination;

@@ -176,7 +176,7 @@ namespace QUATEVIA.API.Joins
             // special slot, e.g. 30001 qualifies but 30010 does not. A negative Checksum never
             // qualifies, since C# gives -30001 % 10000 == -1. The date test uses DateTime
             // inequality, which compares ticks only and ignores Kind.
-            return (string)pair.a.Reference == (string)pair.b.Name && pair.a.Checksum % 10000 == 1 && pair.a.UPerxD9fB != pair.b.OpeningDate;
+            return (string)pair.a.Reference == (string)pair.b.Name && pair.a.Checksum % 10000 == 1 && pair.a.ProcessedDate != pair.b.OpeningDate;
         }
 
         private static TrailerRecordLayout.TrailerRecord BuildSixthMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
@@ -205,6 +205,13 @@ namespace QUATEVIA.API.Joins
             // On .NET Framework this is the system ANSI code page, so reading the same file on
             // machines with different settings can decode accented characters differently.
             return Encoding.Default;
+        }
+
+        internal static object UTF8NoBOMEntteAnsi7bits()
+        {
+            // UTF-8 without a byte order mark; text that keeps to 7-bit ANSI reads and writes the
+            // same in it.
+            return new UTF8Encoding(false);
         }
 
         internal static object ReadAllLinesWithEncoding(object path, object encoding)

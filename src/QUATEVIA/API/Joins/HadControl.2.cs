@@ -32,17 +32,17 @@ namespace QUATEVIA.API.Joins
         private void AlimenteLignes()
         {
             // Séquence maximale par fin de sous-séquence
-            var groupes = this.cacheOne.GroupBy(GetSubSequenceEnd).Select(BuildMaxSequenceGroup);
+            var groupes = ((Entries.BatchRecord[])this.cacheOne).GroupBy(GetSubSequenceEnd).Select(BuildMaxSequenceGroup);
 
             // Each record is paired with its group's maximum, then the filter keeps only records
             // that match it, so a group can yield several records if they tie.
-            var fusions = this.cacheOne
+            var fusions = ((Entries.BatchRecord[])this.cacheOne)
                 .Join(groupes, GetSubSequenceEndValue, GetPairFirst, PairWithMaxSequence)
                 .Where(MatchesMaxSequence)
                 .Select(ToMergedRecord);
 
             var lignes = fusions
-                .Join(this.cacheThree, GetMergedRecordFirst, GetDestinationCode, PairMergedWithSubStay)
+                .Join((Records.ExtendedRecord[])this.cacheThree, GetMergedRecordFirst, GetDestinationCode, PairMergedWithSubStay)
                 .Where(MatchesMergedSequence)
                 .Select(MapToExportRow);
 
@@ -55,15 +55,15 @@ namespace QUATEVIA.API.Joins
         {
             // Grouping on a key pair gives one bound per group; the later filter keeps only
             // records inside those bounds.
-            var groupes = this.cacheThree.GroupBy(ToKeyPair).Select(BuildMaxTextGroup);
+            var groupes = ((Records.ExtendedRecord[])this.cacheThree).GroupBy(ToKeyPair).Select(BuildMaxTextGroup);
 
-            var details = this.cacheThree
+            var details = ((Records.ExtendedRecord[])this.cacheThree)
                 .Join(groupes, GetCodeValue, GetGroupCode, PairWithGroup)
                 .Where(MatchesGroupBounds)
                 .Select(ToWideRecord);
 
             var lignes = details
-                .Join(this.cacheOne, GetWideRecordCode, GetSubSequenceEndCode, PairWideWithSequence)
+                .Join((Entries.BatchRecord[])this.cacheOne, GetWideRecordCode, GetSubSequenceEndCode, PairWideWithSequence)
                 .Where(MatchesWideSequence)
                 .Select(MapToSequenceRow);
 
@@ -74,14 +74,14 @@ namespace QUATEVIA.API.Joins
         private void AlimenteExDg()
         {
             // Alimente le tableau VenueExDg
-            var venues = this.cacheOne
-                .Join(this.cacheThree, GetSubSequenceEndIndex, GetDestinationIndex, PairSequenceWithRecord)
+            var venues = ((Entries.BatchRecord[])this.cacheOne)
+                .Join((Records.ExtendedRecord[])this.cacheThree, GetSubSequenceEndIndex, GetDestinationIndex, PairSequenceWithRecord)
                 .Where(MatchesRecordStart)
                 .Select(ToJoinedRecord);
 
             // Inner join: a joined record with no matching patient summary produces no stay and is
             // dropped.
-            var sejours = venues.Join(this.anoRecords, GetJoinedRecordCode, GetSex, MapToStayRecord);
+            var sejours = venues.Join((Customers.SummaryRecord[])this.anoRecords, GetJoinedRecordCode, GetSex, MapToStayRecord);
 
             // Sorted by stay code, then record year, so consumers of firstSource can rely on that
             // order.

@@ -10,7 +10,7 @@ namespace QUATEVIA.API.Joins
     {
         private void ReadLegErrors()
         {
-            object lines = ReadAllLinesWithEncoding(LegFile, GetEncoding());
+            object lines = ReadAllLinesWithEncoding(LegFile, GetDefaultEncoding());
             if (LegLineSelector == null)
             {
                 LegLineSelector = new Func<string, LegLine<string, string[]>>(ParseLine);
@@ -35,14 +35,14 @@ namespace QUATEVIA.API.Joins
 
         private void LoadData()
         {
-            BeginLoad();
+            ResetBatchParseCount();
             if (isLoaded)
             {
                 return;
             }
             if (cacheOne == null)
             {
-                object traLines = ReadAllLinesWithEncoding(TraFile, GetEncoding());
+                object traLines = ReadAllLinesWithEncoding(TraFile, GetDefaultEncoding());
                 if (ToRecord == null)
                 {
                     ToRecord = new Func<string, Entries.BatchRecord>(ToDetail);
@@ -51,7 +51,7 @@ namespace QUATEVIA.API.Joins
             }
             if (anoRecords == null)
             {
-                object anoLines = ReadAllLinesWithEncoding(AnoFile, GetEncoding());
+                object anoLines = ReadAllLinesWithEncoding(AnoFile, GetDefaultEncoding());
                 if (AnoRecordSelector == null)
                 {
                     AnoRecordSelector = new Func<string, Customers.SummaryRecord>(ToHadItem);
@@ -60,7 +60,7 @@ namespace QUATEVIA.API.Joins
             }
             if (cacheThree == null)
             {
-                object rapssLines = ReadAllLinesWithEncoding(RapssFile, GetEncoding());
+                object rapssLines = ReadAllLinesWithEncoding(RapssFile, GetDefaultEncoding());
                 if (RapssRecordSelector == null)
                 {
                     RapssRecordSelector = new Func<string, Records.ExtendedRecord>(ToReference);
@@ -69,15 +69,15 @@ namespace QUATEVIA.API.Joins
             }
             if (cacheFour == null)
             {
-                LoadCacheFour();
+                AlimenteLignes();
             }
             if (legRecords == null)
             {
-                LoadLegRecords();
+                AlimenteLeg();
             }
             if (firstSource == null)
             {
-                LoadFirstSource();
+                AlimenteExDg();
             }
             if (output == null)
             {
@@ -120,8 +120,8 @@ namespace QUATEVIA.API.Joins
             StreamWriter logWriter = null;
             try
             {
-                writer = new StreamWriter(ResultFile, false, (Encoding)GetEncoding());
-                logWriter = new StreamWriter((string)FormatText(TextDecoder.DecodeBase64Unicode("ewAwAH0ALgBsAG8AZwAuAHQAeAB0AA=="), ResultFile), false, (Encoding)GetEncoding());
+                writer = new StreamWriter(ResultFile, false, (Encoding)GetDefaultEncoding());
+                logWriter = new StreamWriter((string)FormatText(TextDecoder.DecodeBase64Unicode("ewAwAH0ALgBsAG8AZwAuAHQAeAB0AA=="), ResultFile), false, (Encoding)GetDefaultEncoding());
 
                 if (AdmissionWeight == null)
                 {

@@ -114,7 +114,7 @@ namespace QUATEVIA.API.Joins
             try
             {
                 // The query is deferred and is evaluated only by AddRange.
-                IEnumerable<TrailerRecord> lignes = from r in (IEnumerable<Ordering.FullRecord>)firstSource where IsSelectedRecord(r) select BuildLine(r);
+                IEnumerable<TrailerRecord> lignes = from r in (IEnumerable<Ordering.FullRecord>)firstSource where IsInReviewPeriod(r) select BuildLine(r);
                 ((List<TrailerRecord>)output).AddRange(lignes);
             }
             catch

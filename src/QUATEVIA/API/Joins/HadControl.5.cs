@@ -14,64 +14,64 @@ namespace QUATEVIA.API.Joins
             // Inner join: a firstSource record with no cacheFour record of equal key yields no
             // line, and a key repeated on both sides yields one pair per combination, in
             // firstSource order.
-            var p = firstSource
-                .Join(cacheFour, GetRecordOrder, GetCompareOrder, PairByOrder)
+            var p = ((Ordering.FullRecord[])firstSource)
+                .Join((Keys.LineRecord[])cacheFour, GetRecordOrder, GetCompareOrder, PairByOrder)
                 .Where(DiffersByStatus)
                 .Select(CreateStatusLineFourth);
 
             // The query is deferred, so the join, filter and result lines all run here, reading
             // the sources as they are at this call.
-            output.AddRange(p);
+            ((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(p);
         }
 
         private void JoinAndCollectB()
         {
-            var p = firstSource
-                .Join(cacheFour, GetRecordSequence, GetCompareSequence, PairBySequence)
+            var p = ((Ordering.FullRecord[])firstSource)
+                .Join((Keys.LineRecord[])cacheFour, GetRecordSequence, GetCompareSequence, PairBySequence)
                 .Where(DiffersByLabel)
                 .Select(CreateStatusLineFifth);
 
-            output.AddRange(p);
+            ((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(p);
         }
 
         private void JoinAndCollectC()
         {
-            var p = firstSource
-                .Join(cacheFour, GetRecordPosition, GetComparePosition, NewRecordPair)
+            var p = ((Ordering.FullRecord[])firstSource)
+                .Join((Keys.LineRecord[])cacheFour, GetRecordPosition, GetComparePosition, NewRecordPair)
                 .Where(HasValidEndDate)
                 .Select(BuildFirstResultItem);
 
-            output.AddRange(p);
+            ((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(p);
         }
 
         private void JoinAndCollectD()
         {
-            var p = firstSource
-                .Join(cacheFour, GetSourceNumber, GetTargetNumber, PairRecordsForSearch)
+            var p = ((Ordering.FullRecord[])firstSource)
+                .Join((Keys.LineRecord[])cacheFour, GetSourceNumber, GetTargetNumber, PairRecordsForSearch)
                 .Where(HasDestinationChanged)
                 .Select(BuildSecondResultItem);
 
-            output.AddRange(p);
+            ((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(p);
         }
 
         private void JoinAndCollectE()
         {
-            var p = firstSource
-                .Join(cacheFour, ReadSourceCount, ReadTargetCount, PairRecordsForMatch)
+            var p = ((Ordering.FullRecord[])firstSource)
+                .Join((Keys.LineRecord[])cacheFour, ReadSourceCount, ReadTargetCount, PairRecordsForMatch)
                 .Where(IsFlaggedAndMismatched)
                 .Select(BuildThirdResultItem);
 
-            output.AddRange(p);
+            ((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(p);
         }
 
         private void JoinAndCollectF()
         {
-            var p = firstSource
-                .Join(cacheFour, ReadSourceTotal, ReadTargetTotal, PairRecordsForCheck)
+            var p = ((Ordering.FullRecord[])firstSource)
+                .Join((Keys.LineRecord[])cacheFour, ReadSourceTotal, ReadTargetTotal, PairRecordsForCheck)
                 .Where(IsPendingMatchedDate)
                 .Select(BuildFourthResultItem);
 
-            output.AddRange(p);
+            ((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(p);
         }
     }
 }

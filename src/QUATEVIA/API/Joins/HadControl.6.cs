@@ -156,7 +156,7 @@ namespace QUATEVIA.API.Joins
                         });
                     }
 
-                    if (DatesDiffer(record.ValidFrom, expectedValidFrom))
+                    if (DatesDiffer(record.ProcessedDate, expectedValidFrom))
                     {
                         results.Add(new TrailerRecord
                         {

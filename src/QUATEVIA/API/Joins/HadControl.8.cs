@@ -84,10 +84,10 @@ namespace QUATEVIA.API.Joins
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		public void Process()
 		{	try 
-			{	LoadSources();
-				PrepareSources();
+			{	CheckFiles();
+				LoadData();
 				RunQueryPipeline();
-				BuildOutputs();
+				WriteResults();
 				ConvertFileLines();
 			}
 			catch
@@ -143,7 +143,7 @@ namespace QUATEVIA.API.Joins
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static ImportRow<string, int, int, string, DateTime, DateTime, string, DateTime, string, string> ToMergedRecord(JoinedPair<Entries.BatchRecord, IntPair<int, int>> pair)
-		{	return new ImportRow <string,int,int,string,System.DateTime,System.DateTime,string,System.DateTime,string,string>(pair.a.RecordNumber, pair.a.Index, pair.a.Checksum, pair.a.Description, pair.a.StartDate, pair.a.EndDate, pair.a.Suffix, pair.a.ValidTo, pair.a.Destination, pair.a.Flag);
+		{	return new ImportRow <string,int,int,string,System.DateTime,System.DateTime,string,System.DateTime,string,string>((string)pair.a.RecordId, pair.a.Index, pair.a.Checksum, (string)pair.a.Description, pair.a.StartDate, pair.a.EndDate, (string)pair.a.Suffix, pair.a.ValidTo, (string)pair.a.Destination, (string)pair.a.Flag);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -199,7 +199,7 @@ namespace QUATEVIA.API.Joins
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static GroupKey2<int, string> ToKeyPair(Records.ExtendedRecord record)
-		{	return new GroupKey2 <int,string>(record.Level, record.Code);
+		{	return new GroupKey2 <int,string>(record.Level, (string)record.Code);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -237,7 +237,7 @@ namespace QUATEVIA.API.Joins
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static DetailRow<int, string, int, string, string, string, string, string> ToWideRecord(JoinedPair<Records.ExtendedRecord, GroupRow<int, string, string>> pair)
-		{	return new DetailRow <int,string,int,string,string,string,string,string>(pair.a.Level, pair.a.Code, pair.a.Checksum, pair.a.Label, pair.a.Destination, pair.a.Category, pair.a.Amount, pair.a.Quantity);
+		{	return new DetailRow <int,string,int,string,string,string,string,string>(pair.a.Level, (string)pair.a.Code, pair.a.Checksum, (string)pair.a.Mode, (string)pair.a.Destination, (string)pair.a.Category, (string)pair.a.Amount, (string)pair.a.Quantity);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -275,7 +275,7 @@ namespace QUATEVIA.API.Joins
 					row.Level = pair.a.NO_SEJ;
 					row.Name = pair.a.NO_SEQ;
 					row.Index = pair.a.NO_SEQ_SOUSEQ;
-					row.OpeningDate = pair.b.OpeningDate;
+					row.OpeningDate = pair.b.ExitDate;
 					row.ClosingDate = pair.b.ClosingDate;
 					row.Label = pair.a.MPP;
 					row.Tag = pair.a.MPA;
@@ -287,7 +287,7 @@ namespace QUATEVIA.API.Joins
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static string GetSourceName(Records.ExtendedRecord record)
-		{	return record.Reference;
+		{	return (string)record.Reference;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -320,7 +320,7 @@ namespace QUATEVIA.API.Joins
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static FullRecord<string, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> ToJoinedRecord(JoinedPair<Entries.BatchRecord, Records.ExtendedRecord> pair)
-		{	return new FullRecord <string,int,string,string,int,string,string,System.DateTime,System.DateTime,string,System.DateTime,string,System.DateTime,System.DateTime,System.DateTime,System.DateTime,string,string,string,string,string,string>(pair.a.RecordNumber, pair.a.Index, pair.a.Group, pair.a.Code, pair.a.Checksum, pair.a.Description, pair.b.Flag, pair.a.StartDate, pair.a.EndDate, pair.a.Suffix, pair.a.ValidTo, pair.a.Destination, pair.a.OpeningDate, pair.a.ClosingDate, pair.a.ReviewDate, pair.a.FinishDate, pair.a.Flag, pair.b.Label, pair.b.Destination, pair.b.Category, pair.b.Amount, pair.b.Quantity);
+		{	return new FullRecord <string,int,string,string,int,string,string,System.DateTime,System.DateTime,string,System.DateTime,string,System.DateTime,System.DateTime,System.DateTime,System.DateTime,string,string,string,string,string,string>((string)pair.a.RecordId, pair.a.Index, (string)pair.a.Group, (string)pair.a.Code, pair.a.Checksum, (string)pair.a.Description, (string)pair.b.Flag, pair.a.StartDate, pair.a.EndDate, (string)pair.a.Suffix, pair.a.ValidTo, (string)pair.a.Destination, pair.a.ExitDate, pair.a.ClosingDate, pair.a.ReviewDate, pair.a.FinishDate, (string)pair.a.Flag, (string)pair.b.Mode, (string)pair.b.Destination, (string)pair.b.Category, (string)pair.b.Amount, (string)pair.b.Quantity);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -355,7 +355,7 @@ namespace QUATEVIA.API.Joins
 					stay.Suffix = joined.MODSOR_DEST;
 					stay.OpeningDate = joined.DAT_DEB_SEQ;
 					stay.ClosingDate = joined.DAT_FIN_SEQ;
-					stay.StartDate = joined.DAT_DEB_SOUS_SEQ;
+					stay.ProcessedDate = joined.DAT_DEB_SOUS_SEQ;
 					stay.ValidTo = joined.DAT_FIN_SOUS_SEQ;
 					stay.Category = joined.DER_SOUS_SEQ;
 					stay.Amount = joined.MPP;

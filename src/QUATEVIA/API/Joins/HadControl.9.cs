@@ -245,6 +245,201 @@ namespace QUATEVIA.API.Joins
 
         private static int GetComparePosition(Keys.LineRecord line) => line.Index;
 
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> NewRecordPair(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+
+        /// <summary>
+        /// A ReviewDate still at the default end date is treated as not set.
+        /// </summary>
+        private static bool HasValidEndDate(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.ReviewDate != Utils.DATE_FIN_DEFAUT && pair.a.ReviewDate != pair.b.OpeningDate;
+
+        private static TrailerRecordLayout.TrailerRecord BuildFirstResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
+            line.RecordCount = pair.a.Count;
+            line.HashTotal = pair.a.Checksum;
+            line.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADAANQA=");
+            return line;
+        }
+
+        private static int GetSourceNumber(Ordering.FullRecord record) => record.Count;
+
+        private static int GetTargetNumber(Keys.LineRecord line) => line.Index;
+
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForSearch(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+
+        /// <summary>
+        /// A Suffix still at the default exit mode is skipped rather than reported.
+        /// </summary>
+        private static bool HasDestinationChanged(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Suffix != Utils.MODSOR_DEST_DEFAUT && (string)pair.a.Suffix != (string)pair.b.Destination;
+
+        private static TrailerRecordLayout.TrailerRecord BuildSecondResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
+            line.RecordCount = pair.a.Count;
+            line.HashTotal = pair.a.Checksum;
+            line.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADAANgA=");
+            return line;
+        }
+
+        private static int ReadSourceCount(Ordering.FullRecord record) => record.Count;
+
+        private static int ReadTargetCount(Keys.LineRecord line) => line.Index;
+
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForMatch(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+
+        private static bool IsFlaggedAndMismatched(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum != pair.b.Length;
+
+        private static TrailerRecordLayout.TrailerRecord BuildThirdResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
+            line.RecordCount = pair.a.Count;
+            line.HashTotal = pair.a.Checksum;
+            line.Footer = TextDecoder.DecodeBase64Unicode("UgA4ADAAMQA=");
+            return line;
+        }
+
+        private static int ReadSourceTotal(Ordering.FullRecord record) => record.Count;
+
+        private static int ReadTargetTotal(Keys.LineRecord line) => line.Index;
+
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+
+        /// <summary>
+        /// This flags a match rather than a difference, for records that are not the last
+        /// sub-sequence.
+        /// </summary>
+        private static bool IsPendingMatchedDate(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category != TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.ValidTo == pair.b.OpeningDate && pair.a.ValidTo != Utils.DATE_FIN_DEFAUT;
+
+        private static TrailerRecordLayout.TrailerRecord BuildFourthResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
+            line.RecordCount = pair.a.Count;
+            line.HashTotal = pair.a.Checksum;
+            line.Footer = TextDecoder.DecodeBase64Unicode("UgA4ADAANQA=");
+            return line;
+        }
+
+        private static int ReadSourceValue(Ordering.FullRecord record) => record.Count;
+
+        private static int ReadTargetValue(Keys.LineRecord line) => line.Index;
+
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForValidation(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+
+        /// <summary>
+        /// Integer division compares only the sequence part of Checksum and Length.
+        /// </summary>
+        private static bool IsCodeMatchedWithinBatch(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.b.Note == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.ClosingDate != Utils.DATE_FIN_DEFAUT && pair.a.Checksum / 10000 == pair.b.Length / 10000 && pair.a.ClosingDate != pair.b.OpeningDate;
+
+        private static TrailerRecordLayout.TrailerRecord BuildFifthResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
+            line.RecordCount = pair.a.Count;
+            line.HashTotal = pair.a.Checksum;
+            line.Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAAMwA=");
+            return line;
+        }
+
+        private static Composite<int, int, string, string, string> CreateSequenceKey(Ordering.FullRecord record) => new Composite<int, int, string, string, string>(record.Count, record.Checksum, (string)record.Header, (string)record.Reference, (string)record.Code);
+
+        private static CountedGroup<IGrouping<Composite<int, int, string, string, string>, Ordering.FullRecord>, int> CountGroupMembers(IGrouping<Composite<int, int, string, string, string>, Ordering.FullRecord> group) => new CountedGroup<IGrouping<Composite<int, int, string, string, string>, Ordering.FullRecord>, int>(group, group.Count());
+
+        private static bool HasMultipleMembers(CountedGroup<IGrouping<Composite<int, int, string, string, string>, Ordering.FullRecord>, int> counted) => counted.DoublonsCount > 1;
+
+        /// <summary>
+        /// One line per group of records sharing the same identity, whatever the group's size.
+        /// </summary>
+        private static TrailerRecordLayout.TrailerRecord BuildGroupResultItem(CountedGroup<IGrouping<Composite<int, int, string, string, string>, Ordering.FullRecord>, int> counted)
+        {
+            TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
+            line.RecordCount = counted.g.Key.NO_SEJ;
+            line.HashTotal = counted.g.Key.NO_SEQ_SOUSEQ;
+            line.Footer = TextDecoder.DecodeBase64Unicode("UgA4ADAAMAA=");
+            return line;
+        }
+
+        private static int ReadSourceIndex(Ordering.FullRecord record) => record.Count;
+
+        private static int ReadTargetIndex(Keys.LineRecord line) => line.Index;
+
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForSequence(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+
+        /// <summary>
+        /// For the last sub-sequence, ValidTo must equal both ClosingDate and the line's
+        /// OpeningDate.
+        /// </summary>
+        private static bool IsSequenceDuplicated(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum == pair.b.Length && (pair.a.ValidTo != pair.a.ClosingDate || pair.a.ValidTo != pair.b.OpeningDate);
+
+        private static TrailerRecordLayout.TrailerRecord BuildSixthResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
+            line.RecordCount = pair.a.Count;
+            line.HashTotal = pair.a.Checksum;
+            line.Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAANAA=");
+            return line;
+        }
+
+        private static int ReadSourceSlot(Ordering.FullRecord record) => record.Count;
+
+        private static int ReadTargetSlot(Keys.LineRecord line) => line.Index;
+
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForBlank(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+
+        private static bool IsBlankDestination(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum == pair.b.Length && string.IsNullOrEmpty(((string)pair.a.Suffix ?? string.Empty).Trim());
+
+        private static TrailerRecordLayout.TrailerRecord BuildSeventhResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
+            line.RecordCount = pair.a.Count;
+            line.HashTotal = pair.a.Checksum;
+            line.Footer = TextDecoder.DecodeBase64Unicode("UgA4ADAAMgA=");
+            return line;
+        }
+
+        private static int ReadSourceStatus(Ordering.FullRecord record) => record.Count;
+
+        private static int ReadTargetStatus(Keys.LineRecord line) => line.Index;
+
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForRange(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+
+        /// <summary>
+        /// Only the record is read: for the first sequence, OpeningDate must equal EndDate.
+        /// </summary>
+        private static bool IsFirstBatchChanged(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.Checksum / 10000 == 1 && pair.a.OpeningDate != pair.a.EndDate;
+
+        private static TrailerRecordLayout.TrailerRecord BuildEighthResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
+            line.RecordCount = pair.a.Count;
+            line.HashTotal = pair.a.Checksum;
+            line.Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAAMgA=");
+            return line;
+        }
+
+        private static int ReadSourceFlag(Ordering.FullRecord record) => record.Count;
+
+        private static int ReadLookupNumber(Details.CompactRecord record) => record.Level;
+
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairRecordsForNumber(Ordering.FullRecord record, Details.CompactRecord detail) => new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(record, detail);
+
+        private static bool IsLookupMatched(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair) => (string)pair.a.Reference == (string)pair.b.Name && pair.a.OpeningDate != pair.b.OpeningDate;
+
+        private static TrailerRecordLayout.TrailerRecord BuildNinthResultItem(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        {
+            TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
+            line.RecordCount = pair.a.Count;
+            line.HashTotal = pair.a.Checksum;
+            line.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADUAMAA=");
+            return line;
+        }
+
+        private static int ReadSourceLevel(Ordering.FullRecord record) => record.Count;
+
+        private static int ReadLookupLevel(Details.CompactRecord record) => record.Level;
+
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairRecordsForLookupCheck(Ordering.FullRecord record, Details.CompactRecord detail) => new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(record, detail);
+
+        private static bool IsLookupDateMatched(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair) => pair.a.ClosingDate != Utils.DATE_FIN_DEFAUT && (string)pair.a.Reference == (string)pair.b.Name && pair.a.ClosingDate != pair.b.ClosingDate;
+
         #endregion COMPARAISONS
     }
 }

@@ -35,13 +35,13 @@ namespace QUATEVIA.API.Joins
                     accountTierKey, shipmentTierKey, joinAccountByTier);
 
             if (joinedTierFilter == null)
-                joinedTierFilter = IsTierMatch;
+                joinedTierFilter = SupplierDiffersFromNote;
             // Where and Select are deferred, so the join, the filter and the conversion all run
             // only when AddRange below enumerates the result.
             var revise01 = allUseless.Where(joinedTierFilter);
 
             if (toLedgerFromTier == null)
-                toLedgerFromTier = ToLedgerByTier;
+                toLedgerFromTier = CreateSupplierAnomaly;
             // Each pair kept by the filter becomes exactly one stay entry, so the entries appended
             // equal the filtered pairs in count and order.
             var tobeChanged = revise01.Select(toLedgerFromTier);
@@ -63,11 +63,11 @@ namespace QUATEVIA.API.Joins
         void AppendJoinedRowsB()
         {
             if (accountStatusKey == null)
-                accountStatusKey = GetAccountStatusKey;
+                accountStatusKey = GetShipDateCheckRecordKey;
             if (shipmentStatusKey == null)
-                shipmentStatusKey = GetSequenceStatusKey;
+                shipmentStatusKey = GetShipDateCheckSequenceKey;
             if (joinAccountByStatus == null)
-                joinAccountByStatus = PairByStatus;
+                joinAccountByStatus = PairForShipDateCheck;
 
             // Pairs come out in the order of the stay records, and within one stay in the order of
             // its matching sequence records.
@@ -77,11 +77,11 @@ namespace QUATEVIA.API.Joins
                     accountStatusKey, shipmentStatusKey, joinAccountByStatus);
 
             if (joinedStatusFilter == null)
-                joinedStatusFilter = IsStatusMatch;
+                joinedStatusFilter = ShipDateDiffersFromEndDate;
             var revise01 = allUseless.Where(joinedStatusFilter);
 
             if (toLedgerFromStatus == null)
-                toLedgerFromStatus = ToLedgerByStatus;
+                toLedgerFromStatus = CreateShipDateAnomaly;
             var tobeChanged = revise01.Select(toLedgerFromStatus);
 
             bool flag = AlwaysTrueFlag();
@@ -99,11 +99,11 @@ namespace QUATEVIA.API.Joins
         void AppendJoinedRowsC()
         {
             if (accountWeightKey == null)
-                accountWeightKey = GetAccountWeightKey;
+                accountWeightKey = GetTrackingCheckRecordKey;
             if (shipmentWeightKey == null)
-                shipmentWeightKey = GetSequenceWeightKey;
+                shipmentWeightKey = GetTrackingCheckSequenceKey;
             if (joinAccountByWeight == null)
-                joinAccountByWeight = PairByWeight;
+                joinAccountByWeight = PairForTrackingCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
                 ((IEnumerable<DataRecord>)errorSink).Join(
@@ -111,11 +111,11 @@ namespace QUATEVIA.API.Joins
                     accountWeightKey, shipmentWeightKey, joinAccountByWeight);
 
             if (joinedWeightFilter == null)
-                joinedWeightFilter = IsWeightMatch;
+                joinedWeightFilter = TrackingDiffersFromReference;
             var revise01 = allUseless.Where(joinedWeightFilter);
 
             if (toLedgerFromWeight == null)
-                toLedgerFromWeight = ToLedgerByWeight;
+                toLedgerFromWeight = CreateTrackingAnomaly;
             var tobeChanged = revise01.Select(toLedgerFromWeight);
 
             bool flag = AlwaysFalseFlag();
@@ -133,11 +133,11 @@ namespace QUATEVIA.API.Joins
         void AppendJoinedRowsD()
         {
             if (accountPriorityKey == null)
-                accountPriorityKey = GetAccountPriorityKey;
+                accountPriorityKey = GetReceivedDateCheckRecordKey;
             if (shipmentPriorityKey == null)
-                shipmentPriorityKey = GetSequencePriorityKey;
+                shipmentPriorityKey = GetReceivedDateCheckSequenceKey;
             if (joinAccountByPriority == null)
-                joinAccountByPriority = PairByPriority;
+                joinAccountByPriority = PairForReceivedDateCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
                 ((IEnumerable<DataRecord>)errorSink).Join(
@@ -145,11 +145,11 @@ namespace QUATEVIA.API.Joins
                     accountPriorityKey, shipmentPriorityKey, joinAccountByPriority);
 
             if (joinedPriorityFilter == null)
-                joinedPriorityFilter = IsPriorityMatch;
+                joinedPriorityFilter = ReceivedDateDiffersFromExitDate;
             var revise01 = allUseless.Where(joinedPriorityFilter);
 
             if (toLedgerFromPriority == null)
-                toLedgerFromPriority = ToLedgerByPriority;
+                toLedgerFromPriority = CreateReceivedDateAnomaly;
             var tobeChanged = revise01.Select(toLedgerFromPriority);
 
             if (AlwaysTrueFlag())
@@ -167,11 +167,11 @@ namespace QUATEVIA.API.Joins
         void AppendJoinedRowsE()
         {
             if (accountCodeKey == null)
-                accountCodeKey = GetAccountCodeKey;
+                accountCodeKey = GetChannelCheckRecordKey;
             if (shipmentCodeKey == null)
-                shipmentCodeKey = GetSequenceCodeKey;
+                shipmentCodeKey = GetChannelCheckSequenceKey;
             if (joinAccountByCode == null)
-                joinAccountByCode = PairByCode;
+                joinAccountByCode = PairForChannelCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
                 ((IEnumerable<DataRecord>)errorSink).Join(
@@ -179,11 +179,11 @@ namespace QUATEVIA.API.Joins
                     accountCodeKey, shipmentCodeKey, joinAccountByCode);
 
             if (joinedCodeFilter == null)
-                joinedCodeFilter = IsCodeMatch;
+                joinedCodeFilter = ChannelDiffersFromDestination;
             var revise01 = allUseless.Where(joinedCodeFilter);
 
             if (toLedgerFromCode == null)
-                toLedgerFromCode = ToLedgerByCode;
+                toLedgerFromCode = CreateChannelAnomaly;
             var tobeChanged = revise01.Select(toLedgerFromCode);
 
             if (AlwaysTrueFlag())
@@ -201,11 +201,11 @@ namespace QUATEVIA.API.Joins
         void AppendJoinedRowsF()
         {
             if (accountZoneKey == null)
-                accountZoneKey = GetAccountZoneKey;
+                accountZoneKey = GetStartDateCheckRecordKey;
             if (shipmentZoneKey == null)
-                shipmentZoneKey = GetSequenceZoneKey;
+                shipmentZoneKey = GetStartDateCheckSequenceKey;
             if (joinAccountByZone == null)
-                joinAccountByZone = PairByZone;
+                joinAccountByZone = PairForStartDateCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
                 ((IEnumerable<DataRecord>)errorSink).Join(
@@ -213,11 +213,11 @@ namespace QUATEVIA.API.Joins
                     accountZoneKey, shipmentZoneKey, joinAccountByZone);
 
             if (joinedZoneFilter == null)
-                joinedZoneFilter = IsZoneMatch;
+                joinedZoneFilter = StartDateDiffersFromShipDate;
             var revise01 = allUseless.Where(joinedZoneFilter);
 
             if (toLedgerFromZone == null)
-                toLedgerFromZone = ToLedgerByZone;
+                toLedgerFromZone = CreateStartDateAnomaly;
             var tobeChanged = revise01.Select(toLedgerFromZone);
 
             bool flag = AlwaysFalseFlag();

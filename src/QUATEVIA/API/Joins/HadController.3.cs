@@ -26,20 +26,20 @@ namespace QUATEVIA.API.Joins
         // Delegates are created on first use and cached in fields, so later calls reuse the same
         // instances.
         if (accountChannelKey == null)
-          accountChannelKey = SelectAccountChannelKey;
+          accountChannelKey = GetContactUnitsCheckRecordKey;
         if (innerKeySelectorA == null)
-          innerKeySelectorA = SelectInnerKeyA;
+          innerKeySelectorA = GetContactUnitsCheckSequenceKey;
         if (joinAccountByChannel == null)
-          joinAccountByChannel = PairByChannel;
+          joinAccountByChannel = PairForContactUnitsCheck;
         // Join is lazy: no key is read and no pair is formed until AddRange enumerates the query,
         // so a throwing selector or filter surfaces from that call.
         var joined = accounts.Join(sequences, accountChannelKey,
                                    innerKeySelectorA, joinAccountByChannel);
         if (joinedChannelFilter == null)
-          joinedChannelFilter = FilterChannelPair;
+          joinedChannelFilter = ContactUnitsDifferFromStatus;
         var filtered = joined.Where(joinedChannelFilter);
         if (selectProjectorA == null)
-          selectProjectorA = ProjectChannelPair;
+          selectProjectorA = CreateContactUnitsAnomaly;
         var records = filtered.Select(selectProjectorA);
 
         // The append order follows the order the collectors are called; records from each join
@@ -62,18 +62,18 @@ namespace QUATEVIA.API.Joins
         var accounts = (IEnumerable<DataRecord>)errorSink;
         var sequences = (IEnumerable<SequenceRecord>)connectionHandle;
         if (accountBatchKey == null)
-          accountBatchKey = SelectAccountBatchKey;
+          accountBatchKey = GetPaidDateCheckRecordKey;
         if (innerKeySelectorB == null)
-          innerKeySelectorB = SelectInnerKeyB;
+          innerKeySelectorB = GetPaidDateCheckSequenceKey;
         if (joinAccountByBatch == null)
-          joinAccountByBatch = PairByBatch;
+          joinAccountByBatch = PairForPaidDateCheck;
         var joined = accounts.Join(sequences, accountBatchKey,
                                    innerKeySelectorB, joinAccountByBatch);
         if (joinedBatchFilter == null)
-          joinedBatchFilter = FilterBatchPair;
+          joinedBatchFilter = PaidDateMatchesExitDateWithoutContact;
         var filtered = joined.Where(joinedBatchFilter);
         if (selectProjectorB == null)
-          selectProjectorB = ProjectBatchPair;
+          selectProjectorB = CreatePaidDateAnomaly;
         var records = filtered.Select(selectProjectorB);
 
         if (AlwaysTrueFlag())
@@ -93,18 +93,18 @@ namespace QUATEVIA.API.Joins
         var accounts = (IEnumerable<DataRecord>)errorSink;
         var sequences = (IEnumerable<SequenceRecord>)connectionHandle;
         if (accountGroupKey == null)
-          accountGroupKey = SelectAccountGroupKey;
+          accountGroupKey = GetEndDateCheckRecordKey;
         if (innerKeySelectorC == null)
-          innerKeySelectorC = SelectInnerKeyC;
+          innerKeySelectorC = GetEndDateCheckSequenceKey;
         if (joinAccountByGroup == null)
-          joinAccountByGroup = PairByGroup;
+          joinAccountByGroup = PairForEndDateCheck;
         var joined = accounts.Join(sequences, accountGroupKey,
                                    innerKeySelectorC, joinAccountByGroup);
         if (joinedGroupFilter == null)
-          joinedGroupFilter = FilterGroupPair;
+          joinedGroupFilter = EndDateDiffersFromExitDate;
         var filtered = joined.Where(joinedGroupFilter);
         if (selectProjectorC == null)
-          selectProjectorC = ProjectGroupPair;
+          selectProjectorC = CreateEndDateAnomaly;
         var records = filtered.Select(selectProjectorC);
 
         if (AlwaysTrueFlag())
@@ -124,18 +124,18 @@ namespace QUATEVIA.API.Joins
         var accounts = (IEnumerable<DataRecord>)errorSink;
         var sequences = (IEnumerable<SequenceRecord>)connectionHandle;
         if (accountLaneKey == null)
-          accountLaneKey = SelectAccountLaneKey;
+          accountLaneKey = GetContactDatesCheckRecordKey;
         if (innerKeySelectorD == null)
-          innerKeySelectorD = SelectInnerKeyD;
+          innerKeySelectorD = GetContactDatesCheckSequenceKey;
         if (joinAccountByLane == null)
-          joinAccountByLane = PairByLane;
+          joinAccountByLane = PairForContactDatesCheck;
         var joined = accounts.Join(sequences, accountLaneKey,
                                    innerKeySelectorD, joinAccountByLane);
         if (joinedLaneFilter == null)
-          joinedLaneFilter = FilterLanePair;
+          joinedLaneFilter = ContactDatesInconsistent;
         var filtered = joined.Where(joinedLaneFilter);
         if (selectProjectorD == null)
-          selectProjectorD = ProjectLanePair;
+          selectProjectorD = CreateContactDatesAnomaly;
         var records = filtered.Select(selectProjectorD);
 
         // Negated test on the opposite flag; the append still takes place when the flag reports
@@ -158,9 +158,9 @@ namespace QUATEVIA.API.Joins
         // The fifth join pairs accounts with header records rather than sequence records.
         var headers = (IEnumerable<HeaderRecord>)innerSourceAlt;
         if (accountSlotKey == null)
-          accountSlotKey = SelectAccountSlotKey;
+          accountSlotKey = GetHeaderCheckRecordKey;
         if (innerKeySelectorE == null)
-          innerKeySelectorE = SelectInnerKeyE;
+          innerKeySelectorE = GetHeaderKey;
         if (joinAccountByInvoice == null)
           joinAccountByInvoice = PairRecords;
         var joined = accounts.Join(headers, accountSlotKey,

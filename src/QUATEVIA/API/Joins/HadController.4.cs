@@ -206,5 +206,51 @@ namespace QUATEVIA.API.Joins
 
       ((List<SejourRecord>)outputRecords).AddRange(entries);
     }
+
+    private void AppendIntermediateRows()
+    {
+      // One entry per group of records that share the four sequence identifiers.
+      IEnumerable<SejourRecord> entries = ((IEnumerable<DataRecord>)errorSink)
+        .GroupBy(GetDuplicateKey)
+        .Select(CreateGroupCount)
+        .Where(HasMultipleGroupMembers)
+        .Select(BuildDuplicateSummary);
+
+      ((List<SejourRecord>)outputRecords).AddRange(entries);
+    }
+
+    private void AppendJoinedSourceRows()
+    {
+      IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
+        Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
+          (IEnumerable<DataRecord>)errorSink,
+          (IEnumerable<HeaderRecord>)innerSourceAlt,
+          GetSourceGroupNumber,
+          GetTargetGroupNumber,
+          PairSourceGroups);
+      IEnumerable<JoinedPair<DataRecord, HeaderRecord>> filtered =
+        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, HasDifferentGroup);
+      IEnumerable<SejourRecord> entries =
+        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildGroupSummary);
+
+      ((List<SejourRecord>)outputRecords).AddRange(entries);
+    }
+
+    private void AppendFilteredJoinRows()
+    {
+      IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
+        Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
+          (IEnumerable<DataRecord>)errorSink,
+          (IEnumerable<HeaderRecord>)innerSourceAlt,
+          GetSourceOrdinal,
+          GetTargetOrdinal,
+          PairSourceOrdinals);
+      IEnumerable<JoinedPair<DataRecord, HeaderRecord>> filtered =
+        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, HasDifferentNote);
+      IEnumerable<SejourRecord> entries =
+        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildNoteSummary);
+
+      ((List<SejourRecord>)outputRecords).AddRange(entries);
+    }
   }
 }

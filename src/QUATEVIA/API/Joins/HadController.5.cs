@@ -39,8 +39,8 @@ namespace QUATEVIA.API.Joins
 
                 foreach (var s in lstRaspa)
                 {
-                    sw.Write(String.Format("{0}{1}{2}{3}{4}{5}{6}{7}{8}{9}{10}-", Finess, Period.ToString().PadLeft(2, '0'), Year, s.Key.NO_SEQ_ENT.ToString().PadLeft(5, '0'), s.Key.NO_SEQ_FACT.ToString().PadLeft(5, '0'), s.Key.NO_SEQ, s.Key.NO_SOUS_SEQ, s.Select(GetEventCode).Distinct().Count()));
-                    swRelicat.Write(String.Format("{0}{1}{2}{3}{4}{5}{6}{7}{8}{9}{10}{11}-", Finess, Period.ToString().PadLeft(2, '0'), Year, s.Key.NO_ENTREE, s.Key.NO_FACT, s.Key.NO_SEQ, s.Key.NO_SOUS_SEQ, s.Select(ReadEventCode).Distinct().Count()));
+                    sw.Write(String.Format("{0}{1}{2}{3}{4}{5}{6}{7}-", Finess, Period.ToString().PadLeft(2, '0'), Year, s.Key.NO_SEQ_ENT.ToString().PadLeft(5, '0'), s.Key.NO_SEQ_FACT.ToString().PadLeft(5, '0'), s.Key.NO_SEQ, s.Key.NO_SOUS_SEQ, s.Select(GetEventCode).Distinct().Count()));
+                    swRelicat.Write(String.Format("{0}{1}{2}{3}{4}{5}{6}{7}-", Finess, Period.ToString().PadLeft(2, '0'), Year, s.Key.NO_ENTREE, s.Key.NO_FACT, s.Key.NO_SEQ, s.Key.NO_SOUS_SEQ, s.Select(ReadEventCode).Distinct().Count()));
 
                     foreach (var errSeq in s.Select(WrapEventStatus).Distinct().OrderBy(UnwrapErrorCode))
                     {
@@ -78,7 +78,7 @@ namespace QUATEVIA.API.Joins
                 fichierSortie = new StreamWriter(String.Format(TextDecoder.DecodeBase64Unicode("ewAwAH0ALgBkAGUAZgAuAHQAeAB0AA=="), RapssFile), false, Encoding.GetEncoding("ISO-8859-1"));
 
                 var lstEnrErrSeq = outputRecords
-                    .Join(retryPolicy, GetSeqEntryIndex, GetPageEntryNumber, MakeActRecordPair)
+                    .Join(retryPolicy, GetSeqEntryIndex, GetPageLevel, MakeActRecordPair)
                     .Where(IsMatchingSequence)
                     .Select(BuildLineError);
 
@@ -152,18 +152,18 @@ namespace QUATEVIA.API.Joins
         private static ExportRow<string, string, int, int, int, string, DateTime, DateTime, string, DateTime, string, string> ToExportRow(JoinedPair<PageRecord, CountedGroup2<int, int>> pair)
         {
             return new ExportRow<string, string, int, int, int, string, DateTime, DateTime, string, DateTime, string, string>(
-                pair.a.Reference,
-                pair.a.Code,
+                (string)pair.a.RecordId,
+                (string)pair.a.Code,
                 pair.a.Level,
                 pair.a.Amount,
                 pair.a.Checksum,
-                pair.a.Label,
+                (string)pair.a.Label,
                 pair.a.CreatedOn,
                 pair.a.ValidFrom,
-                pair.a.Suffix,
+                (string)pair.a.Suffix,
                 pair.a.ValidTo,
-                pair.a.Destination,
-                pair.a.Flag);
+                (string)pair.a.Destination,
+                (string)pair.a.Flag);
         }
 
         private static int GetExportEntry(ExportRow<string, string, int, int, int, string, DateTime, DateTime, string, DateTime, string, string> row)

@@ -175,7 +175,7 @@ namespace QUATEVIA.API.Joins
         private static DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> CreateExportRow(JoinedPair<PageRecord, ReportRecord> pair) {
             // The constructor arguments are positional. Reordering them shifts every field that
             // CreatePatientStayRecord later reads by name.
-            return new DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string>((string)pair.a.UPerxD9fB, (string)pair.a.Code, pair.a.Level, pair.a.Amount, (string)pair.a.Category, (string)pair.a.Status, pair.a.Checksum, (string)pair.a.Label, (string)pair.b.UPerxD9fB, pair.a.CreatedOn, pair.a.ValidFrom, (string)pair.a.Suffix, pair.a.ImVal5CGC, (string)pair.a.Destination, pair.a.OpeningDate, pair.a.ClosingDate, pair.a.BeginDate, pair.a.FinishDate, (string)pair.a.Flag, (string)pair.b.Label, (string)pair.b.Region, (string)pair.b.Branch, (string)pair.b.Owner, (string)pair.b.Comment);
+            return new DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string>((string)pair.a.RecordId, (string)pair.a.Code, pair.a.Level, pair.a.Amount, (string)pair.a.Category, (string)pair.a.Status, pair.a.Checksum, (string)pair.a.Label, (string)pair.b.UPerxD9fB, pair.a.CreatedOn, pair.a.ValidFrom, (string)pair.a.Suffix, pair.a.ValidTo, (string)pair.a.Destination, pair.a.OpeningDate, pair.a.ClosingDate, pair.a.BeginDate, pair.a.FinishDate, (string)pair.a.Flag, (string)pair.b.Label, (string)pair.b.Region, (string)pair.b.Branch, (string)pair.b.Owner, (string)pair.b.Comment);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -209,7 +209,7 @@ namespace QUATEVIA.API.Joins
                 Tracking = row.MODENT_PROV,
                 ReceivedDate = row.DAT_SOR,
                 Channel = row.MODSOR_DEST,
-                UPerxD9fB = row.DAT_DEB_SEQ,
+                StartDate = row.DAT_DEB_SEQ,
                 EndDate = row.DAT_FIN_SEQ,
                 DueDate = row.DAT_DEB_SOUS_SEQ,
                 PaidDate = row.DAT_FIN_SOUS_SEQ,

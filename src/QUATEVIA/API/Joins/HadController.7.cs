@@ -9,12 +9,11 @@ namespace QUATEVIA.API.Joins
     public partial class HadController : IHadController
     {
         /// <summary>
-        /// Stay supplier is compared with the sequence Note. Equality follows the field type's !=
-        /// operator.
+        /// Stay supplier is compared with the sequence Note, both as strings.
         /// </summary>
         private static bool SupplierDiffersFromNote(JoinedPair<DataRecord, SequenceRecord> pair)
         {
-            return pair.First.Supplier != pair.Second.Note;
+            return pair.First.Supplier != (string)pair.Second.Note;
         }
 
         /// <summary>
@@ -94,7 +93,7 @@ namespace QUATEVIA.API.Joins
         /// </summary>
         private static bool TrackingDiffersFromReference(JoinedPair<DataRecord, SequenceRecord> pair)
         {
-            return pair.First.Tracking != pair.Second.Reference;
+            return pair.First.Tracking != (string)pair.Second.Reference;
         }
 
         private static SejourRecord CreateTrackingAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
@@ -166,7 +165,7 @@ namespace QUATEVIA.API.Joins
         /// </summary>
         private static bool ChannelDiffersFromDestination(JoinedPair<DataRecord, SequenceRecord> pair)
         {
-            return pair.First.Channel != Utils.MODSOR_DEST_DEFAUT && pair.First.Channel != pair.Second.Destination;
+            return pair.First.Channel != Utils.MODSOR_DEST_DEFAUT && pair.First.Channel != (string)pair.Second.Destination;
         }
 
         private static SejourRecord CreateChannelAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
@@ -315,7 +314,7 @@ namespace QUATEVIA.API.Joins
         /// </summary>
         private static bool EndDateDiffersFromExitDate(JoinedPair<DataRecord, SequenceRecord> pair)
         {
-            return pair.Second.Origin == TextDecoder.DecodeBase64Unicode("MQA=") && pair.First.EndDate != Utils.DATE_FIN_DEFAUT && pair.First.Units / 10000 == pair.Second.StatusCode / 10000 && pair.First.EndDate != pair.Second.ExitDate;
+            return (string)pair.Second.Origin == TextDecoder.DecodeBase64Unicode("MQA=") && pair.First.EndDate != Utils.DATE_FIN_DEFAUT && pair.First.Units / 10000 == pair.Second.StatusCode / 10000 && pair.First.EndDate != pair.Second.ExitDate;
         }
 
         private static SejourRecord CreateEndDateAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)

@@ -86,7 +86,7 @@ namespace QUATEVIA.API.Joins
     }
     private static bool IsUpdatedDifferently(JoinedPair<DataRecord, HeaderRecord> pair)
     {
-      return (string)pair.a.Description == (string)pair.b.Title && pair.a.UpdatedOn != pair.b.CreatedOn;
+      return (string)pair.a.Description == (string)pair.b.Title && pair.a.StartDate != pair.b.CreatedOn;
     }
     private static SejourRecord BuildTotalSummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {

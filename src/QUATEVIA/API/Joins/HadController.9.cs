@@ -183,6 +183,16 @@ namespace QUATEVIA.API.Joins
             return boxed.NO_LIG;
         }
 
+        internal static bool AlwaysTrueFlag()
+        {
+            return true;
+        }
+
+        internal static bool AlwaysFalseFlag()
+        {
+            return false;
+        }
+
         /// <summary>
         /// Returns the system's current ANSI code page. How a file is decoded therefore depends on
         /// the machine's regional settings.

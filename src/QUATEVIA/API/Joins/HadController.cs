@@ -1,9 +1,42 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace QUATEVIA.API.Joins
 {
     public partial class HadController : IHadController
     {
+        private int period;
+        private int year;
+        private bool isInitialized;
+        /// <summary>
+        /// Set once RunPipeline has filled the caches.
+        /// </summary>
+        private bool isDirty;
+        private Reporting.PageRecord[] retryPolicy;
+        private Customers.SummaryRecord[] anoRecords;
+        private Orders.ReportRecord[] auditLog;
+        private Inner.SequenceRecord[] connectionHandle;
+        private Billing.HeaderRecord[] innerSourceAlt;
+        private Accounts.DataRecord[] errorSink;
+        private List<Finance.SejourRecord> outputRecords;
+
+        // Delegates cached on first use by the stages.
+        private static Func<string, LegLine<string, string[]>> rapssLineParser;
+        private static Func<string, Reporting.PageRecord> parseRow;
+        private static Func<string, Customers.SummaryRecord> anoLineParser;
+        private static Func<string, Orders.ReportRecord> parseOrderLine;
+        private static Func<Orders.ReportRecord, string> maxSequenceSelector;
+        private static Func<Accounts.DataRecord, Finance.SejourRecord> itemToRecord, itemSelector;
+        private static Func<Accounts.DataRecord, int> accountSequenceKey, accountRegionKey, accountTierKey, accountStatusKey, accountWeightKey, accountPriorityKey, accountCodeKey, accountZoneKey, accountChannelKey, accountBatchKey, accountGroupKey, accountLaneKey, accountSlotKey;
+        private static Func<Inner.SequenceRecord, int> lookupKey, lookupKeyOf, shipmentTierKey, shipmentStatusKey, shipmentWeightKey, shipmentPriorityKey, shipmentCodeKey, shipmentZoneKey, innerKeySelectorA, innerKeySelectorB, innerKeySelectorC, innerKeySelectorD;
+        private static Func<Accounts.DataRecord, Inner.SequenceRecord, JoinedPair<Accounts.DataRecord, Inner.SequenceRecord>> joinAccountWithShipment, joinAccountByRegion, joinAccountByTier, joinAccountByStatus, joinAccountByWeight, joinAccountByPriority, joinAccountByCode, joinAccountByZone, joinAccountByChannel, joinAccountByBatch, joinAccountByGroup, joinAccountByLane;
+        private static Func<JoinedPair<Accounts.DataRecord, Inner.SequenceRecord>, bool> isJoinedMatch, isJoinedValid, joinedTierFilter, joinedStatusFilter, joinedWeightFilter, joinedPriorityFilter, joinedCodeFilter, joinedZoneFilter, joinedChannelFilter, joinedBatchFilter, joinedGroupFilter, joinedLaneFilter;
+        private static Func<JoinedPair<Accounts.DataRecord, Inner.SequenceRecord>, Finance.SejourRecord> joinedToRecord, joinedToRecordAlt, toLedgerFromTier, toLedgerFromStatus, toLedgerFromWeight, toLedgerFromPriority, toLedgerFromCode, toLedgerFromZone, selectProjectorA, selectProjectorB, selectProjectorC, selectProjectorD;
+        private static Func<Billing.HeaderRecord, int> innerKeySelectorE;
+        private static Func<Accounts.DataRecord, Billing.HeaderRecord, JoinedPair<Accounts.DataRecord, Billing.HeaderRecord>> joinAccountByInvoice;
+        private static Func<JoinedPair<Accounts.DataRecord, Billing.HeaderRecord>, bool> joinedInvoiceFilter;
+        private static Func<JoinedPair<Accounts.DataRecord, Billing.HeaderRecord>, Finance.SejourRecord> selectProjectorE;
 
         /// <summary>
         /// Le finess du CH
@@ -49,6 +82,36 @@ namespace QUATEVIA.API.Joins
 
         public HadController()
         {
+        }
+
+        /// <summary>
+        /// Checks the files, reads them, runs every check and writes the result and RAPSS files;
+        /// the caches are let go whatever happens.
+        /// </summary>
+        public void Process()
+        {
+            try
+            {
+                EnsureInputFilesExist();
+                RunPipeline();
+                ExecuteStages();
+                ExportResults();
+                ProcessRapssFile();
+            }
+            catch
+            {
+                throw;
+            }
+            finally
+            {
+                retryPolicy = null;
+                anoRecords = null;
+                auditLog = null;
+                connectionHandle = null;
+                innerSourceAlt = null;
+                errorSink = null;
+                outputRecords = null;
+            }
         }
 
         /// <summary>

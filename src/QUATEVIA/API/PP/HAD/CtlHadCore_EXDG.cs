@@ -5,62 +5,6 @@ namespace QUATEVIA.API.PP.HAD
 {
     #region input data structures
 
-    /// <summary>
-    /// Anonymisation return line: stay number, patient number, delay and return code, joined to
-    /// stays by NOSEQ_SEJ_ENT.
-    /// </summary>
-    class InfosAno
-    {
-        public int NOSEQ_SEJ_ENT;
-        public string NOPAT;
-        public int DELAI;
-        public string CODRET;
-
-        static public InfosAno Parse(string o)
-        {
-            // -999 marks an unreadable delay, distinct from any real 5-digit value including zero
-            // and negatives.
-            int delai = -999;
-            try
-            {
-                // The delay is read before the length check, so a line shorter than 59 characters
-                // also lands on -999 through the catch rather than failing.
-                delai = Convert.ToInt32(o.Substring(54, 5));
-            }
-            catch
-            {
-                delai = -999;
-            }
-
-            // Only lines of exactly 218 characters are parsed; others give null, but the stay
-            // number itself is not guarded and throws if not numeric.
-            if (o.Length == 218)
-            {
-                return new InfosAno()
-                {
-                    NOSEQ_SEJ_ENT = Convert.ToInt32(o.Substring(59, 5)),
-                    NOPAT = o.Substring(37, 17),
-                    DELAI = delai,
-                    CODRET = o.Substring(30, 7)
-                };
-            }
-            return null;
-        }
-    }
-
-    // -----------------------------------
-    // structure de donnees d'une erreur ExDg
-    // -----------------------------------
-    class InfosErreurExDg
-    {
-        // no d'enregistrement a la ligne
-        public int NO_SEJ;
-        public int NO_SEQ_SOUSEQ;
-
-        // code de l'erreur
-        public string CODE_ERR;
-    }
-
     #region referentiel's objects datastructures
 
     // ------------------------------------------
