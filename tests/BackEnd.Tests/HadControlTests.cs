@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Details;
+using Keys;
+using Ordering;
+using QUATEVIA.API.Joins;
+using QUATEVIA.API.PP.COMMUN;
+using TrailerRecordLayout;
+using Xunit;
+using static BackEnd.Tests.TestFiles;
+
+namespace BackEnd.Tests
+{
+    public class HadControlTests
+    {
+        [Fact]
+        public void Process_checks_consistent_files_and_writes_an_empty_result()
+        {
+            IHadController control = Prepare(new HadControl(), ExDgTracer, ExDgRapss);
+
+            control.Process();
+
+            Assert.Equal(string.Empty, File.ReadAllText(control.ResultFile));
+        }
+
+        [Fact]
+        public void Process_refuses_a_missing_leg_file()
+        {
+            IHadController control = Prepare(new HadControl(), ExDgTracer, ExDgRapss);
+            File.Delete(control.LegFile);
+
+            FileNotFoundException refused = Assert.Throws<FileNotFoundException>(control.Process);
+
+            Assert.Equal(control.LegFile, refused.FileName);
+        }
+
+        [Fact]
+        public void The_loaded_stays_join_their_tracer_rapss_and_ano_lines()
+        {
+            HadControl control = (HadControl)Prepare(new HadControl(), ExDgTracer, ExDgRapss);
+
+            Call(control, "LoadData");
+
+            FullRecord[] stays = (FullRecord[])Get(control, "firstSource");
+            Assert.Equal(new[] { 1, 2 }, Array.ConvertAll(stays, s => s.Count));
+            FullRecord stay = stays[1];
+            Assert.Equal("HAD00000000000000002", stay.Header);
+            Assert.Equal(new DateTime(2026, 3, 20), stay.ReviewDate);
+            Assert.Equal("07", stay.Suffix);
+            Assert.Equal(new DateTime(2026, 3, 2), stay.OpeningDate);
+            Assert.Equal(new DateTime(2026, 3, 2), stay.ProcessedDate);
+            Assert.Equal(new DateTime(2026, 3, 18), stay.ValidTo);
+            Assert.Equal("05", stay.Amount);
+            Assert.Equal("PAT00000000000002", stay.Comment);
+            Assert.Equal(new DateTime(2026, 3, 2), ((CompactRecord[])Get(control, "legRecords"))[1].OpeningDate);
+            Assert.Equal(new DateTime(2026, 3, 20), ((LineRecord[])Get(control, "cacheFour"))[1].OpeningDate);
+        }
+
+        // A stay whose record, latest line and sequence detail agree; Checksum 10001 is its first
+        // sequence and sub-sequence.
+        private static FullRecord Stay() => new FullRecord
+        {
+            Header = "HAD1", Count = 1, Reference = "0001", Code = "0001", Checksum = 10001, Tag = "1", Status = "8 ",
+            EndDate = new DateTime(2026, 3, 2), ReviewDate = new DateTime(2026, 3, 20), Suffix = "07",
+            OpeningDate = new DateTime(2026, 3, 2), ClosingDate = new DateTime(2026, 3, 19),
+            ProcessedDate = new DateTime(2026, 3, 2), ValidTo = new DateTime(2026, 3, 18), Category = "4"
+        };
+
+        private static LineRecord Latest() => new LineRecord
+        {
+            Index = 1, Length = 10001, Status = "1", Tag = "8 ", EndDate = new DateTime(2026, 3, 2),
+            OpeningDate = new DateTime(2026, 3, 20), Destination = "07", Note = "4"
+        };
+
+        private static CompactRecord Detail() => new CompactRecord
+        {
+            Level = 1, Name = "0001", Index = 10001, OpeningDate = new DateTime(2026, 3, 2), ClosingDate = new DateTime(2026, 3, 19)
+        };
+
+        private static List<TrailerRecord> Run(string stage, FullRecord[] stays, LineRecord latest, CompactRecord detail)
+        {
+            HadControl control = new HadControl { Period = 3, Year = 2026 };
+            Set(control, "firstSource", stays);
+            Set(control, "cacheFour", new[] { latest });
+            Set(control, "legRecords", new[] { detail });
+            Set(control, "output", new List<TrailerRecord>());
+            Call(control, stage);
+            return (List<TrailerRecord>)Get(control, "output");
+        }
+
+        public static IEnumerable<object[]> Breaks => new[]
+        {
+            new object[] { "JoinAndCollectC", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => l.OpeningDate = new DateTime(2026, 3, 21)) },
+            new object[] { "JoinAndCollectD", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => l.Destination = "06") },
+            new object[] { "JoinAndCollectF", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ValidTo = l.OpeningDate) },
+            new object[] { "JoinFirstPass", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.EndDate = new DateTime(2026, 3, 1)) },
+            new object[] { "JoinSecondPass", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => d.OpeningDate = new DateTime(2026, 3, 3)) },
+            new object[] { "JoinThirdPass", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => d.ClosingDate = new DateTime(2026, 3, 18)) },
+            new object[] { "BuildSecondJoin", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ProcessedDate = new DateTime(2026, 3, 3)) },
+            new object[] { "CollectFilteredItems", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ReviewDate = new DateTime(2026, 4, 1)) },
+        };
+
+        [Theory]
+        [MemberData(nameof(Breaks))]
+        public void A_check_reports_the_stay_only_when_its_rule_breaks(string stage, object breakRule)
+        {
+            Assert.Empty(Run(stage, new[] { Stay() }, Latest(), Detail()));
+
+            FullRecord stay = Stay();
+            LineRecord latest = Latest();
+            CompactRecord detail = Detail();
+            ((Action<FullRecord, LineRecord, CompactRecord>)breakRule)(stay, latest, detail);
+            TrailerRecord reported = Assert.Single(Run(stage, new[] { stay }, latest, detail));
+
+            Assert.Equal(1, reported.RecordCount);
+            Assert.Equal(10001, reported.HashTotal);
+        }
+
+        [Fact]
+        public void Default_values_are_not_reported_as_differences()
+        {
+            FullRecord stay = Stay();
+            stay.ReviewDate = Utils.DATE_FIN_DEFAUT;
+            stay.Suffix = Utils.MODSOR_DEST_DEFAUT;
+            stay.ClosingDate = Utils.DATE_FIN_DEFAUT;
+            foreach (string stage in new[] { "JoinAndCollectC", "JoinAndCollectD", "JoinThirdPass", "CollectFilteredItems", "CollectConditionalItems" })
+                Assert.Empty(Run(stage, new[] { stay }, Latest(), Detail()));
+
+            // A sub-sequence left open is not taken to end on an exit date left open.
+            stay.ValidTo = Utils.DATE_FIN_DEFAUT;
+            LineRecord latest = Latest();
+            latest.OpeningDate = Utils.DATE_FIN_DEFAUT;
+            Assert.Empty(Run("JoinAndCollectF", new[] { stay }, latest, Detail()));
+        }
+
+        [Fact]
+        public void Checks_across_the_records_of_a_stay()
+        {
+            // The same identity twice is reported once.
+            Assert.Single(Run("GroupAndCollect", new[] { Stay(), Stay() }, Latest(), Detail()));
+
+            // A second sub-sequence must start the day after the first one ends.
+            FullRecord second = Stay();
+            second.Checksum = 10002;
+            second.ProcessedDate = new DateTime(2026, 3, 19);
+            Assert.Empty(Run("BuildRecordEntries", new[] { Stay(), second }, Latest(), Detail()));
+            second.ProcessedDate = new DateTime(2026, 3, 20);
+            Assert.Equal(10002, Assert.Single(Run("BuildRecordEntries", new[] { Stay(), second }, Latest(), Detail())).HashTotal);
+        }
+    }
+}
