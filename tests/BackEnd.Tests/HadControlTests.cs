@@ -20,8 +20,20 @@ namespace BackEnd.Tests
             IHadController control = Prepare(new HadControl(), ExDgTracer, ExDgRapss);
 
             control.Process();
+            // The control runs again on the files it is given.
+            control.Process();
 
             Assert.Equal(string.Empty, File.ReadAllText(control.ResultFile));
+        }
+
+        [Fact]
+        public void A_leg_file_that_fails_to_read_fails_again_on_the_next_read()
+        {
+            IHadController control = Prepare(new HadControl(), ExDgTracer, ExDgRapss);
+            File.WriteAllText(control.LegFile, "00000000000000000000000000000000000\n");
+
+            Assert.Throws<System.Reflection.TargetInvocationException>(() => Call(control, "LoadData"));
+            Assert.Throws<System.Reflection.TargetInvocationException>(() => Call(control, "LoadData"));
         }
 
         [Fact]

@@ -82,7 +82,16 @@ namespace QUATEVIA.API.Joins
             if (output == null)
             {
                 output = new List<TrailerRecordLayout.TrailerRecord>();
-                ReadLegErrors();
+                try
+                {
+                    ReadLegErrors();
+                }
+                catch
+                {
+                    // A failed read leaves no partial list, so the next load reads the file again.
+                    output = null;
+                    throw;
+                }
             }
             isLoaded = true;
         }

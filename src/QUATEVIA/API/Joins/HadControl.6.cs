@@ -135,6 +135,8 @@ namespace QUATEVIA.API.Joins
                         }
                     }
 
+                    // A jump is reported once: the later records of the same period follow on it.
+                    period = record.Checksum / 10000;
                     closing = record.ClosingDate;
                 }
 

@@ -99,6 +99,7 @@ namespace QUATEVIA.API.Joins
 				legRecords = null;
 				cacheFour = null;
 				firstSource = null;
+				isLoaded = false;
 				output = null; }
 		}
 

@@ -73,6 +73,8 @@ namespace QUATEVIA.API.Joins
             }
           }
 
+          // A jump is reported once: the later records of the same cycle follow on it.
+          cycle = record.Units / 10000;
           end = record.EndDate;
         }
 

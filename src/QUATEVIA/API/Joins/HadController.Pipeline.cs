@@ -52,9 +52,9 @@ namespace QUATEVIA.API.Joins
         {
             InvokeReset();
 
-            // RunPipeline is a no-op once it has completed: isDirty is set only at the very end,
-            // so a failed run leaves it false and the next call retries, skipping any stage whose
-            // result field is already filled.
+            // RunPipeline is a no-op once it has completed, until Process lets the caches go: isDirty
+            // is set only at the very end, so a failed run leaves it false and the next call retries,
+            // skipping any stage whose result field is already filled.
             if (isDirty)
                 return;
 
@@ -98,7 +98,16 @@ namespace QUATEVIA.API.Joins
             if (outputRecords == null)
             {
                 outputRecords = new List<SejourRecord>();
-                ReadLegacyRecords();
+                try
+                {
+                    ReadLegacyRecords();
+                }
+                catch
+                {
+                    // A failed read leaves no partial list, so the next run reads the file again.
+                    outputRecords = null;
+                    throw;
+                }
             }
 
             isDirty = true;

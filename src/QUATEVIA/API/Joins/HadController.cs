@@ -10,7 +10,7 @@ namespace QUATEVIA.API.Joins
         private int year;
         private bool isInitialized;
         /// <summary>
-        /// Set once RunPipeline has filled the caches.
+        /// Set once RunPipeline has filled the caches, cleared when Process lets them go.
         /// </summary>
         private bool isDirty;
         private Reporting.PageRecord[] retryPolicy;
@@ -111,6 +111,7 @@ namespace QUATEVIA.API.Joins
                 innerSourceAlt = null;
                 errorSink = null;
                 outputRecords = null;
+                isDirty = false;
             }
         }
 
