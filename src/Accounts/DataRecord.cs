@@ -44,11 +44,11 @@ namespace Accounts
         public string Subtotal;
 
         /// <summary>
-        /// Filled from an anonymisation return record joined on the stay number; ImVal5CGC is -999 when
+        /// Filled from an anonymisation return record joined on the stay number; DELAI is -999 when
         /// that record's delay was not numeric.
         /// </summary>
         public string Memo;
-        public int ImVal5CGC;
+        public int DELAI;
         public string Extra;
     }
 }

@@ -8,10 +8,10 @@ namespace Customers
     /// </summary>
     class SummaryRecord
     {
-        public int Total;
-        public string Description;
-        public int Count;
-        public string Period;
+        public int NOSEQ_SEJ_ENT;
+        public string NOPAT;
+        public int DELAI;
+        public string CODRET;
 
         static public SummaryRecord Parse(string o)
         {
@@ -35,10 +35,10 @@ namespace Customers
             {
                 return new SummaryRecord()
                 {
-                    Total = Convert.ToInt32(o.Substring(59, 5)),
-                    Description = o.Substring(37, 17),
-                    Count = delai,
-                    Period = o.Substring(30, 7)
+                    NOSEQ_SEJ_ENT = Convert.ToInt32(o.Substring(59, 5)),
+                    NOPAT = o.Substring(37, 17),
+                    DELAI = delai,
+                    CODRET = o.Substring(30, 7)
                 };
             }
             return null;

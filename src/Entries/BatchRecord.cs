@@ -13,7 +13,7 @@ namespace Entries
         /// Counts lines read since the last ResetParseCount, and is kept apart from PageRecord's
         /// counter.
         /// </summary>
-        private static int nextNumRddHad = 0;
+        private static int lineNumber = 0;
         public int ParseSequence;
         public object RecordId;
         public int Index;
@@ -38,7 +38,7 @@ namespace Entries
         /// </summary>
         public static void ResetParseCount()
         {
-            nextNumRddHad = 0;
+            lineNumber = 0;
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Entries
         {
             // Counted before validation, so ParseSequence matches the line's position even when
             // earlier lines were rejected.
-            nextNumRddHad++;
+            lineNumber++;
             if (line.Length != 114)
                 return null;
 
@@ -68,7 +68,7 @@ namespace Entries
             }
 
             BatchRecord record = new BatchRecord();
-            record.ParseSequence = nextNumRddHad;
+            record.ParseSequence = lineNumber;
             record.RecordId = line.Substring(0, 20);
             record.Index = Convert.ToInt32(line.Substring(20, 5));
             record.Group = line.Substring(25, 4);

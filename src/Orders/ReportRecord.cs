@@ -8,29 +8,29 @@ namespace Orders
     class ReportRecord
     {
         // Ra1 (22) : No sejour :
-        public int Code;
+        public int NO_SEQ_ENT;
         public int NO_SEQ_FACT;
 
-        public string	Date;
+        public string	NO_SEQ;
 
-        public string Reference;
+        public string NO_SOUS_SEQ;
 
-        public int	Status;
+        public int	NO_SEQ_SOUSEQ;
 
         // Ra1 (40) : SEXE				
-		public string UPerxD9fB;
+		public string SEXE;
 
-		public string Label;
+		public string MPP;
 
-		public string Region;
+		public string MPA;
 
-		public string Branch;
+		public string IK;
 
 		// Ra4 		 : AVQ
-		public string Owner;
+		public string AVQ;
 
         // Ra1 (145) : DP	
-        public string Comment;
+        public string DP;
 
         static public ReportRecord Parse(string o)
         {
@@ -56,17 +56,17 @@ namespace Orders
 
                 return new ReportRecord()
                 {
-                    Code         = Convert.ToInt32(o.Substring(21, 5)),
+                    NO_SEQ_ENT         = Convert.ToInt32(o.Substring(21, 5)),
                     NO_SEQ_FACT  = Convert.ToInt32(o.Substring(26, 5)),
-                    Date         = o.Substring(69, 4),
-                    Reference    = o.Substring(121, 4),
-                    Status       = nouniq,
-                    UPerxD9fB    = o.Substring(39, 1),
-                    Label        = o.Substring(88, 2),
-                    Region       = o.Substring(90, 2),
-                    Branch       = o.Substring(102, 3),
-                    Owner        = o.Substring(115, 6),
-                    Comment      = o.Substring(144, 6)
+                    NO_SEQ         = o.Substring(69, 4),
+                    NO_SOUS_SEQ    = o.Substring(121, 4),
+                    NO_SEQ_SOUSEQ       = nouniq,
+                    SEXE    = o.Substring(39, 1),
+                    MPP        = o.Substring(88, 2),
+                    MPA       = o.Substring(90, 2),
+                    IK       = o.Substring(102, 3),
+                    AVQ        = o.Substring(115, 6),
+                    DP      = o.Substring(144, 6)
                 };
             }
             // Lines shorter than 142 characters give null, so callers must skip null records.

@@ -12,7 +12,7 @@ namespace Reporting
         /// <summary>
         /// Shared by every Parse call; counts lines read since the last ResetParseCount.
         /// </summary>
-        private static int nextNumRddHad=0;
+        private static int lineNumber=0;
         public int ParseSequence;
         public object RecordId;
         public object Code;
@@ -39,7 +39,7 @@ namespace Reporting
         /// </summary>
         public static void ResetParseCount()
         {
-            nextNumRddHad = 0;
+            lineNumber = 0;
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace Reporting
         {
             // Incremented before the length check, so a rejected line still uses up a sequence
             // number and later records keep their line position.
-            nextNumRddHad++;
+            lineNumber++;
             if (line.Length != 117)
                 return null;
 
@@ -69,7 +69,7 @@ namespace Reporting
             }
 
             PageRecord record = new PageRecord();
-            record.ParseSequence = nextNumRddHad;
+            record.ParseSequence = lineNumber;
             record.RecordId = line.Substring(0, 9);
             record.Code = line.Substring(9, 9);
             record.Level = Convert.ToInt32(line.Substring(18, 5));

@@ -54,7 +54,7 @@ namespace BackEnd.Tests
 
             Call(control, "LoadData");
 
-            FullRecord[] stays = (FullRecord[])Get(control, "firstSource");
+            FullRecord[] stays = (FullRecord[])Get(control, "rpssRecords");
             Assert.Equal(new[] { 1, 2 }, Array.ConvertAll(stays, s => s.Count));
             FullRecord stay = stays[1];
             Assert.Equal("HAD00000000000000002", stay.Header);
@@ -65,8 +65,8 @@ namespace BackEnd.Tests
             Assert.Equal(new DateTime(2026, 3, 18), stay.ValidTo);
             Assert.Equal("05", stay.Amount);
             Assert.Equal("PAT00000000000002", stay.Comment);
-            Assert.Equal(new DateTime(2026, 3, 2), ((CompactRecord[])Get(control, "legRecords"))[1].OpeningDate);
-            Assert.Equal(new DateTime(2026, 3, 20), ((LineRecord[])Get(control, "cacheFour"))[1].OpeningDate);
+            Assert.Equal(new DateTime(2026, 3, 2), ((CompactRecord[])Get(control, "sequenceReferences"))[1].OpeningDate);
+            Assert.Equal(new DateTime(2026, 3, 20), ((LineRecord[])Get(control, "stayReferences"))[1].OpeningDate);
         }
 
         // A stay whose record, latest line and sequence detail agree; Checksum 10001 is its first
@@ -93,9 +93,9 @@ namespace BackEnd.Tests
         private static List<TrailerRecord> Run(string stage, FullRecord[] stays, LineRecord latest, CompactRecord detail)
         {
             HadControl control = new HadControl { Period = 3, Year = 2026 };
-            Set(control, "firstSource", stays);
-            Set(control, "cacheFour", new[] { latest });
-            Set(control, "legRecords", new[] { detail });
+            Set(control, "rpssRecords", stays);
+            Set(control, "stayReferences", new[] { latest });
+            Set(control, "sequenceReferences", new[] { detail });
             Set(control, "output", new List<TrailerRecord>());
             Call(control, stage);
             return (List<TrailerRecord>)Get(control, "output");

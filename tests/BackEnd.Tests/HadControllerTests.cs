@@ -76,9 +76,9 @@ namespace BackEnd.Tests
         private static List<SejourRecord> Run(string stage, DataRecord[] stays, SequenceRecord sequence, HeaderRecord header)
         {
             HadController control = new HadController { Period = 3, Year = 2026 };
-            Set(control, "errorSink", stays);
-            Set(control, "connectionHandle", new[] { sequence });
-            Set(control, "innerSourceAlt", new[] { header });
+            Set(control, "rpssRecords", stays);
+            Set(control, "stayReferences", new[] { sequence });
+            Set(control, "sequenceReferences", new[] { header });
             Set(control, "outputRecords", new List<SejourRecord>());
             Call(control, stage);
             return (List<SejourRecord>)Get(control, "outputRecords");
@@ -138,7 +138,7 @@ namespace BackEnd.Tests
         public void The_result_line_names_the_facility_the_period_the_stay_and_its_error_count()
         {
             HadController control = (HadController)Prepare(new HadController(), OqnTracer, OqnRapss);
-            Set(control, "errorSink", new[] { Stay() });
+            Set(control, "rpssRecords", new[] { Stay() });
             Set(control, "outputRecords", new List<SejourRecord>
             {
                 new SejourRecord { SeqEntryNumber = 1, SeqFactNumber = 1, SeqNumber = "0001", SousSeqNumber = "0001", EventCode = "S602" },

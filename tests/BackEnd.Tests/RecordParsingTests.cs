@@ -77,28 +77,28 @@ namespace BackEnd.Tests
             Assert.Equal("000000", extended.Quantity);
 
             Orders.ReportRecord report = Orders.ReportRecord.Parse(OqnRapss(7));
-            Assert.Equal(7, report.Code);
+            Assert.Equal(7, report.NO_SEQ_ENT);
             Assert.Equal(1, report.NO_SEQ_FACT);
-            Assert.Equal("0001", report.Date);
-            Assert.Equal("0001", report.Reference);
-            Assert.Equal("1", report.UPerxD9fB);
-            Assert.Equal("05", report.Label);
-            Assert.Equal("020", report.Branch);
-            Assert.Equal("000010", report.Owner);
-            Assert.Equal("Z001  ", report.Comment);
+            Assert.Equal("0001", report.NO_SEQ);
+            Assert.Equal("0001", report.NO_SOUS_SEQ);
+            Assert.Equal("1", report.SEXE);
+            Assert.Equal("05", report.MPP);
+            Assert.Equal("020", report.IK);
+            Assert.Equal("000010", report.AVQ);
+            Assert.Equal("Z001  ", report.DP);
 
             Customers.SummaryRecord summary = Customers.SummaryRecord.Parse(Ano(7));
-            Assert.Equal(7, summary.Total);
-            Assert.Equal("PAT00000000000007", summary.Description);
-            Assert.Equal(0, summary.Count);
-            Assert.Equal("0000000", summary.Period);
+            Assert.Equal(7, summary.NOSEQ_SEJ_ENT);
+            Assert.Equal("PAT00000000000007", summary.NOPAT);
+            Assert.Equal(0, summary.DELAI);
+            Assert.Equal("0000000", summary.CODRET);
         }
 
         [Fact]
         public void The_rapss_key_joins_sequence_and_sub_sequence_or_is_minus_one()
         {
-            Assert.Equal(120003, Orders.ReportRecord.Parse(Line(150, (21, "00001"), (26, "00001"), (69, "  12"), (121, "3   "))).Status);
-            Assert.Equal(-1, Orders.ReportRecord.Parse(Line(150, (21, "00001"), (26, "00001"), (69, "00A1"), (121, "0001"))).Status);
+            Assert.Equal(120003, Orders.ReportRecord.Parse(Line(150, (21, "00001"), (26, "00001"), (69, "  12"), (121, "3   "))).NO_SEQ_SOUSEQ);
+            Assert.Equal(-1, Orders.ReportRecord.Parse(Line(150, (21, "00001"), (26, "00001"), (69, "00A1"), (121, "0001"))).NO_SEQ_SOUSEQ);
         }
 
         [Fact]
@@ -108,7 +108,7 @@ namespace BackEnd.Tests
             Assert.Equal(Utils.DATE_DEB_DEFAUT, batch.StartDate);
             Assert.Equal(Utils.DATE_FIN_DEFAUT, batch.ValidTo);
 
-            Assert.Equal(-999, Customers.SummaryRecord.Parse(Line(218, (54, "12A45"), (59, "00001"))).Count);
+            Assert.Equal(-999, Customers.SummaryRecord.Parse(Line(218, (54, "12A45"), (59, "00001"))).DELAI);
             Assert.Null(Customers.SummaryRecord.Parse(Line(217, (54, "00000"), (59, "00001"))));
         }
 

@@ -32,50 +32,50 @@ namespace QUATEVIA.API.Joins
         private void AlimenteLignes()
         {
             // Séquence maximale par fin de sous-séquence
-            var groupes = ((Entries.BatchRecord[])this.cacheOne).GroupBy(GetSubSequenceEnd).Select(BuildMaxSequenceGroup);
+            var groupes = ((Entries.BatchRecord[])this.traRecords).GroupBy(GetSubSequenceEnd).Select(BuildMaxSequenceGroup);
 
             // Each record is paired with its group's maximum, then the filter keeps only records
             // that match it, so a group can yield several records if they tie.
-            var fusions = ((Entries.BatchRecord[])this.cacheOne)
+            var fusions = ((Entries.BatchRecord[])this.traRecords)
                 .Join(groupes, GetSubSequenceEndValue, GetPairFirst, PairWithMaxSequence)
                 .Where(MatchesMaxSequence)
                 .Select(ToMergedRecord);
 
             var lignes = fusions
-                .Join((Records.ExtendedRecord[])this.cacheThree, GetMergedRecordFirst, GetDestinationCode, PairMergedWithSubStay)
+                .Join((Records.ExtendedRecord[])this.rapssRecords, GetMergedRecordFirst, GetDestinationCode, PairMergedWithSubStay)
                 .Where(MatchesMergedSequence)
                 .Select(MapToExportRow);
 
-            // The query is deferred until ToArray, so cacheOne and cacheThree are read here, and
-            // cacheFour holds a snapshot.
-            this.cacheFour = lignes.ToArray();
+            // The query is deferred until ToArray, so traRecords and rapssRecords are read here, and
+            // stayReferences holds a snapshot.
+            this.stayReferences = lignes.ToArray();
         }
 
         private void AlimenteLeg()
         {
             // Grouping on a key pair gives one bound per group; the later filter keeps only
             // records inside those bounds.
-            var groupes = ((Records.ExtendedRecord[])this.cacheThree).GroupBy(ToKeyPair).Select(BuildMaxTextGroup);
+            var groupes = ((Records.ExtendedRecord[])this.rapssRecords).GroupBy(ToKeyPair).Select(BuildMaxTextGroup);
 
-            var details = ((Records.ExtendedRecord[])this.cacheThree)
+            var details = ((Records.ExtendedRecord[])this.rapssRecords)
                 .Join(groupes, GetCodeValue, GetGroupCode, PairWithGroup)
                 .Where(MatchesGroupBounds)
                 .Select(ToWideRecord);
 
             var lignes = details
-                .Join((Entries.BatchRecord[])this.cacheOne, GetWideRecordCode, GetSubSequenceEndCode, PairWideWithSequence)
+                .Join((Entries.BatchRecord[])this.traRecords, GetWideRecordCode, GetSubSequenceEndCode, PairWideWithSequence)
                 .Where(MatchesWideSequence)
                 .Select(MapToSequenceRow);
 
-            // Only details with a matching cacheOne sequence reach legRecords.
-            this.legRecords = lignes.ToArray();
+            // Only details with a matching traRecords sequence reach sequenceReferences.
+            this.sequenceReferences = lignes.ToArray();
         }
 
         private void AlimenteExDg()
         {
             // Alimente le tableau VenueExDg
-            var venues = ((Entries.BatchRecord[])this.cacheOne)
-                .Join((Records.ExtendedRecord[])this.cacheThree, GetSubSequenceEndIndex, GetDestinationIndex, PairSequenceWithRecord)
+            var venues = ((Entries.BatchRecord[])this.traRecords)
+                .Join((Records.ExtendedRecord[])this.rapssRecords, GetSubSequenceEndIndex, GetDestinationIndex, PairSequenceWithRecord)
                 .Where(MatchesRecordStart)
                 .Select(ToJoinedRecord);
 
@@ -83,9 +83,9 @@ namespace QUATEVIA.API.Joins
             // dropped.
             var sejours = venues.Join((Customers.SummaryRecord[])this.anoRecords, GetJoinedRecordCode, GetSex, MapToStayRecord);
 
-            // Sorted by stay code, then record year, so consumers of firstSource can rely on that
+            // Sorted by stay code, then record year, so consumers of rpssRecords can rely on that
             // order.
-            this.firstSource = sejours.OrderBy(GetStayCode).ThenBy(GetRecordYear).ToArray();
+            this.rpssRecords = sejours.OrderBy(GetStayCode).ThenBy(GetRecordYear).ToArray();
         }
         #endregion
     }

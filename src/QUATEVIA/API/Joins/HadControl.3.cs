@@ -40,14 +40,14 @@ namespace QUATEVIA.API.Joins
             {
                 return;
             }
-            if (cacheOne == null)
+            if (traRecords == null)
             {
                 object traLines = ReadAllLinesWithEncoding(TraFile, GetDefaultEncoding());
                 if (ToRecord == null)
                 {
                     ToRecord = new Func<string, Entries.BatchRecord>(ToDetail);
                 }
-                cacheOne = ((IEnumerable<string>)traLines).Select(ToRecord).OfType<Entries.BatchRecord>().ToArray();
+                traRecords = ((IEnumerable<string>)traLines).Select(ToRecord).OfType<Entries.BatchRecord>().ToArray();
             }
             if (anoRecords == null)
             {
@@ -58,24 +58,24 @@ namespace QUATEVIA.API.Joins
                 }
                 anoRecords = ((IEnumerable<string>)anoLines).Select(AnoRecordSelector).OfType<Customers.SummaryRecord>().ToArray();
             }
-            if (cacheThree == null)
+            if (rapssRecords == null)
             {
                 object rapssLines = ReadAllLinesWithEncoding(RapssFile, GetDefaultEncoding());
                 if (RapssRecordSelector == null)
                 {
                     RapssRecordSelector = new Func<string, Records.ExtendedRecord>(ToReference);
                 }
-                cacheThree = ((IEnumerable<string>)rapssLines).Select(RapssRecordSelector).OfType<Records.ExtendedRecord>().ToArray();
+                rapssRecords = ((IEnumerable<string>)rapssLines).Select(RapssRecordSelector).OfType<Records.ExtendedRecord>().ToArray();
             }
-            if (cacheFour == null)
+            if (stayReferences == null)
             {
                 AlimenteLignes();
             }
-            if (legRecords == null)
+            if (sequenceReferences == null)
             {
                 AlimenteLeg();
             }
-            if (firstSource == null)
+            if (rpssRecords == null)
             {
                 AlimenteExDg();
             }
@@ -144,7 +144,7 @@ namespace QUATEVIA.API.Joins
                 {
                     JoinResultSelector = new Func<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord, JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>>(PairLines);
                 }
-                IEnumerable<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>> pairs = ((IEnumerable<TrailerRecordLayout.TrailerRecord>)output).Join((IEnumerable<Ordering.FullRecord>)firstSource, AdmissionWeight, CodeRecordKeySelector, JoinResultSelector);
+                IEnumerable<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>> pairs = ((IEnumerable<TrailerRecordLayout.TrailerRecord>)output).Join((IEnumerable<Ordering.FullRecord>)rpssRecords, AdmissionWeight, CodeRecordKeySelector, JoinResultSelector);
 
                 if (HasMatchFilter == null)
                 {

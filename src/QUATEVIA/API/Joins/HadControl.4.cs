@@ -22,9 +22,9 @@ namespace QUATEVIA.API.Joins
                 // The second argument false truncates any existing output file rather than
                 // appending to it.
                 fo = new StreamWriter((string)FormatText(TextDecoder.DecodeBase64Unicode("ewAwAH0ALgBkAGUAZgAuAHQAeAB0AA=="), RapssFile), false, (Encoding)UTF8NoBOMEntteAnsi7bits());
-                // This is an inner join, so output records with no matching cacheOne entry produce
+                // This is an inner join, so output records with no matching traRecords entry produce
                 // nothing.
-                var erreurs = (from e in (IEnumerable<TrailerRecord>)output join f in (IEnumerable<Entries.BatchRecord>)cacheOne on GetLineIndex(e) equals GetDetailNumber(f) select PairLineDetail(e, f)).Where(IsActiveDetail).Select(BuildErrorLine);
+                var erreurs = (from e in (IEnumerable<TrailerRecord>)output join f in (IEnumerable<Entries.BatchRecord>)traRecords on GetLineIndex(e) equals GetDetailNumber(f) select PairLineDetail(e, f)).Where(IsActiveDetail).Select(BuildErrorLine);
                 // ToList runs the deferred join here, once, before the file loop starts.
                 List<int> indexe = erreurs.Where(IsNotBlockingError).Select(WrapLineNumber).Select(GetLineNumber).ToList();
                 string lignesholder = (string)ReadTextLine(fi);
@@ -114,7 +114,7 @@ namespace QUATEVIA.API.Joins
             try
             {
                 // The query is deferred and is evaluated only by AddRange.
-                IEnumerable<TrailerRecord> lignes = from r in (IEnumerable<Ordering.FullRecord>)firstSource where IsInReviewPeriod(r) select BuildLine(r);
+                IEnumerable<TrailerRecord> lignes = from r in (IEnumerable<Ordering.FullRecord>)rpssRecords where IsInReviewPeriod(r) select BuildLine(r);
                 ((List<TrailerRecord>)output).AddRange(lignes);
             }
             catch
@@ -130,7 +130,7 @@ namespace QUATEVIA.API.Joins
             {
                 // Records outside the period are dropped; the rest are appended after the lines
                 // from CollectFilteredItems.
-                IEnumerable<TrailerRecord> lignes = from r in (IEnumerable<Ordering.FullRecord>)firstSource where IsInPeriodOfOrigin(r) select BuildFilteredLine(r);
+                IEnumerable<TrailerRecord> lignes = from r in (IEnumerable<Ordering.FullRecord>)rpssRecords where IsInPeriodOfOrigin(r) select BuildFilteredLine(r);
                 ((List<TrailerRecord>)output).AddRange(lignes);
             }
             catch
@@ -144,9 +144,9 @@ namespace QUATEVIA.API.Joins
         {
             try
             {
-                // Each matching pair gives one line, so duplicate keys in cacheFour yield several
+                // Each matching pair gives one line, so duplicate keys in stayReferences yield several
                 // lines for the same record.
-                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)firstSource join i in (IEnumerable<Keys.LineRecord>)cacheFour on GetRecordNumber(e) equals GetComparePeriod(i) select PairByPeriod(e, i)).Where(DiffersByName).Select(CreateStatusLineFirst);
+                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)rpssRecords join i in (IEnumerable<Keys.LineRecord>)stayReferences on GetRecordNumber(e) equals GetComparePeriod(i) select PairByPeriod(e, i)).Where(DiffersByName).Select(CreateStatusLineFirst);
                 ((List<TrailerRecord>)output).AddRange(lignes);
             }
             catch
@@ -160,7 +160,7 @@ namespace QUATEVIA.API.Joins
         {
             try
             {
-                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)firstSource join i in (IEnumerable<Keys.LineRecord>)cacheFour on GetRecordCount(e) equals GetCompareNumber(i) select PairByCode(e, i)).Where(DiffersByKind).Select(CreateStatusLineSecond);
+                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)rpssRecords join i in (IEnumerable<Keys.LineRecord>)stayReferences on GetRecordCount(e) equals GetCompareNumber(i) select PairByCode(e, i)).Where(DiffersByKind).Select(CreateStatusLineSecond);
                 ((List<TrailerRecord>)output).AddRange(lignes);
             }
             catch
@@ -174,7 +174,7 @@ namespace QUATEVIA.API.Joins
         {
             try
             {
-                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)firstSource join i in (IEnumerable<Keys.LineRecord>)cacheFour on GetRecordIndex(e) equals GetCompareIndex(i) select PairByIndex(e, i)).Where(DiffersByCode).Select(CreateStatusLineThird);
+                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)rpssRecords join i in (IEnumerable<Keys.LineRecord>)stayReferences on GetRecordIndex(e) equals GetCompareIndex(i) select PairByIndex(e, i)).Where(DiffersByCode).Select(CreateStatusLineThird);
                 ((List<TrailerRecord>)output).AddRange(lignes);
             }
             catch

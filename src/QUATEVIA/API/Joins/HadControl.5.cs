@@ -11,11 +11,11 @@ namespace QUATEVIA.API.Joins
         /// </summary>
         private void JoinAndCollectA()
         {
-            // Inner join: a firstSource record with no cacheFour record of equal key yields no
+            // Inner join: a rpssRecords record with no stayReferences record of equal key yields no
             // line, and a key repeated on both sides yields one pair per combination, in
-            // firstSource order.
-            var p = ((Ordering.FullRecord[])firstSource)
-                .Join((Keys.LineRecord[])cacheFour, GetRecordOrder, GetCompareOrder, PairByOrder)
+            // rpssRecords order.
+            var p = ((Ordering.FullRecord[])rpssRecords)
+                .Join((Keys.LineRecord[])stayReferences, GetRecordOrder, GetCompareOrder, PairByOrder)
                 .Where(DiffersByStatus)
                 .Select(CreateStatusLineFourth);
 
@@ -26,8 +26,8 @@ namespace QUATEVIA.API.Joins
 
         private void JoinAndCollectB()
         {
-            var p = ((Ordering.FullRecord[])firstSource)
-                .Join((Keys.LineRecord[])cacheFour, GetRecordSequence, GetCompareSequence, PairBySequence)
+            var p = ((Ordering.FullRecord[])rpssRecords)
+                .Join((Keys.LineRecord[])stayReferences, GetRecordSequence, GetCompareSequence, PairBySequence)
                 .Where(DiffersByLabel)
                 .Select(CreateStatusLineFifth);
 
@@ -36,8 +36,8 @@ namespace QUATEVIA.API.Joins
 
         private void JoinAndCollectC()
         {
-            var p = ((Ordering.FullRecord[])firstSource)
-                .Join((Keys.LineRecord[])cacheFour, GetRecordPosition, GetComparePosition, NewRecordPair)
+            var p = ((Ordering.FullRecord[])rpssRecords)
+                .Join((Keys.LineRecord[])stayReferences, GetRecordPosition, GetComparePosition, NewRecordPair)
                 .Where(HasValidEndDate)
                 .Select(BuildFirstResultItem);
 
@@ -46,8 +46,8 @@ namespace QUATEVIA.API.Joins
 
         private void JoinAndCollectD()
         {
-            var p = ((Ordering.FullRecord[])firstSource)
-                .Join((Keys.LineRecord[])cacheFour, GetSourceNumber, GetTargetNumber, PairRecordsForSearch)
+            var p = ((Ordering.FullRecord[])rpssRecords)
+                .Join((Keys.LineRecord[])stayReferences, GetSourceNumber, GetTargetNumber, PairRecordsForSearch)
                 .Where(HasDestinationChanged)
                 .Select(BuildSecondResultItem);
 
@@ -56,8 +56,8 @@ namespace QUATEVIA.API.Joins
 
         private void JoinAndCollectE()
         {
-            var p = ((Ordering.FullRecord[])firstSource)
-                .Join((Keys.LineRecord[])cacheFour, ReadSourceCount, ReadTargetCount, PairRecordsForMatch)
+            var p = ((Ordering.FullRecord[])rpssRecords)
+                .Join((Keys.LineRecord[])stayReferences, ReadSourceCount, ReadTargetCount, PairRecordsForMatch)
                 .Where(IsFlaggedAndMismatched)
                 .Select(BuildThirdResultItem);
 
@@ -66,8 +66,8 @@ namespace QUATEVIA.API.Joins
 
         private void JoinAndCollectF()
         {
-            var p = ((Ordering.FullRecord[])firstSource)
-                .Join((Keys.LineRecord[])cacheFour, ReadSourceTotal, ReadTargetTotal, PairRecordsForCheck)
+            var p = ((Ordering.FullRecord[])rpssRecords)
+                .Join((Keys.LineRecord[])stayReferences, ReadSourceTotal, ReadTargetTotal, PairRecordsForCheck)
                 .Where(IsPendingMatchedDate)
                 .Select(BuildFourthResultItem);
 

@@ -13,8 +13,8 @@ namespace QUATEVIA.API.Joins
         /// </summary>
         private void JoinAndCollect()
         {
-            var entries = ((IEnumerable<Ordering.FullRecord>)firstSource)
-                .Join((IEnumerable<Keys.LineRecord>)cacheFour, ReadSourceValue, ReadTargetValue, PairRecordsForValidation)
+            var entries = ((IEnumerable<Ordering.FullRecord>)rpssRecords)
+                .Join((IEnumerable<Keys.LineRecord>)stayReferences, ReadSourceValue, ReadTargetValue, PairRecordsForValidation)
                 .Where(IsCodeMatchedWithinBatch)
                 .Select(BuildFifthResultItem);
 
@@ -23,7 +23,7 @@ namespace QUATEVIA.API.Joins
 
         private void GroupAndCollect()
         {
-            var entries = ((IEnumerable<Ordering.FullRecord>)firstSource)
+            var entries = ((IEnumerable<Ordering.FullRecord>)rpssRecords)
                 .GroupBy(CreateSequenceKey)
                 .Select(CountGroupMembers)
                 .Where(HasMultipleMembers)
@@ -34,8 +34,8 @@ namespace QUATEVIA.API.Joins
 
         private void JoinFilterAndCollect()
         {
-            var entries = ((IEnumerable<Ordering.FullRecord>)firstSource)
-                .Join((IEnumerable<Keys.LineRecord>)cacheFour, ReadSourceIndex, ReadTargetIndex, PairRecordsForSequence)
+            var entries = ((IEnumerable<Ordering.FullRecord>)rpssRecords)
+                .Join((IEnumerable<Keys.LineRecord>)stayReferences, ReadSourceIndex, ReadTargetIndex, PairRecordsForSequence)
                 .Where(IsSequenceDuplicated)
                 .Select(BuildSixthResultItem);
 
@@ -44,8 +44,8 @@ namespace QUATEVIA.API.Joins
 
         private void JoinAndCollectAlternate()
         {
-            var entries = ((IEnumerable<Ordering.FullRecord>)firstSource)
-                .Join((IEnumerable<Keys.LineRecord>)cacheFour, ReadSourceSlot, ReadTargetSlot, PairRecordsForBlank)
+            var entries = ((IEnumerable<Ordering.FullRecord>)rpssRecords)
+                .Join((IEnumerable<Keys.LineRecord>)stayReferences, ReadSourceSlot, ReadTargetSlot, PairRecordsForBlank)
                 .Where(IsBlankDestination)
                 .Select(BuildSeventhResultItem);
 
@@ -64,7 +64,7 @@ namespace QUATEVIA.API.Joins
             var firstInGroup = true;
             var currentCount = -999;
             var period = -999;
-            var records = (Ordering.FullRecord[])firstSource;
+            var records = (Ordering.FullRecord[])rpssRecords;
 
             for (var index = 0; index < records.Length; index++)
             {

@@ -10,8 +10,8 @@ namespace QUATEVIA.API.Joins
 		{
 			// Inner join on equal keys: a source record with no matching key in the reference list
 			// yields no row, and one matching several entries yields one pair per match.
-			var _joinResult = ((Ordering.FullRecord[])firstSource)
-							  .Join((Keys.LineRecord[])cacheFour, ReadSourceStatus, ReadTargetStatus, PairRecordsForRange)
+			var _joinResult = ((Ordering.FullRecord[])rpssRecords)
+							  .Join((Keys.LineRecord[])stayReferences, ReadSourceStatus, ReadTargetStatus, PairRecordsForRange)
 							  .Where(IsFirstBatchChanged)
 							  .Select(BuildEighthResultItem);
 
@@ -22,10 +22,10 @@ namespace QUATEVIA.API.Joins
 
 		void JoinSecondPass()
 		{
-			// All passes read the same firstSource and append to one output, so rows appear in the
+			// All passes read the same rpssRecords and append to one output, so rows appear in the
 			// order the passes run.
-			var _joinResult = ((Ordering.FullRecord[])firstSource)
-							  .Join((Details.CompactRecord[])legRecords, ReadSourceFlag, ReadLookupNumber, PairRecordsForNumber)
+			var _joinResult = ((Ordering.FullRecord[])rpssRecords)
+							  .Join((Details.CompactRecord[])sequenceReferences, ReadSourceFlag, ReadLookupNumber, PairRecordsForNumber)
 							  .Where(IsLookupMatched)
 							  .Select(BuildNinthResultItem);
 
@@ -34,8 +34,8 @@ namespace QUATEVIA.API.Joins
 
 		void JoinThirdPass()
 		{
-			var _joinResult = ((Ordering.FullRecord[])firstSource)
-							  .Join((Details.CompactRecord[])legRecords, ReadSourceLevel, ReadLookupLevel, PairRecordsForLookupCheck)
+			var _joinResult = ((Ordering.FullRecord[])rpssRecords)
+							  .Join((Details.CompactRecord[])sequenceReferences, ReadSourceLevel, ReadLookupLevel, PairRecordsForLookupCheck)
 							  .Where(IsLookupDateMatched)
 							  .Select(BuildFirstMessage);
 
@@ -44,8 +44,8 @@ namespace QUATEVIA.API.Joins
 
 		void JoinFourthPass()
 		{
-			var _joinResult = ((Ordering.FullRecord[])firstSource)
-							  .Join((Details.CompactRecord[])legRecords, GetSourceKey, GetFirstRecordKey, MakeFirstPair)
+			var _joinResult = ((Ordering.FullRecord[])rpssRecords)
+							  .Join((Details.CompactRecord[])sequenceReferences, GetSourceKey, GetFirstRecordKey, MakeFirstPair)
 							  .Where(IsFirstMismatch)
 							  .Select(BuildSecondMessage);
 
@@ -54,8 +54,8 @@ namespace QUATEVIA.API.Joins
 
 		void JoinFifthPass()
 		{
-			var _joinResult = ((Ordering.FullRecord[])firstSource)
-							  .Join((Details.CompactRecord[])legRecords, GetSecondSourceKey, GetSecondRecordKey, MakeSecondPair)
+			var _joinResult = ((Ordering.FullRecord[])rpssRecords)
+							  .Join((Details.CompactRecord[])sequenceReferences, GetSecondSourceKey, GetSecondRecordKey, MakeSecondPair)
 							  .Where(IsSecondMismatch)
 							  .Select(BuildThirdMessage);
 
@@ -64,8 +64,8 @@ namespace QUATEVIA.API.Joins
 
 		void JoinSixthPass()
 		{
-			var _joinResult = ((Ordering.FullRecord[])firstSource)
-							  .Join((Details.CompactRecord[])legRecords, GetThirdSourceKey, GetThirdRecordKey, MakeThirdPair)
+			var _joinResult = ((Ordering.FullRecord[])rpssRecords)
+							  .Join((Details.CompactRecord[])sequenceReferences, GetThirdSourceKey, GetThirdRecordKey, MakeThirdPair)
 							  .Where(IsThirdMismatch)
 							  .Select(BuildFourthMessage);
 

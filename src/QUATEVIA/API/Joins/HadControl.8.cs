@@ -13,8 +13,8 @@ namespace QUATEVIA.API.Joins
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void BuildFirstJoin()
 		{	try 
-			{	var sources = (IEnumerable<Ordering.FullRecord>)firstSource;
-				var details = (IEnumerable<Details.CompactRecord>)legRecords;
+			{	var sources = (IEnumerable<Ordering.FullRecord>)rpssRecords;
+				var details = (IEnumerable<Details.CompactRecord>)sequenceReferences;
 				if(VisitShift == null)
 				{	VisitShift = new Func<Ordering.FullRecord, int>(GetFourthSourceKey); }
 				Func<Ordering.FullRecord, int> sourceKey = VisitShift;
@@ -46,13 +46,13 @@ namespace QUATEVIA.API.Joins
 
 		/// <summary>
 		/// Adds to output one message per stay and detail pair that shares the fifth key but fails
-		/// the special-slot test. It reads the same firstSource and legRecords as the first join.
+		/// the special-slot test. It reads the same rpssRecords and sequenceReferences as the first join.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private void BuildSecondJoin()
 		{	try 
-			{	var sources = (IEnumerable<Ordering.FullRecord>)firstSource;
-				var details = (IEnumerable<Details.CompactRecord>)legRecords;
+			{	var sources = (IEnumerable<Ordering.FullRecord>)rpssRecords;
+				var details = (IEnumerable<Details.CompactRecord>)sequenceReferences;
 				if(VisitQueue == null)
 				{	VisitQueue = new Func<Ordering.FullRecord, int>(GetFifthSourceKey); }
 				Func<Ordering.FullRecord, int> sourceKey = VisitQueue;
@@ -93,12 +93,12 @@ namespace QUATEVIA.API.Joins
 			catch
 			{	throw; }
 			finally 
-			{	cacheOne = null;
+			{	traRecords = null;
 				anoRecords = null;
-				cacheThree = null;
-				legRecords = null;
-				cacheFour = null;
-				firstSource = null;
+				rapssRecords = null;
+				sequenceReferences = null;
+				stayReferences = null;
+				rpssRecords = null;
 				isLoaded = false;
 				output = null; }
 		}
@@ -331,7 +331,7 @@ namespace QUATEVIA.API.Joins
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static int GetSex(Customers.SummaryRecord summary)
-		{	return summary.Total;
+		{	return summary.NOSEQ_SEJ_ENT;
 		}
 
 		/// <summary>
@@ -364,9 +364,9 @@ namespace QUATEVIA.API.Joins
 					stay.Description = joined.IK;
 					stay.Flag = joined.AVQ;
 					stay.Remark = joined.DP;
-					stay.Comment = summary.Description;
-					stay.Version = summary.Count;
-					stay.Extra = summary.Period;
+					stay.Comment = summary.NOPAT;
+					stay.Version = summary.DELAI;
+					stay.Extra = summary.CODRET;
 			return stay;
 		}
 

@@ -22,12 +22,12 @@ namespace QUATEVIA.API.Joins
         /// Flag that the caches have been filled.
         /// </summary>
         private bool isLoaded;
-        private object cacheOne;
+        private object traRecords;
         private object anoRecords;
-        private object cacheThree;
-        private object legRecords;
-        private object cacheFour;
-        private object firstSource;
+        private object rapssRecords;
+        private object sequenceReferences;
+        private object stayReferences;
+        private object rpssRecords;
         private object output;
 
         // Delegates cached on first use by the loads and the checks.

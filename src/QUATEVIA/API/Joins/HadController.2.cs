@@ -30,8 +30,8 @@ namespace QUATEVIA.API.Joins
             // nothing, and a key shared by n stays and m sequences yields n × m pairs, e.g. 2 × 3
             // = 6.
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
-                ((IEnumerable<DataRecord>)errorSink).Join(
-                    (IEnumerable<SequenceRecord>)connectionHandle,
+                ((IEnumerable<DataRecord>)rpssRecords).Join(
+                    (IEnumerable<SequenceRecord>)stayReferences,
                     accountTierKey, shipmentTierKey, joinAccountByTier);
 
             if (joinedTierFilter == null)
@@ -72,8 +72,8 @@ namespace QUATEVIA.API.Joins
             // Pairs come out in the order of the stay records, and within one stay in the order of
             // its matching sequence records.
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
-                ((IEnumerable<DataRecord>)errorSink).Join(
-                    (IEnumerable<SequenceRecord>)connectionHandle,
+                ((IEnumerable<DataRecord>)rpssRecords).Join(
+                    (IEnumerable<SequenceRecord>)stayReferences,
                     accountStatusKey, shipmentStatusKey, joinAccountByStatus);
 
             if (joinedStatusFilter == null)
@@ -106,8 +106,8 @@ namespace QUATEVIA.API.Joins
                 joinAccountByWeight = PairForTrackingCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
-                ((IEnumerable<DataRecord>)errorSink).Join(
-                    (IEnumerable<SequenceRecord>)connectionHandle,
+                ((IEnumerable<DataRecord>)rpssRecords).Join(
+                    (IEnumerable<SequenceRecord>)stayReferences,
                     accountWeightKey, shipmentWeightKey, joinAccountByWeight);
 
             if (joinedWeightFilter == null)
@@ -140,8 +140,8 @@ namespace QUATEVIA.API.Joins
                 joinAccountByPriority = PairForReceivedDateCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
-                ((IEnumerable<DataRecord>)errorSink).Join(
-                    (IEnumerable<SequenceRecord>)connectionHandle,
+                ((IEnumerable<DataRecord>)rpssRecords).Join(
+                    (IEnumerable<SequenceRecord>)stayReferences,
                     accountPriorityKey, shipmentPriorityKey, joinAccountByPriority);
 
             if (joinedPriorityFilter == null)
@@ -174,8 +174,8 @@ namespace QUATEVIA.API.Joins
                 joinAccountByCode = PairForChannelCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
-                ((IEnumerable<DataRecord>)errorSink).Join(
-                    (IEnumerable<SequenceRecord>)connectionHandle,
+                ((IEnumerable<DataRecord>)rpssRecords).Join(
+                    (IEnumerable<SequenceRecord>)stayReferences,
                     accountCodeKey, shipmentCodeKey, joinAccountByCode);
 
             if (joinedCodeFilter == null)
@@ -208,8 +208,8 @@ namespace QUATEVIA.API.Joins
                 joinAccountByZone = PairForStartDateCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
-                ((IEnumerable<DataRecord>)errorSink).Join(
-                    (IEnumerable<SequenceRecord>)connectionHandle,
+                ((IEnumerable<DataRecord>)rpssRecords).Join(
+                    (IEnumerable<SequenceRecord>)stayReferences,
                     accountZoneKey, shipmentZoneKey, joinAccountByZone);
 
             if (joinedZoneFilter == null)

@@ -21,8 +21,8 @@ namespace QUATEVIA.API.Joins
       {
         // Casts from the object fields; a field that does not hold a matching sequence throws
         // InvalidCastException here, before any join work.
-        var accounts = (IEnumerable<DataRecord>)errorSink;
-        var sequences = (IEnumerable<SequenceRecord>)connectionHandle;
+        var accounts = (IEnumerable<DataRecord>)rpssRecords;
+        var sequences = (IEnumerable<SequenceRecord>)stayReferences;
         // Delegates are created on first use and cached in fields, so later calls reuse the same
         // instances.
         if (accountChannelKey == null)
@@ -59,8 +59,8 @@ namespace QUATEVIA.API.Joins
     {
       try
       {
-        var accounts = (IEnumerable<DataRecord>)errorSink;
-        var sequences = (IEnumerable<SequenceRecord>)connectionHandle;
+        var accounts = (IEnumerable<DataRecord>)rpssRecords;
+        var sequences = (IEnumerable<SequenceRecord>)stayReferences;
         if (accountBatchKey == null)
           accountBatchKey = GetPaidDateCheckRecordKey;
         if (innerKeySelectorB == null)
@@ -90,8 +90,8 @@ namespace QUATEVIA.API.Joins
     {
       try
       {
-        var accounts = (IEnumerable<DataRecord>)errorSink;
-        var sequences = (IEnumerable<SequenceRecord>)connectionHandle;
+        var accounts = (IEnumerable<DataRecord>)rpssRecords;
+        var sequences = (IEnumerable<SequenceRecord>)stayReferences;
         if (accountGroupKey == null)
           accountGroupKey = GetEndDateCheckRecordKey;
         if (innerKeySelectorC == null)
@@ -121,8 +121,8 @@ namespace QUATEVIA.API.Joins
     {
       try
       {
-        var accounts = (IEnumerable<DataRecord>)errorSink;
-        var sequences = (IEnumerable<SequenceRecord>)connectionHandle;
+        var accounts = (IEnumerable<DataRecord>)rpssRecords;
+        var sequences = (IEnumerable<SequenceRecord>)stayReferences;
         if (accountLaneKey == null)
           accountLaneKey = GetContactDatesCheckRecordKey;
         if (innerKeySelectorD == null)
@@ -154,9 +154,9 @@ namespace QUATEVIA.API.Joins
     {
       try
       {
-        var accounts = (IEnumerable<DataRecord>)errorSink;
+        var accounts = (IEnumerable<DataRecord>)rpssRecords;
         // The fifth join pairs accounts with header records rather than sequence records.
-        var headers = (IEnumerable<HeaderRecord>)innerSourceAlt;
+        var headers = (IEnumerable<HeaderRecord>)sequenceReferences;
         if (accountSlotKey == null)
           accountSlotKey = GetHeaderCheckRecordKey;
         if (innerKeySelectorE == null)

@@ -23,7 +23,7 @@ namespace QUATEVIA.API.Joins
       int previousKey = -999;
       int cycle = -999;
 
-      DataRecord[] records = (DataRecord[])errorSink;
+      DataRecord[] records = (DataRecord[])rpssRecords;
       for (int index = 0; index < records.Length; index++)
       {
         DataRecord record = records[index];
@@ -126,8 +126,8 @@ namespace QUATEVIA.API.Joins
       // pipeline is lazy and only runs at AddRange.
       IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joined =
         Enumerable.Join<DataRecord, SequenceRecord, int, JoinedPair<DataRecord, SequenceRecord>>(
-          (IEnumerable<DataRecord>)errorSink,
-          (IEnumerable<SequenceRecord>)connectionHandle,
+          (IEnumerable<DataRecord>)rpssRecords,
+          (IEnumerable<SequenceRecord>)stayReferences,
           GetSourceSequence,
           GetOtherSequence,
           PairSourceWithOther);
@@ -145,8 +145,8 @@ namespace QUATEVIA.API.Joins
       // its own entry.
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
-          (IEnumerable<DataRecord>)errorSink,
-          (IEnumerable<HeaderRecord>)innerSourceAlt,
+          (IEnumerable<DataRecord>)rpssRecords,
+          (IEnumerable<HeaderRecord>)sequenceReferences,
           GetSourceRecordNumber,
           GetTargetEntryId,
           PairTargetEntries);
@@ -162,8 +162,8 @@ namespace QUATEVIA.API.Joins
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
-          (IEnumerable<DataRecord>)errorSink,
-          (IEnumerable<HeaderRecord>)innerSourceAlt,
+          (IEnumerable<DataRecord>)rpssRecords,
+          (IEnumerable<HeaderRecord>)sequenceReferences,
           GetSourceNumber,
           GetTargetNumber,
           PairSourceEntries);
@@ -179,8 +179,8 @@ namespace QUATEVIA.API.Joins
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
-          (IEnumerable<DataRecord>)errorSink,
-          (IEnumerable<HeaderRecord>)innerSourceAlt,
+          (IEnumerable<DataRecord>)rpssRecords,
+          (IEnumerable<HeaderRecord>)sequenceReferences,
           GetSourceKeyNumber,
           GetTargetKeyNumber,
           PairSourceTargetKeys);
@@ -196,8 +196,8 @@ namespace QUATEVIA.API.Joins
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
-          (IEnumerable<DataRecord>)errorSink,
-          (IEnumerable<HeaderRecord>)innerSourceAlt,
+          (IEnumerable<DataRecord>)rpssRecords,
+          (IEnumerable<HeaderRecord>)sequenceReferences,
           GetSourceBatch,
           GetTargetBatch,
           PairSourceBatches);
@@ -212,7 +212,7 @@ namespace QUATEVIA.API.Joins
     private void AppendIntermediateRows()
     {
       // One entry per group of records that share the four sequence identifiers.
-      IEnumerable<SejourRecord> entries = ((IEnumerable<DataRecord>)errorSink)
+      IEnumerable<SejourRecord> entries = ((IEnumerable<DataRecord>)rpssRecords)
         .GroupBy(GetDuplicateKey)
         .Select(CreateGroupCount)
         .Where(HasMultipleGroupMembers)
@@ -225,8 +225,8 @@ namespace QUATEVIA.API.Joins
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
-          (IEnumerable<DataRecord>)errorSink,
-          (IEnumerable<HeaderRecord>)innerSourceAlt,
+          (IEnumerable<DataRecord>)rpssRecords,
+          (IEnumerable<HeaderRecord>)sequenceReferences,
           GetSourceGroupNumber,
           GetTargetGroupNumber,
           PairSourceGroups);
@@ -242,8 +242,8 @@ namespace QUATEVIA.API.Joins
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
-          (IEnumerable<DataRecord>)errorSink,
-          (IEnumerable<HeaderRecord>)innerSourceAlt,
+          (IEnumerable<DataRecord>)rpssRecords,
+          (IEnumerable<HeaderRecord>)sequenceReferences,
           GetSourceOrdinal,
           GetTargetOrdinal,
           PairSourceOrdinals);

@@ -27,7 +27,7 @@ namespace QUATEVIA.API.Joins
                 swRelicat = new StreamWriter(String.Format(TextDecoder.DecodeBase64Unicode("ewAwAH0ALgBsAG8AZwAuAHQAeAB0AA=="), ResultFile), false, Encoding.GetEncoding("ISO-8859-1"));
 
                 var lstRaspa = outputRecords
-                    .Join(errorSink, GetEntryNumber, GetLineNumber, MakeRecordPair)
+                    .Join(rpssRecords, GetEntryNumber, GetLineNumber, MakeRecordPair)
                     .Where(SameFactNumber)
                     .GroupBy(BuildSeqKey, GetRecord)
                     .Select(AsGroup)
@@ -78,7 +78,7 @@ namespace QUATEVIA.API.Joins
                 fichierSortie = new StreamWriter(String.Format(TextDecoder.DecodeBase64Unicode("ewAwAH0ALgBkAGUAZgAuAHQAeAB0AA=="), RapssFile), false, Encoding.GetEncoding("ISO-8859-1"));
 
                 var lstEnrErrSeq = outputRecords
-                    .Join(retryPolicy, GetSeqEntryIndex, GetPageLevel, MakeActRecordPair)
+                    .Join(traRecords, GetSeqEntryIndex, GetPageLevel, MakeActRecordPair)
                     .Where(IsMatchingSequence)
                     .Select(BuildLineError);
 
@@ -173,7 +173,7 @@ namespace QUATEVIA.API.Joins
 
         private static int GetSummaryCount(ReportRecord record)
         {
-            return record.Code;
+            return record.NO_SEQ_ENT;
         }
 
         private static JoinedPair<ExportRow<string, string, int, int, int, string, DateTime, DateTime, string, DateTime, string, string>, ReportRecord> PairExportWithSummary(ExportRow<string, string, int, int, int, string, DateTime, DateTime, string, DateTime, string, string> row, ReportRecord summary)

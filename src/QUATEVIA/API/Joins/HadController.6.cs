@@ -20,7 +20,7 @@ namespace QUATEVIA.API.Joins
         private static bool IsSequenceMatch(JoinedPair<ExportRow<string, string, int, int, int, string, DateTime, DateTime, string, DateTime, string, string>, ReportRecord> pair) {
             // This is the join filter. A pair is kept only when the export row's combined sequence
             // number equals the report record's Status value.
-            return pair.a.NO_SEQ_SOUSEQ == pair.b.Status;
+            return pair.a.NO_SEQ_SOUSEQ == pair.b.NO_SEQ_SOUSEQ;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -34,7 +34,7 @@ namespace QUATEVIA.API.Joins
                 TotalCount = pair.a.NO_SEQ_FACT,
                 StatusCode = pair.a.NO_SEQ_SOUSEQ,
                 Comment = pair.a.IPP,
-                Note = pair.b.UPerxD9fB,
+                Note = pair.b.SEXE,
                 StartDate = pair.a.DAT_NAISS,
                 EndDate = pair.a.DAT_ENT,
                 Reference = pair.a.MODENT_PROV,
@@ -53,7 +53,7 @@ namespace QUATEVIA.API.Joins
         private static CompositeKey<int, string> MakeModeKey(ReportRecord record) {
             // The group key is the entry code plus the sequence text, so sub-sequences are grouped
             // per sequence within one entry.
-            return new CompositeKey<int, string>(record.Code, (string)record.Date);
+            return new CompositeKey<int, string>(record.NO_SEQ_ENT, (string)record.NO_SEQ);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -75,7 +75,7 @@ namespace QUATEVIA.API.Joins
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static int GetAdmissionCode(ReportRecord record) {
-            return record.Code;
+            return record.NO_SEQ_ENT;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -93,14 +93,14 @@ namespace QUATEVIA.API.Joins
             // Keeps only the records whose sub-sequence text equals the group's maximum, which is
             // the last sub-sequence of each sequence. If several records share that maximum, all
             // of them pass and each yields a summary row.
-            return (string)pair.a.Date == pair.b.NO_SEQ && (string)pair.a.Reference == pair.b.SOUSEQ_MAX;
+            return (string)pair.a.NO_SEQ == pair.b.NO_SEQ && (string)pair.a.NO_SOUS_SEQ == pair.b.SOUSEQ_MAX;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static DetailRecord<int, string, int, string, string, string, string, string> CreateSummaryRow(JoinedPair<ReportRecord, GroupSummary<int, string, string>> pair) {
             // The arguments map by position to the detail record's members. NO_SEQ_SOUSEQ is taken
             // from Status and is used by the sub-stay join.
-            return new DetailRecord<int, string, int, string, string, string, string, string>(pair.a.Code, (string)pair.a.Date, pair.a.Status, (string)pair.a.Label, (string)pair.a.Region, (string)pair.a.Branch, (string)pair.a.Owner, (string)pair.a.Comment);
+            return new DetailRecord<int, string, int, string, string, string, string, string>(pair.a.NO_SEQ_ENT, (string)pair.a.NO_SEQ, pair.a.NO_SEQ_SOUSEQ, (string)pair.a.MPP, (string)pair.a.MPA, (string)pair.a.IK, (string)pair.a.AVQ, (string)pair.a.DP);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -146,7 +146,7 @@ namespace QUATEVIA.API.Joins
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetDestinationText(ReportRecord record) {
-            return (string)record.Reference;
+            return (string)record.NO_SOUS_SEQ;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -156,7 +156,7 @@ namespace QUATEVIA.API.Joins
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static int GetEntryCode(ReportRecord record) {
-            return record.Code;
+            return record.NO_SEQ_ENT;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -168,14 +168,14 @@ namespace QUATEVIA.API.Joins
         private static bool IsStayMatch(JoinedPair<PageRecord, ReportRecord> pair) {
             // This is the mirror of the stay join: the sub-stay's Checksum must equal the stay's
             // Status.
-            return pair.a.Checksum == pair.b.Status;
+            return pair.a.Checksum == pair.b.NO_SEQ_SOUSEQ;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> CreateExportRow(JoinedPair<PageRecord, ReportRecord> pair) {
             // The constructor arguments are positional. Reordering them shifts every field that
             // CreatePatientStayRecord later reads by name.
-            return new DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string>((string)pair.a.RecordId, (string)pair.a.Code, pair.a.Level, pair.a.Amount, (string)pair.a.Category, (string)pair.a.Status, pair.a.Checksum, (string)pair.a.Label, (string)pair.b.UPerxD9fB, pair.a.CreatedOn, pair.a.ValidFrom, (string)pair.a.Suffix, pair.a.ValidTo, (string)pair.a.Destination, pair.a.OpeningDate, pair.a.ClosingDate, pair.a.BeginDate, pair.a.FinishDate, (string)pair.a.Flag, (string)pair.b.Label, (string)pair.b.Region, (string)pair.b.Branch, (string)pair.b.Owner, (string)pair.b.Comment);
+            return new DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string>((string)pair.a.RecordId, (string)pair.a.Code, pair.a.Level, pair.a.Amount, (string)pair.a.Category, (string)pair.a.Status, pair.a.Checksum, (string)pair.a.Label, (string)pair.b.SEXE, pair.a.CreatedOn, pair.a.ValidFrom, (string)pair.a.Suffix, pair.a.ValidTo, (string)pair.a.Destination, pair.a.OpeningDate, pair.a.ClosingDate, pair.a.BeginDate, pair.a.FinishDate, (string)pair.a.Flag, (string)pair.b.MPP, (string)pair.b.MPA, (string)pair.b.IK, (string)pair.b.AVQ, (string)pair.b.DP);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -185,7 +185,7 @@ namespace QUATEVIA.API.Joins
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static int GetPatientProvenance(SummaryRecord summary) {
-            return summary.Total;
+            return summary.NOSEQ_SEJ_ENT;
         }
 
         /// <summary>
@@ -219,9 +219,9 @@ namespace QUATEVIA.API.Joins
                 Tax = row.IK,
                 Discount = row.AVQ,
                 Subtotal = row.DP,
-                Memo = summary.Description,
-                ImVal5CGC = summary.Count,
-                Extra = summary.Period
+                Memo = summary.NOPAT,
+                DELAI = summary.DELAI,
+                Extra = summary.CODRET
             };
         }
 

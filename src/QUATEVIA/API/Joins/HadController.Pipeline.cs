@@ -59,14 +59,14 @@ namespace QUATEVIA.API.Joins
                 return;
 
             // ЧТЕНИЕ ФАЙЛОВ
-            if (retryPolicy == null)
+            if (traRecords == null)
             {
                 var traLines = (IEnumerable<string>)ReadAllLinesWithEncoding(TraFile, GetDefaultEncoding());
                 if (parseRow == null)
                     parseRow = ParseSubStay;
                 // OfType drops lines whose parse result is null or not a PageRecord, so malformed
                 // lines vanish silently rather than failing the run.
-                retryPolicy = traLines.Select(parseRow).OfType<PageRecord>().ToArray();
+                traRecords = traLines.Select(parseRow).OfType<PageRecord>().ToArray();
             }
             if (anoRecords == null)
             {
@@ -75,21 +75,21 @@ namespace QUATEVIA.API.Joins
                     anoLineParser = ParsePatientStay;
                 anoRecords = anoLines.Select(anoLineParser).OfType<SummaryRecord>().ToArray();
             }
-            if (auditLog == null)
+            if (rapssRecords == null)
             {
                 var rapssLines = (IEnumerable<string>)ReadAllLinesWithEncoding(RapssFile, GetDefaultEncoding());
                 if (parseOrderLine == null)
                     parseOrderLine = ParseStay;
-                auditLog = rapssLines.Select(parseOrderLine).OfType<ReportRecord>().ToArray();
+                rapssRecords = rapssLines.Select(parseOrderLine).OfType<ReportRecord>().ToArray();
             }
 
             // These three stages run in this order because each builds a field that later stages
             // read; a stage is skipped when its output field already exists.
-            if (connectionHandle == null)
+            if (stayReferences == null)
                 ProcessRecords();
-            if (innerSourceAlt == null)
+            if (sequenceReferences == null)
                 MatchEpisodes();
-            if (errorSink == null)
+            if (rpssRecords == null)
                 SortRecords();
 
             // The output list is created here, before any stage appends to it; ReadLegacyRecords
@@ -166,7 +166,7 @@ namespace QUATEVIA.API.Joins
 
         private void AppendPrimaryRecords()
         {
-            var stays = ((IEnumerable<DataRecord>)errorSink).Where(p => HasOpenEndSequence(p));
+            var stays = ((IEnumerable<DataRecord>)rpssRecords).Where(p => HasOpenEndSequence(p));
             if (itemToRecord == null)
                 itemToRecord = BuildEntryState;
             var records = stays.Select(itemToRecord);
@@ -175,7 +175,7 @@ namespace QUATEVIA.API.Joins
         }
         private void AppendSecondaryRecords()
         {
-            var stays = ((IEnumerable<DataRecord>)errorSink).Where(p => HasOpenEndSubSequence(p));
+            var stays = ((IEnumerable<DataRecord>)rpssRecords).Where(p => HasOpenEndSubSequence(p));
             if (itemSelector == null)
                 itemSelector = BuildExitState;
             var records = stays.Select(itemSelector);
@@ -192,8 +192,8 @@ namespace QUATEVIA.API.Joins
                 joinAccountWithShipment = PairStayWithRecord;
             // Join is an inner join: stays whose entry date has no matching sequence record
             // produce nothing here, and a key matching several records yields one pair per match.
-            var joined = ((IEnumerable<DataRecord>)errorSink).Join(
-                (IEnumerable<SequenceRecord>)connectionHandle,
+            var joined = ((IEnumerable<DataRecord>)rpssRecords).Join(
+                (IEnumerable<SequenceRecord>)stayReferences,
                 accountSequenceKey,
                 lookupKey,
                 joinAccountWithShipment);
@@ -218,8 +218,8 @@ namespace QUATEVIA.API.Joins
                 joinAccountByRegion = PairStayWithRecordDate;
             // Same inner join as above but keyed on entry code, keeping only pairs whose entry
             // mode differs.
-            var joined = ((IEnumerable<DataRecord>)errorSink).Join(
-                (IEnumerable<SequenceRecord>)connectionHandle,
+            var joined = ((IEnumerable<DataRecord>)rpssRecords).Join(
+                (IEnumerable<SequenceRecord>)stayReferences,
                 accountRegionKey,
                 lookupKeyOf,
                 joinAccountByRegion);

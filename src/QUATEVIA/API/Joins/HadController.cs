@@ -13,12 +13,12 @@ namespace QUATEVIA.API.Joins
         /// Set once RunPipeline has filled the caches, cleared when Process lets them go.
         /// </summary>
         private bool isDirty;
-        private Reporting.PageRecord[] retryPolicy;
+        private Reporting.PageRecord[] traRecords;
         private Customers.SummaryRecord[] anoRecords;
-        private Orders.ReportRecord[] auditLog;
-        private Inner.SequenceRecord[] connectionHandle;
-        private Billing.HeaderRecord[] innerSourceAlt;
-        private Accounts.DataRecord[] errorSink;
+        private Orders.ReportRecord[] rapssRecords;
+        private Inner.SequenceRecord[] stayReferences;
+        private Billing.HeaderRecord[] sequenceReferences;
+        private Accounts.DataRecord[] rpssRecords;
         private List<Finance.SejourRecord> outputRecords;
 
         // Delegates cached on first use by the stages.
@@ -104,12 +104,12 @@ namespace QUATEVIA.API.Joins
             }
             finally
             {
-                retryPolicy = null;
+                traRecords = null;
                 anoRecords = null;
-                auditLog = null;
-                connectionHandle = null;
-                innerSourceAlt = null;
-                errorSink = null;
+                rapssRecords = null;
+                stayReferences = null;
+                sequenceReferences = null;
+                rpssRecords = null;
                 outputRecords = null;
                 isDirty = false;
             }
@@ -124,23 +124,23 @@ namespace QUATEVIA.API.Joins
         {
             // Reduces each sequence group to a single maximum so that the join below tests each
             // record against its own group maximum.
-            var ranges = retryPolicy
+            var ranges = traRecords
                 .GroupBy(GetSequenceValue)
                 .Select(MaxSequenceByKey);
 
-            var exportRows = retryPolicy
+            var exportRows = traRecords
                 .Join(ranges, GetRecordSequence, GetEntryNumber, PairWithRange)
                 .Where(IsSousSeqMax)
                 .Select(ToExportRow);
 
             var entries = exportRows
-                .Join(auditLog, GetExportEntry, GetSummaryCount, PairExportWithSummary)
+                .Join(rapssRecords, GetExportEntry, GetSummaryCount, PairExportWithSummary)
                 .Where(IsSequenceMatch)
                 .Select(CreateEntryRecord);
 
             // ToArray forces the deferred query to run now; until then none of the joins above is
             // evaluated.
-            connectionHandle = entries.ToArray();
+            stayReferences = entries.ToArray();
         }
 
         /// <summary>
@@ -149,27 +149,27 @@ namespace QUATEVIA.API.Joins
         /// </summary>
         private void MatchEpisodes()
         {
-            var groups = auditLog
+            var groups = rapssRecords
                 .GroupBy(MakeModeKey)
                 .Select(BuildGroupSummary);
 
-            var summaries = auditLog
+            var summaries = rapssRecords
                 .Join(groups, GetAdmissionCode, GetGroupSequenceNumber, PairWithGroup)
                 .Where(IsSameDestination)
                 .Select(CreateSummaryRow);
 
             var subStays = summaries
-                .Join(retryPolicy, GetSummarySequenceNumber, GetSubStayDuration, PairWithSubStay)
+                .Join(traRecords, GetSummarySequenceNumber, GetSubStayDuration, PairWithSubStay)
                 .Where(IsSubStaySequenceMatch)
                 .Select(CreateSubStayRecord);
 
-            innerSourceAlt = subStays.ToArray();
+            sequenceReferences = subStays.ToArray();
         }
 
         private void SortRecords()
         {
-            var exportRows = retryPolicy
-                .Join(auditLog, GetSubStayDays, GetEntryCode, PairSubStayWithStay)
+            var exportRows = traRecords
+                .Join(rapssRecords, GetSubStayDays, GetEntryCode, PairSubStayWithStay)
                 .Where(IsStayMatch)
                 .Select(CreateExportRow);
 
@@ -178,7 +178,7 @@ namespace QUATEVIA.API.Joins
             var records = exportRows
                 .Join(anoRecords, GetExportSequenceNumber, GetPatientProvenance, CreatePatientStayRecord);
 
-            errorSink = records
+            rpssRecords = records
                 .OrderBy(GetStayEntrySequence)
                 .ThenBy(GetStayEntryMode)
                 .ToArray();
