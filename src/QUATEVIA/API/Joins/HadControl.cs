@@ -1,57 +1,92 @@
-using System;
 using System.Linq;
-using Trailer = TrailerRecordLayout.TrailerRecord;
 
 namespace QUATEVIA.API.Joins
 {
+    /// <summary>
+    /// Gestion du fichier ExDg
+    /// </summary>
     public partial class HadControl : IHadController
     {
+        public string Finess { get; set; }
+        public int Period { get; set; }
+        public int Year { get; set; }
+        public bool IsInitialized { get; set; }
+        #region Fichiers
         /// <summary>
-        /// Cached state is held as object, so each read must cast back to the type it was stored
-        /// with; a wrong cast fails at run time.
+        /// Fichier Rapss
         /// </summary>
-        private object cachedRecords;
-        private int recordCount;
-        private int rowCount;
-        private object cachedRows;
-        private object cachedDetails;
-        private object cachedLookups;
-        private object cachedVisits;
-        private object cachedItems;
+        public string RapssFile { get; set; }
         /// <summary>
-        /// Flag that the caches have been filled.
+        /// Fichier Tra
         /// </summary>
-        private bool isLoaded;
-        private object traRecords;
-        private object anoRecords;
-        private object rapssRecords;
-        private object sequenceReferences;
-        private object stayReferences;
-        private object rpssRecords;
-        private object output;
+        public string TraFile { get; set; }
+        /// <summary>
+        /// Fichier Ano
+        /// </summary>
+        public string AnoFile { get; set; }
+        public string LegFile { get; set; }
+        public string ResultFile { get; set; }
+        #endregion
 
-        // Delegates cached on first use by the loads and the checks.
-        private static Func<string, LegLine<string, string[]>> LegLineSelector;
-        private static Func<string, Entries.BatchRecord> ToRecord;
-        private static Func<string, Customers.SummaryRecord> AnoRecordSelector;
-        private static Func<string, Records.ExtendedRecord> RapssRecordSelector;
-        private static Func<Entries.BatchRecord, int> RecordGroupRank;
-        private static Func<Records.ExtendedRecord, string> RowLabel;
-        private static Func<Trailer, int> AdmissionWeight;
-        private static Func<Ordering.FullRecord, int> CodeRecordKeySelector, VisitShift, VisitQueue;
-        private static Func<Trailer, Ordering.FullRecord, JoinedPair<Trailer, Ordering.FullRecord>> JoinResultSelector;
-        private static Func<JoinedPair<Trailer, Ordering.FullRecord>, bool> HasMatchFilter;
-        private static Func<JoinedPair<Trailer, Ordering.FullRecord>, Composite<int, int, string, string, string>> AdmissionGroupKey;
-        private static Func<JoinedPair<Trailer, Ordering.FullRecord>, Trailer> AdmissionFromJoin;
-        private static Func<IGrouping<Composite<int, int, string, string, string>, Trailer>, IGrouping<Composite<int, int, string, string, string>, Trailer>> AdmissionGroupPick;
-        private static Func<IGrouping<Composite<int, int, string, string, string>, Trailer>, int> AdmissionGroupCount;
-        private static Func<IGrouping<Composite<int, int, string, string, string>, Trailer>, string> AdmissionGroupLabel, AdmissionGroupName;
-        private static Func<Trailer, string> AdmissionCode, AdmissionTitle;
-        private static Func<Trailer, CodeBox<string>> AdmissionOption;
-        private static Func<CodeBox<string>, string> AdmissionOptionValue;
-        private static Func<Details.CompactRecord, int> DetailShift, DetailQueue;
-        private static Func<Ordering.FullRecord, Details.CompactRecord, JoinedPair<Ordering.FullRecord, Details.CompactRecord>> VisitDetailShift, VisitDetailQueue;
-        private static Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, bool> VisitDetailShiftMatch, VisitDetailQueueMatch;
-        private static Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, Trailer> VisitDetailShiftAdmission, VisitDetailQueueAdmission;
+        #region Méthodes privées
+        private void AlimenteLignes()
+        {
+            // Séquence maximale par fin de sous-séquence
+            var groupes = ((Entries.BatchRecord[])this.traRecords).GroupBy(GetSubSequenceEnd).Select(BuildMaxSequenceGroup);
+
+            // Each record is paired with its group's maximum, then the filter keeps only records
+            // that match it, so a group can yield several records if they tie.
+            var fusions = ((Entries.BatchRecord[])this.traRecords)
+                .Join(groupes, GetSubSequenceEndValue, GetPairFirst, PairWithMaxSequence)
+                .Where(MatchesMaxSequence)
+                .Select(ToMergedRecord);
+
+            var lignes = fusions
+                .Join((Records.ExtendedRecord[])this.rapssRecords, GetMergedRecordFirst, GetDestinationCode, PairMergedWithSubStay)
+                .Where(MatchesMergedSequence)
+                .Select(MapToExportRow);
+
+            // The query is deferred until ToArray, so traRecords and rapssRecords are read here, and
+            // stayReferences holds a snapshot.
+            this.stayReferences = lignes.ToArray();
+        }
+
+        private void AlimenteLeg()
+        {
+            // Grouping on a key pair gives one bound per group; the later filter keeps only
+            // records inside those bounds.
+            var groupes = ((Records.ExtendedRecord[])this.rapssRecords).GroupBy(ToKeyPair).Select(BuildMaxTextGroup);
+
+            var details = ((Records.ExtendedRecord[])this.rapssRecords)
+                .Join(groupes, GetCodeValue, GetGroupCode, PairWithGroup)
+                .Where(MatchesGroupBounds)
+                .Select(ToWideRecord);
+
+            var lignes = details
+                .Join((Entries.BatchRecord[])this.traRecords, GetWideRecordCode, GetSubSequenceEndCode, PairWideWithSequence)
+                .Where(MatchesWideSequence)
+                .Select(MapToSequenceRow);
+
+            // Only details with a matching traRecords sequence reach sequenceReferences.
+            this.sequenceReferences = lignes.ToArray();
+        }
+
+        private void AlimenteExDg()
+        {
+            // Alimente le tableau VenueExDg
+            var venues = ((Entries.BatchRecord[])this.traRecords)
+                .Join((Records.ExtendedRecord[])this.rapssRecords, GetSubSequenceEndIndex, GetDestinationIndex, PairSequenceWithRecord)
+                .Where(MatchesRecordStart)
+                .Select(ToJoinedRecord);
+
+            // Inner join: a joined record with no matching patient summary produces no stay and is
+            // dropped.
+            var sejours = venues.Join((Customers.SummaryRecord[])this.anoRecords, GetJoinedRecordCode, GetSex, MapToStayRecord);
+
+            // Sorted by stay code, then record year, so consumers of rpssRecords can rely on that
+            // order.
+            this.rpssRecords = sejours.OrderBy(GetStayCode).ThenBy(GetRecordYear).ToArray();
+        }
+        #endregion
     }
 }
