@@ -190,16 +190,6 @@ namespace QUATEVIA.API.Joins
             return message;
         }
 
-        internal static bool AlwaysTrue()
-        {
-            return true;
-        }
-
-        internal static bool AlwaysFalse()
-        {
-            return false;
-        }
-
         internal static object GetDefaultEncoding()
         {
             // On .NET Framework this is the system ANSI code page, so reading the same file on

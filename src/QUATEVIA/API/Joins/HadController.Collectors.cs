@@ -44,8 +44,7 @@ namespace QUATEVIA.API.Joins
 
         // The append order follows the order the collectors are called; records from each join
         // keep account order.
-        if (AlwaysTrueFlag())
-          ((List<SejourRecord>)outputRecords).AddRange(records);
+        ((List<SejourRecord>)outputRecords).AddRange(records);
       }
       catch
       {
@@ -76,8 +75,7 @@ namespace QUATEVIA.API.Joins
           selectProjectorB = CreatePaidDateAnomaly;
         var records = filtered.Select(selectProjectorB);
 
-        if (AlwaysTrueFlag())
-          ((List<SejourRecord>)outputRecords).AddRange(records);
+        ((List<SejourRecord>)outputRecords).AddRange(records);
       }
       catch
       {
@@ -107,8 +105,7 @@ namespace QUATEVIA.API.Joins
           selectProjectorC = CreateEndDateAnomaly;
         var records = filtered.Select(selectProjectorC);
 
-        if (AlwaysTrueFlag())
-          ((List<SejourRecord>)outputRecords).AddRange(records);
+        ((List<SejourRecord>)outputRecords).AddRange(records);
       }
       catch
       {
@@ -138,10 +135,7 @@ namespace QUATEVIA.API.Joins
           selectProjectorD = CreateContactDatesAnomaly;
         var records = filtered.Select(selectProjectorD);
 
-        // Negated test on the opposite flag; the append still takes place when the flag reports
-        // false.
-        if (!AlwaysFalseFlag())
-          ((List<SejourRecord>)outputRecords).AddRange(records);
+        ((List<SejourRecord>)outputRecords).AddRange(records);
       }
       catch
       {
@@ -172,8 +166,7 @@ namespace QUATEVIA.API.Joins
           selectProjectorE = BuildSourceSummary;
         var records = filtered.Select(selectProjectorE);
 
-        if (AlwaysTrueFlag())
-          ((List<SejourRecord>)outputRecords).AddRange(records);
+        ((List<SejourRecord>)outputRecords).AddRange(records);
       }
       catch
       {

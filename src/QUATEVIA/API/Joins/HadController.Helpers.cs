@@ -183,16 +183,6 @@ namespace QUATEVIA.API.Joins
             return boxed.NO_LIG;
         }
 
-        internal static bool AlwaysTrueFlag()
-        {
-            return true;
-        }
-
-        internal static bool AlwaysFalseFlag()
-        {
-            return false;
-        }
-
         /// <summary>
         /// Returns the system's current ANSI code page. How a file is decoded therefore depends on
         /// the machine's regional settings.

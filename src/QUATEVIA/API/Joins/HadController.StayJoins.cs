@@ -29,7 +29,7 @@ namespace QUATEVIA.API.Joins
             // An inner equi-join: a stay record with no sequence record of the same key yields
             // nothing, and a key shared by n stays and m sequences yields n × m pairs, e.g. 2 × 3
             // = 6.
-            IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
+            IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
                 ((IEnumerable<DataRecord>)rpssRecords).Join(
                     (IEnumerable<SequenceRecord>)stayReferences,
                     accountTierKey, shipmentTierKey, joinAccountByTier);
@@ -38,22 +38,18 @@ namespace QUATEVIA.API.Joins
                 joinedTierFilter = SupplierDiffersFromNote;
             // Where and Select are deferred, so the join, the filter and the conversion all run
             // only when AddRange below enumerates the result.
-            var revise01 = allUseless.Where(joinedTierFilter);
+            var failingPairs = joinedPairs.Where(joinedTierFilter);
 
             if (toLedgerFromTier == null)
                 toLedgerFromTier = CreateSupplierAnomaly;
             // Each pair kept by the filter becomes exactly one stay entry, so the entries appended
             // equal the filtered pairs in count and order.
-            var tobeChanged = revise01.Select(toLedgerFromTier);
+            var anomalies = failingPairs.Select(toLedgerFromTier);
 
-            bool flag = AlwaysFalseFlag();
             // The join runs here, and its results are appended after any entries already in the
             // list. Nothing is cleared, so calling a step twice adds its entries twice.
-            if (AlwaysTrueFlag())
-            {
-                ((List<SejourRecord>)outputRecords)
-                    .AddRange(tobeChanged);
-            }
+            ((List<SejourRecord>)outputRecords)
+                .AddRange(anomalies);
         }
 
         /// <summary>
@@ -71,25 +67,21 @@ namespace QUATEVIA.API.Joins
 
             // Pairs come out in the order of the stay records, and within one stay in the order of
             // its matching sequence records.
-            IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
+            IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
                 ((IEnumerable<DataRecord>)rpssRecords).Join(
                     (IEnumerable<SequenceRecord>)stayReferences,
                     accountStatusKey, shipmentStatusKey, joinAccountByStatus);
 
             if (joinedStatusFilter == null)
                 joinedStatusFilter = ShipDateDiffersFromEndDate;
-            var revise01 = allUseless.Where(joinedStatusFilter);
+            var failingPairs = joinedPairs.Where(joinedStatusFilter);
 
             if (toLedgerFromStatus == null)
                 toLedgerFromStatus = CreateShipDateAnomaly;
-            var tobeChanged = revise01.Select(toLedgerFromStatus);
+            var anomalies = failingPairs.Select(toLedgerFromStatus);
 
-            bool flag = AlwaysTrueFlag();
-            if (!(AlwaysFalseFlag()))
-            {
-                ((List<SejourRecord>)outputRecords)
-                    .AddRange(tobeChanged);
-            }
+            ((List<SejourRecord>)outputRecords)
+                .AddRange(anomalies);
         }
 
         /// <summary>
@@ -105,25 +97,21 @@ namespace QUATEVIA.API.Joins
             if (joinAccountByWeight == null)
                 joinAccountByWeight = PairForTrackingCheck;
 
-            IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
+            IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
                 ((IEnumerable<DataRecord>)rpssRecords).Join(
                     (IEnumerable<SequenceRecord>)stayReferences,
                     accountWeightKey, shipmentWeightKey, joinAccountByWeight);
 
             if (joinedWeightFilter == null)
                 joinedWeightFilter = TrackingDiffersFromReference;
-            var revise01 = allUseless.Where(joinedWeightFilter);
+            var failingPairs = joinedPairs.Where(joinedWeightFilter);
 
             if (toLedgerFromWeight == null)
                 toLedgerFromWeight = CreateTrackingAnomaly;
-            var tobeChanged = revise01.Select(toLedgerFromWeight);
+            var anomalies = failingPairs.Select(toLedgerFromWeight);
 
-            bool flag = AlwaysFalseFlag();
-            if (AlwaysTrueFlag())
-            {
-                ((List<SejourRecord>)outputRecords)
-                    .AddRange(tobeChanged);
-            }
+            ((List<SejourRecord>)outputRecords)
+                .AddRange(anomalies);
         }
 
         /// <summary>
@@ -139,25 +127,21 @@ namespace QUATEVIA.API.Joins
             if (joinAccountByPriority == null)
                 joinAccountByPriority = PairForReceivedDateCheck;
 
-            IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
+            IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
                 ((IEnumerable<DataRecord>)rpssRecords).Join(
                     (IEnumerable<SequenceRecord>)stayReferences,
                     accountPriorityKey, shipmentPriorityKey, joinAccountByPriority);
 
             if (joinedPriorityFilter == null)
                 joinedPriorityFilter = ReceivedDateDiffersFromExitDate;
-            var revise01 = allUseless.Where(joinedPriorityFilter);
+            var failingPairs = joinedPairs.Where(joinedPriorityFilter);
 
             if (toLedgerFromPriority == null)
                 toLedgerFromPriority = CreateReceivedDateAnomaly;
-            var tobeChanged = revise01.Select(toLedgerFromPriority);
+            var anomalies = failingPairs.Select(toLedgerFromPriority);
 
-            if (AlwaysTrueFlag())
-            {
-                AlwaysFalseFlag();
-                ((List<SejourRecord>)outputRecords)
-                    .AddRange(tobeChanged);
-            }
+            ((List<SejourRecord>)outputRecords)
+                .AddRange(anomalies);
         }
 
         /// <summary>
@@ -173,24 +157,21 @@ namespace QUATEVIA.API.Joins
             if (joinAccountByCode == null)
                 joinAccountByCode = PairForChannelCheck;
 
-            IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
+            IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
                 ((IEnumerable<DataRecord>)rpssRecords).Join(
                     (IEnumerable<SequenceRecord>)stayReferences,
                     accountCodeKey, shipmentCodeKey, joinAccountByCode);
 
             if (joinedCodeFilter == null)
                 joinedCodeFilter = ChannelDiffersFromDestination;
-            var revise01 = allUseless.Where(joinedCodeFilter);
+            var failingPairs = joinedPairs.Where(joinedCodeFilter);
 
             if (toLedgerFromCode == null)
                 toLedgerFromCode = CreateChannelAnomaly;
-            var tobeChanged = revise01.Select(toLedgerFromCode);
+            var anomalies = failingPairs.Select(toLedgerFromCode);
 
-            if (AlwaysTrueFlag())
-            {
-                ((List<SejourRecord>)outputRecords)
-                    .AddRange(tobeChanged);
-            }
+            ((List<SejourRecord>)outputRecords)
+                .AddRange(anomalies);
         }
 
         /// <summary>
@@ -207,25 +188,21 @@ namespace QUATEVIA.API.Joins
             if (joinAccountByZone == null)
                 joinAccountByZone = PairForStartDateCheck;
 
-            IEnumerable<JoinedPair<DataRecord, SequenceRecord>> allUseless =
+            IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
                 ((IEnumerable<DataRecord>)rpssRecords).Join(
                     (IEnumerable<SequenceRecord>)stayReferences,
                     accountZoneKey, shipmentZoneKey, joinAccountByZone);
 
             if (joinedZoneFilter == null)
                 joinedZoneFilter = StartDateDiffersFromShipDate;
-            var revise01 = allUseless.Where(joinedZoneFilter);
+            var failingPairs = joinedPairs.Where(joinedZoneFilter);
 
             if (toLedgerFromZone == null)
                 toLedgerFromZone = CreateStartDateAnomaly;
-            var tobeChanged = revise01.Select(toLedgerFromZone);
+            var anomalies = failingPairs.Select(toLedgerFromZone);
 
-            bool flag = AlwaysFalseFlag();
-            if (AlwaysTrueFlag())
-            {
-                ((List<SejourRecord>)outputRecords)
-                    .AddRange(tobeChanged);
-            }
+            ((List<SejourRecord>)outputRecords)
+                .AddRange(anomalies);
         }
     }
 }
