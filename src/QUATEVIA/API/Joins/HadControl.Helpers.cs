@@ -339,9 +339,9 @@ namespace QUATEVIA.API.Joins
             return Records.ExtendedRecord.ParseExtended((string)line);
         }
 
-        internal static DateTime GetPeriodEnd(int year, int month)
+        internal static DateTime GetPeriodEnd(int period, int year)
         {
-            return QUATEVIA.API.PP.COMMUN.Utils.LastDayOfPeriod(year, month);
+            return QUATEVIA.API.PP.COMMUN.Utils.LastDayOfPeriod(period, year);
         }
 
         internal static bool IsAfter(DateTime first, DateTime second)

@@ -324,9 +324,9 @@ namespace QUATEVIA.API.Joins
         /// Delegates to Utils for the last day of the given period in that year. The R803 and R804
         /// checks compare dates against this value.
         /// </summary>
-        internal static DateTime GetLastDayOfPeriod(int year, int period)
+        internal static DateTime GetLastDayOfPeriod(int period, int year)
         {
-            return Utils.LastDayOfPeriod(year, period);
+            return Utils.LastDayOfPeriod(period, year);
         }
 
         internal static bool IsAfter(DateTime first, DateTime second)
