@@ -23,7 +23,7 @@ namespace QUATEVIA.API.Joins
       int previousKey = -999;
       int cycle = -999;
 
-      DataRecord[] records = (DataRecord[])rpssRecords;
+      DataRecord[] records = rpssRecords;
       for (int index = 0; index < records.Length; index++)
       {
         DataRecord record = records[index];
@@ -117,7 +117,7 @@ namespace QUATEVIA.API.Joins
       entry.SeqNumber = source.Description;
       entry.SousSeqNumber = source.Location;
       entry.EventCode = TextDecoder.DecodeBase64Unicode(encodedCode);
-      ((List<SejourRecord>)outputRecords).Add(entry);
+      outputRecords.Add(entry);
     }
 
     private void AddMatchedRecordsFirst()
@@ -126,8 +126,8 @@ namespace QUATEVIA.API.Joins
       // pipeline is lazy and only runs at AddRange.
       IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joined =
         Enumerable.Join<DataRecord, SequenceRecord, int, JoinedPair<DataRecord, SequenceRecord>>(
-          (IEnumerable<DataRecord>)rpssRecords,
-          (IEnumerable<SequenceRecord>)stayReferences,
+          rpssRecords,
+          stayReferences,
           GetSourceSequence,
           GetOtherSequence,
           PairSourceWithOther);
@@ -136,7 +136,7 @@ namespace QUATEVIA.API.Joins
       IEnumerable<SejourRecord> entries =
         Enumerable.Select<JoinedPair<DataRecord, SequenceRecord>, SejourRecord>(filtered, BuildBlankOtherSummary);
 
-      ((List<SejourRecord>)outputRecords).AddRange(entries);
+      outputRecords.AddRange(entries);
     }
 
     private void AddMatchedRecordsSecond()
@@ -145,8 +145,8 @@ namespace QUATEVIA.API.Joins
       // its own entry.
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
-          (IEnumerable<DataRecord>)rpssRecords,
-          (IEnumerable<HeaderRecord>)sequenceReferences,
+          rpssRecords,
+          sequenceReferences,
           GetSourceRecordNumber,
           GetTargetEntryId,
           PairTargetEntries);
@@ -155,15 +155,15 @@ namespace QUATEVIA.API.Joins
       IEnumerable<SejourRecord> entries =
         Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildTotalSummary);
 
-      ((List<SejourRecord>)outputRecords).AddRange(entries);
+      outputRecords.AddRange(entries);
     }
 
     private void AddMatchedRecordsThird()
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
-          (IEnumerable<DataRecord>)rpssRecords,
-          (IEnumerable<HeaderRecord>)sequenceReferences,
+          rpssRecords,
+          sequenceReferences,
           GetSourceNumber,
           GetTargetNumber,
           PairSourceEntries);
@@ -172,15 +172,15 @@ namespace QUATEVIA.API.Joins
       IEnumerable<SejourRecord> entries =
         Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildExpirySummary);
 
-      ((List<SejourRecord>)outputRecords).AddRange(entries);
+      outputRecords.AddRange(entries);
     }
 
     private void AddMatchedRecordsFourth()
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
-          (IEnumerable<DataRecord>)rpssRecords,
-          (IEnumerable<HeaderRecord>)sequenceReferences,
+          rpssRecords,
+          sequenceReferences,
           GetSourceKeyNumber,
           GetTargetKeyNumber,
           PairSourceTargetKeys);
@@ -189,15 +189,15 @@ namespace QUATEVIA.API.Joins
       IEnumerable<SejourRecord> entries =
         Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildCategorySummary);
 
-      ((List<SejourRecord>)outputRecords).AddRange(entries);
+      outputRecords.AddRange(entries);
     }
 
     private void AddMatchedRecordsFifth()
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
-          (IEnumerable<DataRecord>)rpssRecords,
-          (IEnumerable<HeaderRecord>)sequenceReferences,
+          rpssRecords,
+          sequenceReferences,
           GetSourceBatch,
           GetTargetBatch,
           PairSourceBatches);
@@ -206,27 +206,27 @@ namespace QUATEVIA.API.Joins
       IEnumerable<SejourRecord> entries =
         Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildStatusSummary);
 
-      ((List<SejourRecord>)outputRecords).AddRange(entries);
+      outputRecords.AddRange(entries);
     }
 
     private void AppendIntermediateRows()
     {
       // One entry per group of records that share the four sequence identifiers.
-      IEnumerable<SejourRecord> entries = ((IEnumerable<DataRecord>)rpssRecords)
+      IEnumerable<SejourRecord> entries = rpssRecords
         .GroupBy(GetDuplicateKey)
         .Select(CreateGroupCount)
         .Where(HasMultipleGroupMembers)
         .Select(BuildDuplicateSummary);
 
-      ((List<SejourRecord>)outputRecords).AddRange(entries);
+      outputRecords.AddRange(entries);
     }
 
     private void AppendJoinedSourceRows()
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
-          (IEnumerable<DataRecord>)rpssRecords,
-          (IEnumerable<HeaderRecord>)sequenceReferences,
+          rpssRecords,
+          sequenceReferences,
           GetSourceGroupNumber,
           GetTargetGroupNumber,
           PairSourceGroups);
@@ -235,15 +235,15 @@ namespace QUATEVIA.API.Joins
       IEnumerable<SejourRecord> entries =
         Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildGroupSummary);
 
-      ((List<SejourRecord>)outputRecords).AddRange(entries);
+      outputRecords.AddRange(entries);
     }
 
     private void AppendFilteredJoinRows()
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
-          (IEnumerable<DataRecord>)rpssRecords,
-          (IEnumerable<HeaderRecord>)sequenceReferences,
+          rpssRecords,
+          sequenceReferences,
           GetSourceOrdinal,
           GetTargetOrdinal,
           PairSourceOrdinals);
@@ -252,7 +252,7 @@ namespace QUATEVIA.API.Joins
       IEnumerable<SejourRecord> entries =
         Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildNoteSummary);
 
-      ((List<SejourRecord>)outputRecords).AddRange(entries);
+      outputRecords.AddRange(entries);
     }
   }
 }

@@ -19,10 +19,6 @@ namespace QUATEVIA.API.Joins
     {
       try
       {
-        // Casts from the object fields; a field that does not hold a matching sequence throws
-        // InvalidCastException here, before any join work.
-        var accounts = (IEnumerable<DataRecord>)rpssRecords;
-        var sequences = (IEnumerable<SequenceRecord>)stayReferences;
         // Delegates are created on first use and cached in fields, so later calls reuse the same
         // instances.
         if (accountChannelKey == null)
@@ -33,7 +29,7 @@ namespace QUATEVIA.API.Joins
           joinAccountByChannel = PairForContactUnitsCheck;
         // Join is lazy: no key is read and no pair is formed until AddRange enumerates the query,
         // so a throwing selector or filter surfaces from that call.
-        var joined = accounts.Join(sequences, accountChannelKey,
+        var joined = rpssRecords.Join(stayReferences, accountChannelKey,
                                    innerKeySelectorA, joinAccountByChannel);
         if (joinedChannelFilter == null)
           joinedChannelFilter = ContactUnitsDifferFromStatus;
@@ -44,7 +40,7 @@ namespace QUATEVIA.API.Joins
 
         // The append order follows the order the collectors are called; records from each join
         // keep account order.
-        ((List<SejourRecord>)outputRecords).AddRange(records);
+        outputRecords.AddRange(records);
       }
       catch
       {
@@ -58,15 +54,13 @@ namespace QUATEVIA.API.Joins
     {
       try
       {
-        var accounts = (IEnumerable<DataRecord>)rpssRecords;
-        var sequences = (IEnumerable<SequenceRecord>)stayReferences;
         if (accountBatchKey == null)
           accountBatchKey = GetPaidDateCheckRecordKey;
         if (innerKeySelectorB == null)
           innerKeySelectorB = GetPaidDateCheckSequenceKey;
         if (joinAccountByBatch == null)
           joinAccountByBatch = PairForPaidDateCheck;
-        var joined = accounts.Join(sequences, accountBatchKey,
+        var joined = rpssRecords.Join(stayReferences, accountBatchKey,
                                    innerKeySelectorB, joinAccountByBatch);
         if (joinedBatchFilter == null)
           joinedBatchFilter = PaidDateMatchesExitDateWithoutContact;
@@ -75,7 +69,7 @@ namespace QUATEVIA.API.Joins
           selectProjectorB = CreatePaidDateAnomaly;
         var records = filtered.Select(selectProjectorB);
 
-        ((List<SejourRecord>)outputRecords).AddRange(records);
+        outputRecords.AddRange(records);
       }
       catch
       {
@@ -88,15 +82,13 @@ namespace QUATEVIA.API.Joins
     {
       try
       {
-        var accounts = (IEnumerable<DataRecord>)rpssRecords;
-        var sequences = (IEnumerable<SequenceRecord>)stayReferences;
         if (accountGroupKey == null)
           accountGroupKey = GetEndDateCheckRecordKey;
         if (innerKeySelectorC == null)
           innerKeySelectorC = GetEndDateCheckSequenceKey;
         if (joinAccountByGroup == null)
           joinAccountByGroup = PairForEndDateCheck;
-        var joined = accounts.Join(sequences, accountGroupKey,
+        var joined = rpssRecords.Join(stayReferences, accountGroupKey,
                                    innerKeySelectorC, joinAccountByGroup);
         if (joinedGroupFilter == null)
           joinedGroupFilter = EndDateDiffersFromExitDate;
@@ -105,7 +97,7 @@ namespace QUATEVIA.API.Joins
           selectProjectorC = CreateEndDateAnomaly;
         var records = filtered.Select(selectProjectorC);
 
-        ((List<SejourRecord>)outputRecords).AddRange(records);
+        outputRecords.AddRange(records);
       }
       catch
       {
@@ -118,15 +110,13 @@ namespace QUATEVIA.API.Joins
     {
       try
       {
-        var accounts = (IEnumerable<DataRecord>)rpssRecords;
-        var sequences = (IEnumerable<SequenceRecord>)stayReferences;
         if (accountLaneKey == null)
           accountLaneKey = GetContactDatesCheckRecordKey;
         if (innerKeySelectorD == null)
           innerKeySelectorD = GetContactDatesCheckSequenceKey;
         if (joinAccountByLane == null)
           joinAccountByLane = PairForContactDatesCheck;
-        var joined = accounts.Join(sequences, accountLaneKey,
+        var joined = rpssRecords.Join(stayReferences, accountLaneKey,
                                    innerKeySelectorD, joinAccountByLane);
         if (joinedLaneFilter == null)
           joinedLaneFilter = ContactDatesInconsistent;
@@ -135,7 +125,7 @@ namespace QUATEVIA.API.Joins
           selectProjectorD = CreateContactDatesAnomaly;
         var records = filtered.Select(selectProjectorD);
 
-        ((List<SejourRecord>)outputRecords).AddRange(records);
+        outputRecords.AddRange(records);
       }
       catch
       {
@@ -148,16 +138,14 @@ namespace QUATEVIA.API.Joins
     {
       try
       {
-        var accounts = (IEnumerable<DataRecord>)rpssRecords;
         // The fifth join pairs accounts with header records rather than sequence records.
-        var headers = (IEnumerable<HeaderRecord>)sequenceReferences;
         if (accountSlotKey == null)
           accountSlotKey = GetHeaderCheckRecordKey;
         if (innerKeySelectorE == null)
           innerKeySelectorE = GetHeaderKey;
         if (joinAccountByInvoice == null)
           joinAccountByInvoice = PairRecords;
-        var joined = accounts.Join(headers, accountSlotKey,
+        var joined = rpssRecords.Join(sequenceReferences, accountSlotKey,
                                    innerKeySelectorE, joinAccountByInvoice);
         if (joinedInvoiceFilter == null)
           joinedInvoiceFilter = IsPrimaryCodeMatch;
@@ -166,7 +154,7 @@ namespace QUATEVIA.API.Joins
           selectProjectorE = BuildSourceSummary;
         var records = filtered.Select(selectProjectorE);
 
-        ((List<SejourRecord>)outputRecords).AddRange(records);
+        outputRecords.AddRange(records);
       }
       catch
       {

@@ -59,7 +59,7 @@ namespace QUATEVIA.API.Joins
         /// </summary>
         private static KeySextet<int, int, string, string, string, string> BuildSeqKey(JoinedPair<Finance.SejourRecord, Accounts.DataRecord> pair)
         {
-            return new KeySextet<int, int, string, string, string, string>(pair.First.SeqEntryNumber, pair.First.SeqFactNumber, (string)pair.First.SeqNumber, (string)pair.First.SousSeqNumber, (string)pair.Second.Identifier, (string)pair.Second.Category);
+            return new KeySextet<int, int, string, string, string, string>(pair.First.SeqEntryNumber, pair.First.SeqFactNumber, (string)pair.First.SeqNumber, (string)pair.First.SousSeqNumber, pair.Second.Identifier, pair.Second.Category);
         }
 
         private static Finance.SejourRecord GetRecord(JoinedPair<Finance.SejourRecord, Accounts.DataRecord> pair)

@@ -37,7 +37,7 @@ namespace QUATEVIA.API.Joins
                 for (var i = 0; i < codes.Length; i++)
                 {
                     var code = codes[i];
-                    ((List<SejourRecord>)outputRecords).Add(new SejourRecord
+                    outputRecords.Add(new SejourRecord
                     {
                         SeqEntryNumber = seqEntryNumber,
                         SeqFactNumber = seqFactNumber,
@@ -166,21 +166,21 @@ namespace QUATEVIA.API.Joins
 
         private void AppendPrimaryRecords()
         {
-            var stays = ((IEnumerable<DataRecord>)rpssRecords).Where(p => HasOpenEndSequence(p));
+            var stays = rpssRecords.Where(p => HasOpenEndSequence(p));
             if (itemToRecord == null)
                 itemToRecord = BuildEntryState;
             var records = stays.Select(itemToRecord);
 
-            ((List<SejourRecord>)outputRecords).AddRange(records);
+            outputRecords.AddRange(records);
         }
         private void AppendSecondaryRecords()
         {
-            var stays = ((IEnumerable<DataRecord>)rpssRecords).Where(p => HasOpenEndSubSequence(p));
+            var stays = rpssRecords.Where(p => HasOpenEndSubSequence(p));
             if (itemSelector == null)
                 itemSelector = BuildExitState;
             var records = stays.Select(itemSelector);
 
-            ((List<SejourRecord>)outputRecords).AddRange(records);
+            outputRecords.AddRange(records);
         }
         private void JoinPrimaryWithSecondary()
         {
@@ -192,8 +192,8 @@ namespace QUATEVIA.API.Joins
                 joinAccountWithShipment = PairStayWithRecord;
             // Join is an inner join: stays whose entry date has no matching sequence record
             // produce nothing here, and a key matching several records yields one pair per match.
-            var joined = ((IEnumerable<DataRecord>)rpssRecords).Join(
-                (IEnumerable<SequenceRecord>)stayReferences,
+            var joined = rpssRecords.Join(
+                stayReferences,
                 accountSequenceKey,
                 lookupKey,
                 joinAccountWithShipment);
@@ -206,7 +206,7 @@ namespace QUATEVIA.API.Joins
                 joinedToRecord = CreateOpenStayState;
             var records = matched.Select(joinedToRecord);
 
-            ((List<SejourRecord>)outputRecords).AddRange(records);
+            outputRecords.AddRange(records);
         }
         private void JoinFallbackRecords()
         {
@@ -218,8 +218,8 @@ namespace QUATEVIA.API.Joins
                 joinAccountByRegion = PairStayWithRecordDate;
             // Same inner join as above but keyed on entry code, keeping only pairs whose entry
             // mode differs.
-            var joined = ((IEnumerable<DataRecord>)rpssRecords).Join(
-                (IEnumerable<SequenceRecord>)stayReferences,
+            var joined = rpssRecords.Join(
+                stayReferences,
                 accountRegionKey,
                 lookupKeyOf,
                 joinAccountByRegion);
@@ -232,7 +232,7 @@ namespace QUATEVIA.API.Joins
                 joinedToRecordAlt = CreateTransferState;
             var records = matched.Select(joinedToRecordAlt);
 
-            ((List<SejourRecord>)outputRecords).AddRange(records);
+            outputRecords.AddRange(records);
         }
     }
 }

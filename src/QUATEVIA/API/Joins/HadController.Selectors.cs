@@ -53,7 +53,7 @@ namespace QUATEVIA.API.Joins
         private static CompositeKey<int, string> MakeModeKey(ReportRecord record) {
             // The group key is the entry code plus the sequence text, so sub-sequences are grouped
             // per sequence within one entry.
-            return new CompositeKey<int, string>(record.NO_SEQ_ENT, (string)record.NO_SEQ);
+            return new CompositeKey<int, string>(record.NO_SEQ_ENT, record.NO_SEQ);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -70,7 +70,7 @@ namespace QUATEVIA.API.Joins
             // Max over strings uses the default string comparer and skips null values. It returns
             // null only when every record in the group has a null destination text. A group from
             // GroupBy always has at least one element, so Max does not throw here.
-            return new GroupSummary<int, string, string>(entryNumber, sequence, Enumerable.Max<ReportRecord, string>((IEnumerable<ReportRecord>)group, maxSequenceSelector));
+            return new GroupSummary<int, string, string>(entryNumber, sequence, Enumerable.Max<ReportRecord, string>(group, maxSequenceSelector));
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -93,14 +93,14 @@ namespace QUATEVIA.API.Joins
             // Keeps only the records whose sub-sequence text equals the group's maximum, which is
             // the last sub-sequence of each sequence. If several records share that maximum, all
             // of them pass and each yields a summary row.
-            return (string)pair.a.NO_SEQ == pair.b.NO_SEQ && (string)pair.a.NO_SOUS_SEQ == pair.b.SOUSEQ_MAX;
+            return pair.a.NO_SEQ == pair.b.NO_SEQ && pair.a.NO_SOUS_SEQ == pair.b.SOUSEQ_MAX;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static DetailRecord<int, string, int, string, string, string, string, string> CreateSummaryRow(JoinedPair<ReportRecord, GroupSummary<int, string, string>> pair) {
             // The arguments map by position to the detail record's members. NO_SEQ_SOUSEQ is taken
             // from Status and is used by the sub-stay join.
-            return new DetailRecord<int, string, int, string, string, string, string, string>(pair.a.NO_SEQ_ENT, (string)pair.a.NO_SEQ, pair.a.NO_SEQ_SOUSEQ, (string)pair.a.MPP, (string)pair.a.MPA, (string)pair.a.IK, (string)pair.a.AVQ, (string)pair.a.DP);
+            return new DetailRecord<int, string, int, string, string, string, string, string>(pair.a.NO_SEQ_ENT, pair.a.NO_SEQ, pair.a.NO_SEQ_SOUSEQ, pair.a.MPP, pair.a.MPA, pair.a.IK, pair.a.AVQ, pair.a.DP);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -146,7 +146,7 @@ namespace QUATEVIA.API.Joins
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static string GetDestinationText(ReportRecord record) {
-            return (string)record.NO_SOUS_SEQ;
+            return record.NO_SOUS_SEQ;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -175,7 +175,7 @@ namespace QUATEVIA.API.Joins
         private static DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> CreateExportRow(JoinedPair<PageRecord, ReportRecord> pair) {
             // The constructor arguments are positional. Reordering them shifts every field that
             // CreatePatientStayRecord later reads by name.
-            return new DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string>((string)pair.a.RecordId, (string)pair.a.Code, pair.a.Level, pair.a.Amount, (string)pair.a.Category, (string)pair.a.Status, pair.a.Checksum, (string)pair.a.Label, (string)pair.b.SEXE, pair.a.CreatedOn, pair.a.ValidFrom, (string)pair.a.Suffix, pair.a.ValidTo, (string)pair.a.Destination, pair.a.OpeningDate, pair.a.ClosingDate, pair.a.BeginDate, pair.a.FinishDate, (string)pair.a.Flag, (string)pair.b.MPP, (string)pair.b.MPA, (string)pair.b.IK, (string)pair.b.AVQ, (string)pair.b.DP);
+            return new DetailRecord2<string, string, int, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string>((string)pair.a.RecordId, (string)pair.a.Code, pair.a.Level, pair.a.Amount, (string)pair.a.Category, (string)pair.a.Status, pair.a.Checksum, (string)pair.a.Label, pair.b.SEXE, pair.a.CreatedOn, pair.a.ValidFrom, (string)pair.a.Suffix, pair.a.ValidTo, (string)pair.a.Destination, pair.a.OpeningDate, pair.a.ClosingDate, pair.a.BeginDate, pair.a.FinishDate, (string)pair.a.Flag, pair.b.MPP, pair.b.MPA, pair.b.IK, pair.b.AVQ, pair.b.DP);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -329,7 +329,7 @@ namespace QUATEVIA.API.Joins
             // The casts make this a string comparison, so the values are compared, not the
             // references. Two nulls count as equal, and a null against a non-null counts as
             // different.
-            return (string)pair.a.Customer != (string)pair.b.Comment;
+            return pair.a.Customer != (string)pair.b.Comment;
         }
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace QUATEVIA.API.Joins
       // The units test keeps only values whose last four digits are 0001, so 20001 passes and
       // 10002 does not. The row is flagged when the due date differs from the header's creation
       // date.
-      return (string)pair.a.Description == (string)pair.b.Title && pair.a.Units % 10000 == 1 && pair.a.DueDate != pair.b.CreatedOn;
+      return pair.a.Description == (string)pair.b.Title && pair.a.Units % 10000 == 1 && pair.a.DueDate != pair.b.CreatedOn;
     }
     private static SejourRecord BuildSourceSummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -59,7 +59,7 @@ namespace QUATEVIA.API.Joins
       // A null channel is turned into an empty string before trimming, so null, empty and
       // whitespace-only channels all count as blank. The contact must also equal the decoded
       // value, and the units must equal the sequence status code.
-      return (string)pair.a.Contact == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Units == pair.b.StatusCode && string.IsNullOrEmpty(((string)pair.a.Channel ?? string.Empty).Trim());
+      return pair.a.Contact == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Units == pair.b.StatusCode && string.IsNullOrEmpty((pair.a.Channel ?? string.Empty).Trim());
     }
     private static SejourRecord BuildBlankOtherSummary(JoinedPair<DataRecord, SequenceRecord> pair)
     {
@@ -86,7 +86,7 @@ namespace QUATEVIA.API.Joins
     }
     private static bool IsUpdatedDifferently(JoinedPair<DataRecord, HeaderRecord> pair)
     {
-      return (string)pair.a.Description == (string)pair.b.Title && pair.a.StartDate != pair.b.CreatedOn;
+      return pair.a.Description == (string)pair.b.Title && pair.a.StartDate != pair.b.CreatedOn;
     }
     private static SejourRecord BuildTotalSummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -115,7 +115,7 @@ namespace QUATEVIA.API.Joins
     {
       // Rows still carrying the default end date are skipped, so an open-ended record is never
       // reported as having a changed expiry.
-      return pair.a.EndDate != Utils.DATE_FIN_DEFAUT && (string)pair.a.Description == (string)pair.b.Title && pair.a.EndDate != pair.b.ExpiresOn;
+      return pair.a.EndDate != Utils.DATE_FIN_DEFAUT && pair.a.Description == (string)pair.b.Title && pair.a.EndDate != pair.b.ExpiresOn;
     }
     private static SejourRecord BuildExpirySummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -144,7 +144,7 @@ namespace QUATEVIA.API.Joins
     {
       // The casts make == and != compare strings. Two null strings count as equal, and a null on
       // only one side counts as different.
-      return (string)pair.a.Description == (string)pair.b.Title && (string)pair.a.Remarks != (string)pair.b.Sender;
+      return pair.a.Description == (string)pair.b.Title && pair.a.Remarks != pair.b.Sender;
     }
     private static SejourRecord BuildCategorySummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -171,7 +171,7 @@ namespace QUATEVIA.API.Joins
     }
     private static bool HasDifferentStatus(JoinedPair<DataRecord, HeaderRecord> pair)
     {
-      return (string)pair.a.Description == (string)pair.b.Title && (string)pair.a.Currency != (string)pair.b.Receiver;
+      return pair.a.Description == (string)pair.b.Title && pair.a.Currency != pair.b.Receiver;
     }
     private static SejourRecord BuildStatusSummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -198,7 +198,7 @@ namespace QUATEVIA.API.Joins
     }
     private static bool HasDifferentGroup(JoinedPair<DataRecord, HeaderRecord> pair)
     {
-      return (string)pair.a.Description == (string)pair.b.Title && (string)pair.a.Tax != (string)pair.b.Notes;
+      return pair.a.Description == (string)pair.b.Title && pair.a.Tax != pair.b.Notes;
     }
     private static SejourRecord BuildGroupSummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -225,7 +225,7 @@ namespace QUATEVIA.API.Joins
     }
     private static bool HasDifferentNote(JoinedPair<DataRecord, HeaderRecord> pair)
     {
-      return (string)pair.a.Description == (string)pair.b.Title && (string)pair.a.Discount != (string)pair.b.Signature;
+      return pair.a.Description == (string)pair.b.Title && pair.a.Discount != pair.b.Signature;
     }
     private static SejourRecord BuildNoteSummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -244,7 +244,7 @@ namespace QUATEVIA.API.Joins
     /// </summary>
     private static CompositeKey2<int, int, string, string> GetDuplicateKey(DataRecord record)
     {
-      return new CompositeKey2<int, int, string, string>(record.Quantity, record.Priority, (string)record.Description, (string)record.Location);
+      return new CompositeKey2<int, int, string, string>(record.Quantity, record.Priority, record.Description, record.Location);
     }
     private static CountedGroup<IGrouping<CompositeKey2<int, int, string, string>, DataRecord>, int> CreateGroupCount(IGrouping<CompositeKey2<int, int, string, string>, DataRecord> group)
     {
@@ -294,7 +294,7 @@ namespace QUATEVIA.API.Joins
       // The key mixes the summary's entry and fact numbers with the detail row's identifier,
       // description and location. A summary joined to several detail rows can therefore land in
       // several groups.
-      return new ExtendedKey<int, int, string, string, string>(pair.a.SeqEntryNumber, pair.a.SeqFactNumber, (string)pair.b.Identifier, (string)pair.b.Description, (string)pair.b.Location);
+      return new ExtendedKey<int, int, string, string, string>(pair.a.SeqEntryNumber, pair.a.SeqFactNumber, pair.b.Identifier, pair.b.Description, pair.b.Location);
     }
     private static SejourRecord GetSummaryRow(JoinedPair<SejourRecord, DataRecord> pair)
     {

@@ -30,8 +30,8 @@ namespace QUATEVIA.API.Joins
             // nothing, and a key shared by n stays and m sequences yields n × m pairs, e.g. 2 × 3
             // = 6.
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
-                ((IEnumerable<DataRecord>)rpssRecords).Join(
-                    (IEnumerable<SequenceRecord>)stayReferences,
+                rpssRecords.Join(
+                    stayReferences,
                     accountTierKey, shipmentTierKey, joinAccountByTier);
 
             if (joinedTierFilter == null)
@@ -48,7 +48,7 @@ namespace QUATEVIA.API.Joins
 
             // The join runs here, and its results are appended after any entries already in the
             // list. Nothing is cleared, so calling a step twice adds its entries twice.
-            ((List<SejourRecord>)outputRecords)
+            outputRecords
                 .AddRange(anomalies);
         }
 
@@ -68,8 +68,8 @@ namespace QUATEVIA.API.Joins
             // Pairs come out in the order of the stay records, and within one stay in the order of
             // its matching sequence records.
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
-                ((IEnumerable<DataRecord>)rpssRecords).Join(
-                    (IEnumerable<SequenceRecord>)stayReferences,
+                rpssRecords.Join(
+                    stayReferences,
                     accountStatusKey, shipmentStatusKey, joinAccountByStatus);
 
             if (joinedStatusFilter == null)
@@ -80,7 +80,7 @@ namespace QUATEVIA.API.Joins
                 toLedgerFromStatus = CreateShipDateAnomaly;
             var anomalies = failingPairs.Select(toLedgerFromStatus);
 
-            ((List<SejourRecord>)outputRecords)
+            outputRecords
                 .AddRange(anomalies);
         }
 
@@ -98,8 +98,8 @@ namespace QUATEVIA.API.Joins
                 joinAccountByWeight = PairForTrackingCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
-                ((IEnumerable<DataRecord>)rpssRecords).Join(
-                    (IEnumerable<SequenceRecord>)stayReferences,
+                rpssRecords.Join(
+                    stayReferences,
                     accountWeightKey, shipmentWeightKey, joinAccountByWeight);
 
             if (joinedWeightFilter == null)
@@ -110,7 +110,7 @@ namespace QUATEVIA.API.Joins
                 toLedgerFromWeight = CreateTrackingAnomaly;
             var anomalies = failingPairs.Select(toLedgerFromWeight);
 
-            ((List<SejourRecord>)outputRecords)
+            outputRecords
                 .AddRange(anomalies);
         }
 
@@ -128,8 +128,8 @@ namespace QUATEVIA.API.Joins
                 joinAccountByPriority = PairForReceivedDateCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
-                ((IEnumerable<DataRecord>)rpssRecords).Join(
-                    (IEnumerable<SequenceRecord>)stayReferences,
+                rpssRecords.Join(
+                    stayReferences,
                     accountPriorityKey, shipmentPriorityKey, joinAccountByPriority);
 
             if (joinedPriorityFilter == null)
@@ -140,7 +140,7 @@ namespace QUATEVIA.API.Joins
                 toLedgerFromPriority = CreateReceivedDateAnomaly;
             var anomalies = failingPairs.Select(toLedgerFromPriority);
 
-            ((List<SejourRecord>)outputRecords)
+            outputRecords
                 .AddRange(anomalies);
         }
 
@@ -158,8 +158,8 @@ namespace QUATEVIA.API.Joins
                 joinAccountByCode = PairForChannelCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
-                ((IEnumerable<DataRecord>)rpssRecords).Join(
-                    (IEnumerable<SequenceRecord>)stayReferences,
+                rpssRecords.Join(
+                    stayReferences,
                     accountCodeKey, shipmentCodeKey, joinAccountByCode);
 
             if (joinedCodeFilter == null)
@@ -170,7 +170,7 @@ namespace QUATEVIA.API.Joins
                 toLedgerFromCode = CreateChannelAnomaly;
             var anomalies = failingPairs.Select(toLedgerFromCode);
 
-            ((List<SejourRecord>)outputRecords)
+            outputRecords
                 .AddRange(anomalies);
         }
 
@@ -189,8 +189,8 @@ namespace QUATEVIA.API.Joins
                 joinAccountByZone = PairForStartDateCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
-                ((IEnumerable<DataRecord>)rpssRecords).Join(
-                    (IEnumerable<SequenceRecord>)stayReferences,
+                rpssRecords.Join(
+                    stayReferences,
                     accountZoneKey, shipmentZoneKey, joinAccountByZone);
 
             if (joinedZoneFilter == null)
@@ -201,7 +201,7 @@ namespace QUATEVIA.API.Joins
                 toLedgerFromZone = CreateStartDateAnomaly;
             var anomalies = failingPairs.Select(toLedgerFromZone);
 
-            ((List<SejourRecord>)outputRecords)
+            outputRecords
                 .AddRange(anomalies);
         }
     }
