@@ -8,18 +8,18 @@ namespace Billing
     class HeaderRecord
     {
         // obligatoire : pour references de jointure
-        public int	RecordType;
-		public int	SequenceNumber;
-		public object Title;
-        public int Revision;
+        public int	NO_SEQ_ENT;
+		public int	NO_SEQ_FACT;
+		public object NO_SEQ;
+        public int NO_SEQ_SOUSEQ;
 		
         // informations principalles de la sequence
-        public DateTime	CreatedOn;
-		public DateTime	ExpiresOn;
-		public string Sender;
-		public string Receiver;
-		public string Notes;
-        public string Signature;
-        public string Checksum;
+        public DateTime	DAT_DEB_SEQ;
+		public DateTime	DAT_FIN_SEQ;
+		public string MPP;
+		public string MPA;
+		public string IK;
+        public string AVQ;
+        public string DP;
     }
 }

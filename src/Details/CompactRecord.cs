@@ -7,16 +7,16 @@ namespace Details
     /// </summary>
     internal class CompactRecord
     {
-        public int Level;
-        public object Name;
-        public int Index;
-        public DateTime OpeningDate;
-        public DateTime ClosingDate;
-        public object Label;
-        public object Tag;
-        public object Origin;
-        public object Destination;
-        public object Note;
+        public int NO_SEJ;
+        public object NO_SEQ;
+        public int NO_SEQ_SOUSEQ;
+        public DateTime DAT_DEB_SEQ;
+        public DateTime DAT_FIN_SEQ;
+        public object MPP;
+        public object MPA;
+        public object IK;
+        public object AVQ;
+        public object DP;
         public CompactRecord() { }
     }
 }

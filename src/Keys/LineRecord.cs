@@ -7,17 +7,17 @@ namespace Keys
     /// </summary>
     internal class LineRecord
     {
-        public object Header;
-        public int Index;
-        public int Length;
-        public object Reference;
-        public object Status;
-        public DateTime BeginDate;
-        public DateTime EndDate;
-        public object Tag;
-        public DateTime OpeningDate;
-        public object Destination;
-        public object Note;
+        public object NO_SEJ_HAD;
+        public int NO_SEJ;
+        public int NO_SEQ_SOUSEQ;
+        public object IPP;
+        public object SEXE;
+        public DateTime DAT_NAISS;
+        public DateTime DAT_ENT;
+        public object MODENT_PROV;
+        public DateTime DAT_SOR;
+        public object MODSOR_DEST;
+        public object DER_SOUS_SEQ;
 
         public LineRecord() { }
     }

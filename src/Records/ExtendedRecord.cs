@@ -8,22 +8,22 @@ namespace Records
     /// </summary>
     internal class ExtendedRecord
     {
-        public int Level;
-        public object Code;
-        public object Reference;
-        public int Checksum;
-        public object Flag;
-        public object Mode;
-        public object Destination;
-        public object Category;
-        public object Amount;
-        public object Quantity;
+        public int NO_SEJ;
+        public object NO_SEQ;
+        public object NO_SOUS_SEQ;
+        public int NO_SEQ_SOUSEQ;
+        public object SEXE;
+        public object MPP;
+        public object MPA;
+        public object IK;
+        public object AVQ;
+        public object DP;
 
         public ExtendedRecord() { }
 
         /// <summary>
-        /// Returns null for short lines. Fields are read out of order, and Quantity sits before
-        /// Amount in the line.
+        /// Returns null for short lines. Fields are read out of order, and DP sits before
+        /// AVQ in the line.
         /// </summary>
         public static ExtendedRecord ParseExtended(string line)
         {
@@ -44,16 +44,16 @@ namespace Records
 
             ExtendedRecord record = new ExtendedRecord();
             // Not guarded, so a non-numeric value here throws to the caller.
-            record.Level = Convert.ToInt32(line.Substring(21, 5));
-            record.Code = line.Substring(62, 4);
-            record.Reference = line.Substring(112, 4);
-            record.Checksum = checksum;
-            record.Flag = line.Substring(32, 1);
-            record.Mode = line.Substring(81, 2);
-            record.Destination = line.Substring(83, 2);
-            record.Category = line.Substring(95, 3);
-            record.Amount = line.Substring(106, 6);
-            record.Quantity = line.Substring(98, 6);
+            record.NO_SEJ = Convert.ToInt32(line.Substring(21, 5));
+            record.NO_SEQ = line.Substring(62, 4);
+            record.NO_SOUS_SEQ = line.Substring(112, 4);
+            record.NO_SEQ_SOUSEQ = checksum;
+            record.SEXE = line.Substring(32, 1);
+            record.MPP = line.Substring(81, 2);
+            record.MPA = line.Substring(83, 2);
+            record.IK = line.Substring(95, 3);
+            record.AVQ = line.Substring(106, 6);
+            record.DP = line.Substring(98, 6);
             return record;
         }
     }

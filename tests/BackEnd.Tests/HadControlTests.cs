@@ -65,8 +65,8 @@ namespace BackEnd.Tests
             Assert.Equal(new DateTime(2026, 3, 18), stay.ValidTo);
             Assert.Equal("05", stay.Amount);
             Assert.Equal("PAT00000000000002", stay.Comment);
-            Assert.Equal(new DateTime(2026, 3, 2), ((CompactRecord[])Get(control, "sequenceReferences"))[1].OpeningDate);
-            Assert.Equal(new DateTime(2026, 3, 20), ((LineRecord[])Get(control, "stayReferences"))[1].OpeningDate);
+            Assert.Equal(new DateTime(2026, 3, 2), ((CompactRecord[])Get(control, "sequenceReferences"))[1].DAT_DEB_SEQ);
+            Assert.Equal(new DateTime(2026, 3, 20), ((LineRecord[])Get(control, "stayReferences"))[1].DAT_SOR);
         }
 
         // A stay whose record, latest line and sequence detail agree; Checksum 10001 is its first
@@ -81,13 +81,13 @@ namespace BackEnd.Tests
 
         private static LineRecord Latest() => new LineRecord
         {
-            Index = 1, Length = 10001, Status = "1", Tag = "8 ", EndDate = new DateTime(2026, 3, 2),
-            OpeningDate = new DateTime(2026, 3, 20), Destination = "07", Note = "4"
+            NO_SEJ = 1, NO_SEQ_SOUSEQ = 10001, SEXE = "1", MODENT_PROV = "8 ", DAT_ENT = new DateTime(2026, 3, 2),
+            DAT_SOR = new DateTime(2026, 3, 20), MODSOR_DEST = "07", DER_SOUS_SEQ = "4"
         };
 
         private static CompactRecord Detail() => new CompactRecord
         {
-            Level = 1, Name = "0001", Index = 10001, OpeningDate = new DateTime(2026, 3, 2), ClosingDate = new DateTime(2026, 3, 19)
+            NO_SEJ = 1, NO_SEQ = "0001", NO_SEQ_SOUSEQ = 10001, DAT_DEB_SEQ = new DateTime(2026, 3, 2), DAT_FIN_SEQ = new DateTime(2026, 3, 19)
         };
 
         private static List<TrailerRecord> Run(string stage, FullRecord[] stays, LineRecord latest, CompactRecord detail)
@@ -103,12 +103,12 @@ namespace BackEnd.Tests
 
         public static IEnumerable<object[]> Breaks => new[]
         {
-            new object[] { "JoinAndCollectC", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => l.OpeningDate = new DateTime(2026, 3, 21)) },
-            new object[] { "JoinAndCollectD", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => l.Destination = "06") },
-            new object[] { "JoinAndCollectF", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ValidTo = l.OpeningDate) },
+            new object[] { "JoinAndCollectC", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => l.DAT_SOR = new DateTime(2026, 3, 21)) },
+            new object[] { "JoinAndCollectD", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => l.MODSOR_DEST = "06") },
+            new object[] { "JoinAndCollectF", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ValidTo = l.DAT_SOR) },
             new object[] { "JoinFirstPass", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.EndDate = new DateTime(2026, 3, 1)) },
-            new object[] { "JoinSecondPass", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => d.OpeningDate = new DateTime(2026, 3, 3)) },
-            new object[] { "JoinThirdPass", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => d.ClosingDate = new DateTime(2026, 3, 18)) },
+            new object[] { "JoinSecondPass", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => d.DAT_DEB_SEQ = new DateTime(2026, 3, 3)) },
+            new object[] { "JoinThirdPass", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => d.DAT_FIN_SEQ = new DateTime(2026, 3, 18)) },
             new object[] { "BuildSecondJoin", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ProcessedDate = new DateTime(2026, 3, 3)) },
             new object[] { "CollectFilteredItems", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ReviewDate = new DateTime(2026, 4, 1)) },
         };
@@ -142,7 +142,7 @@ namespace BackEnd.Tests
             // A sub-sequence left open is not taken to end on an exit date left open.
             stay.ValidTo = Utils.DATE_FIN_DEFAUT;
             LineRecord latest = Latest();
-            latest.OpeningDate = Utils.DATE_FIN_DEFAUT;
+            latest.DAT_SOR = Utils.DATE_FIN_DEFAUT;
             Assert.Empty(Run("JoinAndCollectF", new[] { stay }, latest, Detail()));
         }
 

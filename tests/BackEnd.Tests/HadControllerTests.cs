@@ -69,8 +69,8 @@ namespace BackEnd.Tests
 
         private static HeaderRecord Header() => new HeaderRecord
         {
-            RecordType = 1, SequenceNumber = 1, Title = Text("0001"), Revision = 10001, CreatedOn = new DateTime(2026, 3, 2),
-            ExpiresOn = new DateTime(2026, 3, 19), Sender = Text("05"), Receiver = Text("  "), Notes = Text("020"), Signature = Text("000010")
+            NO_SEQ_ENT = 1, NO_SEQ_FACT = 1, NO_SEQ = Text("0001"), NO_SEQ_SOUSEQ = 10001, DAT_DEB_SEQ = new DateTime(2026, 3, 2),
+            DAT_FIN_SEQ = new DateTime(2026, 3, 19), MPP = Text("05"), MPA = Text("  "), IK = Text("020"), AVQ = Text("000010")
         };
 
         private static List<SejourRecord> Run(string stage, DataRecord[] stays, SequenceRecord sequence, HeaderRecord header)
@@ -95,8 +95,8 @@ namespace BackEnd.Tests
             new object[] { "CollectSecondJoin", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.PaidDate = q.ExitDate) },
             new object[] { "CollectFifthJoin", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.DueDate = new DateTime(2026, 3, 3)) },
             new object[] { "AddMatchedRecordsSecond", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.StartDate = new DateTime(2026, 3, 3)) },
-            new object[] { "AppendJoinedSourceRows", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => h.Notes = "021") },
-            new object[] { "AppendFilteredJoinRows", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => h.Signature = "000011") },
+            new object[] { "AppendJoinedSourceRows", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => h.IK = "021") },
+            new object[] { "AppendFilteredJoinRows", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => h.AVQ = "000011") },
             new object[] { "AppendPrimaryRecords", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.ReceivedDate = new DateTime(2026, 4, 1)) },
         };
 

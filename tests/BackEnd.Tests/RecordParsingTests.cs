@@ -15,7 +15,7 @@ namespace BackEnd.Tests
         {
             BatchRecord.ResetParseCount();
             Assert.Null(BatchRecord.ParseLine(ExDgTracer(1) + " "));
-            Assert.Equal(2, BatchRecord.ParseLine(ExDgTracer(1)).ParseSequence);
+            Assert.Equal(2, BatchRecord.ParseLine(ExDgTracer(1)).NO_LIG);
 
             PageRecord.ResetParseCount();
             Assert.Null(PageRecord.Parse(OqnTracer(1).Substring(0, 116)));
@@ -50,31 +50,31 @@ namespace BackEnd.Tests
             Assert.Equal("4", page.Flag);
 
             BatchRecord batch = BatchRecord.ParseLine("HAD00000000000000001" + "00012" + "0004" + "0005" + "IPP00000000000000001" + dates);
-            Assert.Equal("HAD00000000000000001", batch.RecordId);
-            Assert.Equal(12, batch.Index);
-            Assert.Equal("0004", batch.Group);
-            Assert.Equal("0005", batch.Code);
-            Assert.Equal(new DateTime(2026, 3, 20), batch.ValidTo);
-            Assert.Equal("07", batch.Destination);
-            Assert.Equal(new DateTime(2026, 3, 3), batch.ExitDate);
-            Assert.Equal(new DateTime(2026, 3, 19), batch.ClosingDate);
-            Assert.Equal(new DateTime(2026, 3, 4), batch.ReviewDate);
-            Assert.Equal(new DateTime(2026, 3, 18), batch.FinishDate);
-            Assert.Equal("4", batch.Flag);
+            Assert.Equal("HAD00000000000000001", batch.NO_SEJ_HAD);
+            Assert.Equal(12, batch.NO_SEJ);
+            Assert.Equal("0004", batch.NO_SEQ);
+            Assert.Equal("0005", batch.NO_SOUS_SEQ);
+            Assert.Equal(new DateTime(2026, 3, 20), batch.DAT_SOR);
+            Assert.Equal("07", batch.MODSOR_DEST);
+            Assert.Equal(new DateTime(2026, 3, 3), batch.DAT_DEB_SEQ);
+            Assert.Equal(new DateTime(2026, 3, 19), batch.DAT_FIN_SEQ);
+            Assert.Equal(new DateTime(2026, 3, 4), batch.DAT_DEB_SOUS_SEQ);
+            Assert.Equal(new DateTime(2026, 3, 18), batch.DAT_FIN_SOUS_SEQ);
+            Assert.Equal("4", batch.DER_SOUS_SEQ);
         }
 
         [Fact]
         public void Rapss_and_ano_fields_are_taken_from_their_columns()
         {
             Records.ExtendedRecord extended = Records.ExtendedRecord.ParseExtended(ExDgRapss(7));
-            Assert.Equal(7, extended.Level);
-            Assert.Equal("0001", extended.Code);
-            Assert.Equal("0001", extended.Reference);
-            Assert.Equal("1", extended.Flag);
-            Assert.Equal("05", extended.Mode);
-            Assert.Equal("020", extended.Category);
-            Assert.Equal("000010", extended.Amount);
-            Assert.Equal("000000", extended.Quantity);
+            Assert.Equal(7, extended.NO_SEJ);
+            Assert.Equal("0001", extended.NO_SEQ);
+            Assert.Equal("0001", extended.NO_SOUS_SEQ);
+            Assert.Equal("1", extended.SEXE);
+            Assert.Equal("05", extended.MPP);
+            Assert.Equal("020", extended.IK);
+            Assert.Equal("000010", extended.AVQ);
+            Assert.Equal("000000", extended.DP);
 
             Orders.ReportRecord report = Orders.ReportRecord.Parse(OqnRapss(7));
             Assert.Equal(7, report.NO_SEQ_ENT);
@@ -105,8 +105,8 @@ namespace BackEnd.Tests
         public void Unreadable_values_give_their_defaults()
         {
             BatchRecord batch = BatchRecord.ParseLine(Line(114, (20, "00001"), (53, "31022026"), (71, NoDate)));
-            Assert.Equal(Utils.DATE_DEB_DEFAUT, batch.StartDate);
-            Assert.Equal(Utils.DATE_FIN_DEFAUT, batch.ValidTo);
+            Assert.Equal(Utils.DATE_DEB_DEFAUT, batch.DAT_NAISS);
+            Assert.Equal(Utils.DATE_FIN_DEFAUT, batch.DAT_SOR);
 
             Assert.Equal(-999, Customers.SummaryRecord.Parse(Line(218, (54, "12A45"), (59, "00001"))).DELAI);
             Assert.Null(Customers.SummaryRecord.Parse(Line(217, (54, "00000"), (59, "00001"))));

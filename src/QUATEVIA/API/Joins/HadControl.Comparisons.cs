@@ -67,7 +67,7 @@ namespace QUATEVIA.API.Joins
 
         #region DETAILS
 
-        private static int GetDetailNumber(Entries.BatchRecord detail) => detail.Index;
+        private static int GetDetailNumber(Entries.BatchRecord detail) => detail.NO_SEJ;
 
         private static JoinedPair<TrailerRecordLayout.TrailerRecord, Entries.BatchRecord> PairLineDetail(TrailerRecordLayout.TrailerRecord line, Entries.BatchRecord detail) => new JoinedPair<TrailerRecordLayout.TrailerRecord, Entries.BatchRecord>(line, detail);
 
@@ -76,9 +76,9 @@ namespace QUATEVIA.API.Joins
         /// be strictly later than the decoded cut-off date, and Footer must begin with one of three
         /// decoded prefixes. A null Footer throws here rather than filtering the pair out.
         /// </summary>
-        private static bool IsActiveDetail(JoinedPair<TrailerRecordLayout.TrailerRecord, Entries.BatchRecord> pair) => pair.a.HashTotal == pair.b.Checksum && pair.b.FinishDate > DateTime.ParseExact(TextDecoder.DecodeBase64Unicode("MgA4AC8AMAAyAC8AMgAwADEAMAA="), Utils.DATE_FORMAT, Utils.DATE_PROVIDER) && (((string)pair.a.Footer).StartsWith(TextDecoder.DecodeBase64Unicode("UwA=")) || ((string)pair.a.Footer).StartsWith(TextDecoder.DecodeBase64Unicode("RQA=")) || ((string)pair.a.Footer).StartsWith(TextDecoder.DecodeBase64Unicode("UgA=")));
+        private static bool IsActiveDetail(JoinedPair<TrailerRecordLayout.TrailerRecord, Entries.BatchRecord> pair) => pair.a.HashTotal == pair.b.NO_SEQ_SOUSEQ && pair.b.DAT_FIN_SOUS_SEQ > DateTime.ParseExact(TextDecoder.DecodeBase64Unicode("MgA4AC8AMAAyAC8AMgAwADEAMAA="), Utils.DATE_FORMAT, Utils.DATE_PROVIDER) && (((string)pair.a.Footer).StartsWith(TextDecoder.DecodeBase64Unicode("UwA=")) || ((string)pair.a.Footer).StartsWith(TextDecoder.DecodeBase64Unicode("RQA=")) || ((string)pair.a.Footer).StartsWith(TextDecoder.DecodeBase64Unicode("UgA=")));
 
-        private static CodeEntry<int, string> BuildErrorLine(JoinedPair<TrailerRecordLayout.TrailerRecord, Entries.BatchRecord> pair) => new CodeEntry<int, string>(pair.b.ParseSequence, (string)pair.a.Footer);
+        private static CodeEntry<int, string> BuildErrorLine(JoinedPair<TrailerRecordLayout.TrailerRecord, Entries.BatchRecord> pair) => new CodeEntry<int, string>(pair.b.NO_LIG, (string)pair.a.Footer);
 
         /// <summary>
         /// True when the code is absent from LOF_ERR_NON_BLOQ. A null CODE_ERR is passed straight
@@ -138,7 +138,7 @@ namespace QUATEVIA.API.Joins
 
         private static int GetRecordNumber(Ordering.FullRecord record) => record.Count;
 
-        private static int GetComparePeriod(Keys.LineRecord line) => line.Index;
+        private static int GetComparePeriod(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairByPeriod(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
@@ -146,7 +146,7 @@ namespace QUATEVIA.API.Joins
         /// Both sides are cast to string, so != compares values rather than references. Two nulls
         /// count as equal, and null against "" counts as different.
         /// </summary>
-        private static bool DiffersByName(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Label != (string)pair.b.Reference;
+        private static bool DiffersByName(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Label != (string)pair.b.IPP;
 
         /// <summary>
         /// Each comparison below is paired with its own builder. The builders differ only in the
@@ -164,7 +164,7 @@ namespace QUATEVIA.API.Joins
 
         private static int GetRecordCount(Ordering.FullRecord record) => record.Count;
 
-        private static int GetCompareNumber(Keys.LineRecord line) => line.Index;
+        private static int GetCompareNumber(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairByCode(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
@@ -172,7 +172,7 @@ namespace QUATEVIA.API.Joins
         /// A mismatch is flagged on any difference in BeginDate, so a difference in time of day
         /// alone also counts if the members hold full timestamps.
         /// </summary>
-        private static bool DiffersByKind(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.BeginDate != pair.b.BeginDate;
+        private static bool DiffersByKind(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.BeginDate != pair.b.DAT_NAISS;
 
         private static TrailerRecordLayout.TrailerRecord CreateStatusLineSecond(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
@@ -185,15 +185,15 @@ namespace QUATEVIA.API.Joins
 
         private static int GetRecordIndex(Ordering.FullRecord record) => record.Count;
 
-        private static int GetCompareIndex(Keys.LineRecord line) => line.Index;
+        private static int GetCompareIndex(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairByIndex(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
-        /// This compares the record's Tag with the line's Status, which are crossed members.
+        /// This compares the record's Tag with the line's SEXE, which are crossed members.
         /// DiffersByLabel makes the reverse crossing.
         /// </summary>
-        private static bool DiffersByCode(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Tag != (string)pair.b.Status;
+        private static bool DiffersByCode(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Tag != (string)pair.b.SEXE;
 
         private static TrailerRecordLayout.TrailerRecord CreateStatusLineThird(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
@@ -206,14 +206,14 @@ namespace QUATEVIA.API.Joins
 
         private static int GetRecordOrder(Ordering.FullRecord record) => record.Count;
 
-        private static int GetCompareOrder(Keys.LineRecord line) => line.Index;
+        private static int GetCompareOrder(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairByOrder(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// This is the same exact-equality test as DiffersByKind, applied to EndDate.
         /// </summary>
-        private static bool DiffersByStatus(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.EndDate != pair.b.EndDate;
+        private static bool DiffersByStatus(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.EndDate != pair.b.DAT_ENT;
 
         private static TrailerRecordLayout.TrailerRecord CreateStatusLineFourth(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
@@ -226,11 +226,11 @@ namespace QUATEVIA.API.Joins
 
         private static int GetRecordSequence(Ordering.FullRecord record) => record.Count;
 
-        private static int GetCompareSequence(Keys.LineRecord line) => line.Index;
+        private static int GetCompareSequence(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairBySequence(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
-        private static bool DiffersByLabel(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Status != (string)pair.b.Tag;
+        private static bool DiffersByLabel(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Status != (string)pair.b.MODENT_PROV;
 
         private static TrailerRecordLayout.TrailerRecord CreateStatusLineFifth(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
@@ -243,14 +243,14 @@ namespace QUATEVIA.API.Joins
 
         private static int GetRecordPosition(Ordering.FullRecord record) => record.Count;
 
-        private static int GetComparePosition(Keys.LineRecord line) => line.Index;
+        private static int GetComparePosition(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> NewRecordPair(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// A ReviewDate still at the default end date is treated as not set.
         /// </summary>
-        private static bool HasValidEndDate(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.ReviewDate != Utils.DATE_FIN_DEFAUT && pair.a.ReviewDate != pair.b.OpeningDate;
+        private static bool HasValidEndDate(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.ReviewDate != Utils.DATE_FIN_DEFAUT && pair.a.ReviewDate != pair.b.DAT_SOR;
 
         private static TrailerRecordLayout.TrailerRecord BuildFirstResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
@@ -263,14 +263,14 @@ namespace QUATEVIA.API.Joins
 
         private static int GetSourceNumber(Ordering.FullRecord record) => record.Count;
 
-        private static int GetTargetNumber(Keys.LineRecord line) => line.Index;
+        private static int GetTargetNumber(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForSearch(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// A Suffix still at the default exit mode is skipped rather than reported.
         /// </summary>
-        private static bool HasDestinationChanged(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Suffix != Utils.MODSOR_DEST_DEFAUT && (string)pair.a.Suffix != (string)pair.b.Destination;
+        private static bool HasDestinationChanged(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Suffix != Utils.MODSOR_DEST_DEFAUT && (string)pair.a.Suffix != (string)pair.b.MODSOR_DEST;
 
         private static TrailerRecordLayout.TrailerRecord BuildSecondResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
@@ -283,11 +283,11 @@ namespace QUATEVIA.API.Joins
 
         private static int ReadSourceCount(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadTargetCount(Keys.LineRecord line) => line.Index;
+        private static int ReadTargetCount(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForMatch(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
-        private static bool IsFlaggedAndMismatched(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum != pair.b.Length;
+        private static bool IsFlaggedAndMismatched(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum != pair.b.NO_SEQ_SOUSEQ;
 
         private static TrailerRecordLayout.TrailerRecord BuildThirdResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
@@ -300,7 +300,7 @@ namespace QUATEVIA.API.Joins
 
         private static int ReadSourceTotal(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadTargetTotal(Keys.LineRecord line) => line.Index;
+        private static int ReadTargetTotal(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
@@ -308,7 +308,7 @@ namespace QUATEVIA.API.Joins
         /// This flags a match rather than a difference, for records that are not the last
         /// sub-sequence.
         /// </summary>
-        private static bool IsPendingMatchedDate(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category != TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.ValidTo == pair.b.OpeningDate && pair.a.ValidTo != Utils.DATE_FIN_DEFAUT;
+        private static bool IsPendingMatchedDate(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category != TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.ValidTo == pair.b.DAT_SOR && pair.a.ValidTo != Utils.DATE_FIN_DEFAUT;
 
         private static TrailerRecordLayout.TrailerRecord BuildFourthResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
@@ -321,14 +321,14 @@ namespace QUATEVIA.API.Joins
 
         private static int ReadSourceValue(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadTargetValue(Keys.LineRecord line) => line.Index;
+        private static int ReadTargetValue(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForValidation(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
-        /// Integer division compares only the sequence part of Checksum and Length.
+        /// Integer division compares only the sequence part of Checksum and NO_SEQ_SOUSEQ.
         /// </summary>
-        private static bool IsCodeMatchedWithinBatch(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.b.Note == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.ClosingDate != Utils.DATE_FIN_DEFAUT && pair.a.Checksum / 10000 == pair.b.Length / 10000 && pair.a.ClosingDate != pair.b.OpeningDate;
+        private static bool IsCodeMatchedWithinBatch(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.b.DER_SOUS_SEQ == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.ClosingDate != Utils.DATE_FIN_DEFAUT && pair.a.Checksum / 10000 == pair.b.NO_SEQ_SOUSEQ / 10000 && pair.a.ClosingDate != pair.b.DAT_SOR;
 
         private static TrailerRecordLayout.TrailerRecord BuildFifthResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
@@ -359,15 +359,15 @@ namespace QUATEVIA.API.Joins
 
         private static int ReadSourceIndex(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadTargetIndex(Keys.LineRecord line) => line.Index;
+        private static int ReadTargetIndex(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForSequence(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// For the last sub-sequence, ValidTo must equal both ClosingDate and the line's
-        /// OpeningDate.
+        /// DAT_SOR.
         /// </summary>
-        private static bool IsSequenceDuplicated(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum == pair.b.Length && (pair.a.ValidTo != pair.a.ClosingDate || pair.a.ValidTo != pair.b.OpeningDate);
+        private static bool IsSequenceDuplicated(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum == pair.b.NO_SEQ_SOUSEQ && (pair.a.ValidTo != pair.a.ClosingDate || pair.a.ValidTo != pair.b.DAT_SOR);
 
         private static TrailerRecordLayout.TrailerRecord BuildSixthResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
@@ -380,11 +380,11 @@ namespace QUATEVIA.API.Joins
 
         private static int ReadSourceSlot(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadTargetSlot(Keys.LineRecord line) => line.Index;
+        private static int ReadTargetSlot(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForBlank(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
-        private static bool IsBlankDestination(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum == pair.b.Length && string.IsNullOrEmpty(((string)pair.a.Suffix ?? string.Empty).Trim());
+        private static bool IsBlankDestination(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum == pair.b.NO_SEQ_SOUSEQ && string.IsNullOrEmpty(((string)pair.a.Suffix ?? string.Empty).Trim());
 
         private static TrailerRecordLayout.TrailerRecord BuildSeventhResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
@@ -397,7 +397,7 @@ namespace QUATEVIA.API.Joins
 
         private static int ReadSourceStatus(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadTargetStatus(Keys.LineRecord line) => line.Index;
+        private static int ReadTargetStatus(Keys.LineRecord line) => line.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForRange(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
@@ -417,11 +417,11 @@ namespace QUATEVIA.API.Joins
 
         private static int ReadSourceFlag(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadLookupNumber(Details.CompactRecord record) => record.Level;
+        private static int ReadLookupNumber(Details.CompactRecord record) => record.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairRecordsForNumber(Ordering.FullRecord record, Details.CompactRecord detail) => new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(record, detail);
 
-        private static bool IsLookupMatched(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair) => (string)pair.a.Reference == (string)pair.b.Name && pair.a.OpeningDate != pair.b.OpeningDate;
+        private static bool IsLookupMatched(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair) => (string)pair.a.Reference == (string)pair.b.NO_SEQ && pair.a.OpeningDate != pair.b.DAT_DEB_SEQ;
 
         private static TrailerRecordLayout.TrailerRecord BuildNinthResultItem(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
@@ -434,11 +434,11 @@ namespace QUATEVIA.API.Joins
 
         private static int ReadSourceLevel(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadLookupLevel(Details.CompactRecord record) => record.Level;
+        private static int ReadLookupLevel(Details.CompactRecord record) => record.NO_SEJ;
 
         private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairRecordsForLookupCheck(Ordering.FullRecord record, Details.CompactRecord detail) => new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(record, detail);
 
-        private static bool IsLookupDateMatched(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair) => pair.a.ClosingDate != Utils.DATE_FIN_DEFAUT && (string)pair.a.Reference == (string)pair.b.Name && pair.a.ClosingDate != pair.b.ClosingDate;
+        private static bool IsLookupDateMatched(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair) => pair.a.ClosingDate != Utils.DATE_FIN_DEFAUT && (string)pair.a.Reference == (string)pair.b.NO_SEQ && pair.a.ClosingDate != pair.b.DAT_FIN_SEQ;
 
         #endregion COMPARAISONS
     }

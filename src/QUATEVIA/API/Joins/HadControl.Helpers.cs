@@ -26,14 +26,14 @@ namespace QUATEVIA.API.Joins
 
         private static int GetSourceKey(Ordering.FullRecord source)
         {
-            // The pairing key is Count on the full side and Level on the compact side (see
+            // The pairing key is Count on the full side and NO_SEJ on the compact side (see
             // GetFirstRecordKey). Both must stay int so the join compares them by value.
             return source.Count;
         }
 
         private static int GetFirstRecordKey(Details.CompactRecord record)
         {
-            return record.Level;
+            return record.NO_SEJ;
         }
 
         private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeFirstPair(Ordering.FullRecord source, Details.CompactRecord record)
@@ -46,7 +46,7 @@ namespace QUATEVIA.API.Joins
             // The casts make == and != compare string values rather than object references. Two
             // null fields count as equal, but null and an empty string do not. The pair is flagged
             // only when the reference matches and the amount differs.
-            return (string)pair.a.Reference == (string)pair.b.Name && (string)pair.a.Amount != (string)pair.b.Label;
+            return (string)pair.a.Reference == (string)pair.b.NO_SEQ && (string)pair.a.Amount != (string)pair.b.MPP;
         }
 
         private static TrailerRecordLayout.TrailerRecord BuildSecondMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
@@ -69,7 +69,7 @@ namespace QUATEVIA.API.Joins
 
         private static int GetSecondRecordKey(Details.CompactRecord record)
         {
-            return record.Level;
+            return record.NO_SEJ;
         }
 
         private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeSecondPair(Ordering.FullRecord source, Details.CompactRecord record)
@@ -79,9 +79,9 @@ namespace QUATEVIA.API.Joins
 
         private static bool IsSecondMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
-            // This is the same rule as the amount check, applied to Quantity against Tag. A pair
+            // This is the same rule as the amount check, applied to Quantity against MPA. A pair
             // whose references differ is never flagged, whatever its quantities.
-            return (string)pair.a.Reference == (string)pair.b.Name && (string)pair.a.Quantity != (string)pair.b.Tag;
+            return (string)pair.a.Reference == (string)pair.b.NO_SEQ && (string)pair.a.Quantity != (string)pair.b.MPA;
         }
 
         private static TrailerRecordLayout.TrailerRecord BuildThirdMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
@@ -100,7 +100,7 @@ namespace QUATEVIA.API.Joins
 
         private static int GetThirdRecordKey(Details.CompactRecord record)
         {
-            return record.Level;
+            return record.NO_SEJ;
         }
 
         private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeThirdPair(Ordering.FullRecord source, Details.CompactRecord record)
@@ -110,10 +110,10 @@ namespace QUATEVIA.API.Joins
 
         private static bool IsThirdMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
-            // This is the same rule, applied to Description against Origin. The comparison is
+            // This is the same rule, applied to Description against IK. The comparison is
             // ordinal and case-sensitive, so text that differs only in case or trailing spaces is
             // flagged.
-            return (string)pair.a.Reference == (string)pair.b.Name && (string)pair.a.Description != (string)pair.b.Origin;
+            return (string)pair.a.Reference == (string)pair.b.NO_SEQ && (string)pair.a.Description != (string)pair.b.IK;
         }
 
         private static TrailerRecordLayout.TrailerRecord BuildFourthMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
@@ -132,7 +132,7 @@ namespace QUATEVIA.API.Joins
 
         private static int GetFourthRecordKey(Details.CompactRecord record)
         {
-            return record.Level;
+            return record.NO_SEJ;
         }
 
         private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeFourthPair(Ordering.FullRecord source, Details.CompactRecord record)
@@ -142,8 +142,8 @@ namespace QUATEVIA.API.Joins
 
         private static bool IsFourthMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
-            // This is the same rule, applied to Flag against Destination.
-            return (string)pair.a.Reference == (string)pair.b.Name && (string)pair.a.Flag != (string)pair.b.Destination;
+            // This is the same rule, applied to Flag against AVQ.
+            return (string)pair.a.Reference == (string)pair.b.NO_SEQ && (string)pair.a.Flag != (string)pair.b.AVQ;
         }
 
         private static TrailerRecordLayout.TrailerRecord BuildFifthMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
@@ -162,7 +162,7 @@ namespace QUATEVIA.API.Joins
 
         private static int GetFifthRecordKey(Details.CompactRecord record)
         {
-            return record.Level;
+            return record.NO_SEJ;
         }
 
         private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeFifthPair(Ordering.FullRecord source, Details.CompactRecord record)
@@ -176,7 +176,7 @@ namespace QUATEVIA.API.Joins
             // special slot, e.g. 30001 qualifies but 30010 does not. A negative Checksum never
             // qualifies, since C# gives -30001 % 10000 == -1. The date test uses DateTime
             // inequality, which compares ticks only and ignores Kind.
-            return (string)pair.a.Reference == (string)pair.b.Name && pair.a.Checksum % 10000 == 1 && pair.a.ProcessedDate != pair.b.OpeningDate;
+            return (string)pair.a.Reference == (string)pair.b.NO_SEQ && pair.a.Checksum % 10000 == 1 && pair.a.ProcessedDate != pair.b.DAT_DEB_SEQ;
         }
 
         private static TrailerRecordLayout.TrailerRecord BuildSixthMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)

@@ -105,21 +105,21 @@ namespace QUATEVIA.API.Joins
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static int GetSubSequenceEnd(Entries.BatchRecord record)
-		{	return record.Index;
+		{	return record.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static IntPair<int, int> BuildMaxSequenceGroup(System.Linq.IGrouping<int, Entries.BatchRecord> group)
 		{	if(RecordGroupRank == null)
 			{	RecordGroupRank = new Func<Entries.BatchRecord, int>(GetSubSequenceNumber); }
-			// The cached selector picks Checksum, so the pair holds the highest Checksum for each
-			// Index key; Max throws on an empty group, but GroupBy never yields one.
+			// The cached selector picks NO_SEQ_SOUSEQ, so the pair holds the highest NO_SEQ_SOUSEQ for each
+			// NO_SEJ key; Max throws on an empty group, but GroupBy never yields one.
 			return new IntPair<int, int>(group.Key, group.Max(RecordGroupRank));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static int GetSubSequenceEndValue(Entries.BatchRecord record)
-		{	return record.Index;
+		{	return record.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -133,18 +133,18 @@ namespace QUATEVIA.API.Joins
 		}
 
 		/// <summary>
-		/// Keeps only the sequence rows whose Checksum equals their group's maximum, so each
+		/// Keeps only the sequence rows whose NO_SEQ_SOUSEQ equals their group's maximum, so each
 		/// sequence key is left with its latest sub-sequence; ties on that maximum keep every tied
 		/// row.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static bool MatchesMaxSequence(JoinedPair<Entries.BatchRecord, IntPair<int, int>> pair)
-		{	return (pair.a.Checksum == pair.b.NO_SEQ_SOUSEQ_MAX);
+		{	return (pair.a.NO_SEQ_SOUSEQ == pair.b.NO_SEQ_SOUSEQ_MAX);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static ImportRow<string, int, int, string, DateTime, DateTime, string, DateTime, string, string> ToMergedRecord(JoinedPair<Entries.BatchRecord, IntPair<int, int>> pair)
-		{	return new ImportRow <string,int,int,string,System.DateTime,System.DateTime,string,System.DateTime,string,string>((string)pair.a.RecordId, pair.a.Index, pair.a.Checksum, (string)pair.a.Description, pair.a.StartDate, pair.a.EndDate, (string)pair.a.Suffix, pair.a.ValidTo, (string)pair.a.Destination, (string)pair.a.Flag);
+		{	return new ImportRow <string,int,int,string,System.DateTime,System.DateTime,string,System.DateTime,string,string>((string)pair.a.NO_SEJ_HAD, pair.a.NO_SEJ, pair.a.NO_SEQ_SOUSEQ, (string)pair.a.IPP, pair.a.DAT_NAISS, pair.a.DAT_ENT, (string)pair.a.MODENT_PROV, pair.a.DAT_SOR, (string)pair.a.MODSOR_DEST, (string)pair.a.DER_SOUS_SEQ);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -154,7 +154,7 @@ namespace QUATEVIA.API.Joins
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static int GetDestinationCode(Records.ExtendedRecord record)
-		{	return record.Level;
+		{	return record.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -163,58 +163,58 @@ namespace QUATEVIA.API.Joins
 		}
 
 		/// <summary>
-		/// Drops a merged row unless its sub-sequence number equals the joined record's Checksum; a
-		/// Level match alone is not enough.
+		/// Drops a merged row unless its sub-sequence number equals the joined record's NO_SEQ_SOUSEQ; a
+		/// NO_SEJ match alone is not enough.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static bool MatchesMergedSequence(JoinedPair<ImportRow<string, int, int, string, DateTime, DateTime, string, DateTime, string, string>, Records.ExtendedRecord> pair)
-		{	return (pair.a.NO_SEQ_SOUSEQ == pair.b.Checksum);
+		{	return (pair.a.NO_SEQ_SOUSEQ == pair.b.NO_SEQ_SOUSEQ);
 		}
 
 		/// <summary>
 		/// Fills an export row: the stay and sequence fields come from the merged row, and only
-		/// Status comes from the sub-stay record.
+		/// SEXE comes from the sub-stay record.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static Keys.LineRecord MapToExportRow(JoinedPair<ImportRow<string, int, int, string, DateTime, DateTime, string, DateTime, string, string>, Records.ExtendedRecord> pair)
 		{	Keys.LineRecord line;
 					line = new Keys.LineRecord();
-					line.Header = pair.a.NO_SEJ_HAD;
-					line.Index = pair.a.NO_SEJ;
-					line.Length = pair.a.NO_SEQ_SOUSEQ;
-					line.Reference = pair.a.IPP;
-					line.Status = pair.b.Flag;
-					line.BeginDate = pair.a.DAT_NAISS;
-					line.EndDate = pair.a.DAT_ENT;
-					line.Tag = pair.a.MODENT_PROV;
-					line.OpeningDate = pair.a.DAT_SOR;
-					line.Destination = pair.a.MODSOR_DEST;
-					line.Note = pair.a.DER_SOUS_SEQ;
+					line.NO_SEJ_HAD = pair.a.NO_SEJ_HAD;
+					line.NO_SEJ = pair.a.NO_SEJ;
+					line.NO_SEQ_SOUSEQ = pair.a.NO_SEQ_SOUSEQ;
+					line.IPP = pair.a.IPP;
+					line.SEXE = pair.b.SEXE;
+					line.DAT_NAISS = pair.a.DAT_NAISS;
+					line.DAT_ENT = pair.a.DAT_ENT;
+					line.MODENT_PROV = pair.a.MODENT_PROV;
+					line.DAT_SOR = pair.a.DAT_SOR;
+					line.MODSOR_DEST = pair.a.MODSOR_DEST;
+					line.DER_SOUS_SEQ = pair.a.DER_SOUS_SEQ;
 			return line;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static int GetSubSequenceNumber(Entries.BatchRecord record)
-		{	return record.Checksum;
+		{	return record.NO_SEQ_SOUSEQ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static GroupKey2<int, string> ToKeyPair(Records.ExtendedRecord record)
-		{	return new GroupKey2 <int,string>(record.Level, (string)record.Code);
+		{	return new GroupKey2 <int,string>(record.NO_SEJ, (string)record.NO_SEQ);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static GroupRow<int, string, string> BuildMaxTextGroup(System.Linq.IGrouping<GroupKey2<int, string>, Records.ExtendedRecord> group)
 		{	if(RowLabel == null)
 			{	RowLabel = new Func<Records.ExtendedRecord, string>(GetSourceName); }
-			// The maximum here is ordinal string comparison on Reference, not numeric: "9" beats
+			// The maximum here is ordinal string comparison on NO_SOUS_SEQ, not numeric: "9" beats
 			// "10", so zero-padded values are needed for the largest to be the latest.
 			return new GroupRow <int,string,string>(group.Key.NO_SEJ, group.Key.NO_SEQ, group.Max(RowLabel));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static int GetCodeValue(Records.ExtendedRecord record)
-		{	return record.Level;
+		{	return record.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -228,17 +228,17 @@ namespace QUATEVIA.API.Joins
 		}
 
 		/// <summary>
-		/// Both Code and Reference must equal the group's values, so a record survives only if it
-		/// carries the largest Reference within its own Level and Code pair.
+		/// Both NO_SEQ and NO_SOUS_SEQ must equal the group's values, so a record survives only if it
+		/// carries the largest NO_SOUS_SEQ within its own NO_SEJ and NO_SEQ pair.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static bool MatchesGroupBounds(JoinedPair<Records.ExtendedRecord, GroupRow<int, string, string>> pair)
-		{	return ((string)pair.a.Code == pair.b.NO_SEQ && (string)pair.a.Reference == pair.b.SOUSEQ_MAX);
+		{	return ((string)pair.a.NO_SEQ == pair.b.NO_SEQ && (string)pair.a.NO_SOUS_SEQ == pair.b.SOUSEQ_MAX);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static DetailRow<int, string, int, string, string, string, string, string> ToWideRecord(JoinedPair<Records.ExtendedRecord, GroupRow<int, string, string>> pair)
-		{	return new DetailRow <int,string,int,string,string,string,string,string>(pair.a.Level, (string)pair.a.Code, pair.a.Checksum, (string)pair.a.Mode, (string)pair.a.Destination, (string)pair.a.Category, (string)pair.a.Amount, (string)pair.a.Quantity);
+		{	return new DetailRow <int,string,int,string,string,string,string,string>(pair.a.NO_SEJ, (string)pair.a.NO_SEQ, pair.a.NO_SEQ_SOUSEQ, (string)pair.a.MPP, (string)pair.a.MPA, (string)pair.a.IK, (string)pair.a.AVQ, (string)pair.a.DP);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -248,7 +248,7 @@ namespace QUATEVIA.API.Joins
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static int GetSubSequenceEndCode(Entries.BatchRecord record)
-		{	return record.Index;
+		{	return record.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -258,11 +258,11 @@ namespace QUATEVIA.API.Joins
 
 		/// <summary>
 		/// A detail row is kept only when its sub-sequence number equals the sequence record's
-		/// Checksum.
+		/// NO_SEQ_SOUSEQ.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static bool MatchesWideSequence(JoinedPair<DetailRow<int, string, int, string, string, string, string, string>, Entries.BatchRecord> pair)
-		{	return (pair.a.NO_SEQ_SOUSEQ == pair.b.Checksum);
+		{	return (pair.a.NO_SEQ_SOUSEQ == pair.b.NO_SEQ_SOUSEQ);
 		}
 
 		/// <summary>
@@ -273,32 +273,32 @@ namespace QUATEVIA.API.Joins
 		private static Details.CompactRecord MapToSequenceRow(JoinedPair<DetailRow<int, string, int, string, string, string, string, string>, Entries.BatchRecord> pair)
 		{	Details.CompactRecord row;
 					row = new Details.CompactRecord();
-					row.Level = pair.a.NO_SEJ;
-					row.Name = pair.a.NO_SEQ;
-					row.Index = pair.a.NO_SEQ_SOUSEQ;
-					row.OpeningDate = pair.b.ExitDate;
-					row.ClosingDate = pair.b.ClosingDate;
-					row.Label = pair.a.MPP;
-					row.Tag = pair.a.MPA;
-					row.Origin = pair.a.IK;
-					row.Destination = pair.a.AVQ;
-					row.Note = pair.a.DP;
+					row.NO_SEJ = pair.a.NO_SEJ;
+					row.NO_SEQ = pair.a.NO_SEQ;
+					row.NO_SEQ_SOUSEQ = pair.a.NO_SEQ_SOUSEQ;
+					row.DAT_DEB_SEQ = pair.b.DAT_DEB_SEQ;
+					row.DAT_FIN_SEQ = pair.b.DAT_FIN_SEQ;
+					row.MPP = pair.a.MPP;
+					row.MPA = pair.a.MPA;
+					row.IK = pair.a.IK;
+					row.AVQ = pair.a.AVQ;
+					row.DP = pair.a.DP;
 			return row;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static string GetSourceName(Records.ExtendedRecord record)
-		{	return (string)record.Reference;
+		{	return (string)record.NO_SOUS_SEQ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static int GetSubSequenceEndIndex(Entries.BatchRecord record)
-		{	return record.Index;
+		{	return record.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static int GetDestinationIndex(Records.ExtendedRecord record)
-		{	return record.Level;
+		{	return record.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -307,21 +307,21 @@ namespace QUATEVIA.API.Joins
 		}
 
 		/// <summary>
-		/// Level has already matched by the join key; this also requires the Checksum on both sides
+		/// NO_SEJ has already matched by the join key; this also requires the NO_SEQ_SOUSEQ on both sides
 		/// to agree.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static bool MatchesRecordStart(JoinedPair<Entries.BatchRecord, Records.ExtendedRecord> pair)
-		{	return (pair.a.Checksum == pair.b.Checksum);
+		{	return (pair.a.NO_SEQ_SOUSEQ == pair.b.NO_SEQ_SOUSEQ);
 		}
 
 		/// <summary>
-		/// The result mixes sources: Flag and the last five text fields come from the extended
+		/// The result mixes sources: SEXE and the last five text fields come from the extended
 		/// record, and the rest from the sequence record.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static FullRecord<string, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> ToJoinedRecord(JoinedPair<Entries.BatchRecord, Records.ExtendedRecord> pair)
-		{	return new FullRecord <string,int,string,string,int,string,string,System.DateTime,System.DateTime,string,System.DateTime,string,System.DateTime,System.DateTime,System.DateTime,System.DateTime,string,string,string,string,string,string>((string)pair.a.RecordId, pair.a.Index, (string)pair.a.Group, (string)pair.a.Code, pair.a.Checksum, (string)pair.a.Description, (string)pair.b.Flag, pair.a.StartDate, pair.a.EndDate, (string)pair.a.Suffix, pair.a.ValidTo, (string)pair.a.Destination, pair.a.ExitDate, pair.a.ClosingDate, pair.a.ReviewDate, pair.a.FinishDate, (string)pair.a.Flag, (string)pair.b.Mode, (string)pair.b.Destination, (string)pair.b.Category, (string)pair.b.Amount, (string)pair.b.Quantity);
+		{	return new FullRecord <string,int,string,string,int,string,string,System.DateTime,System.DateTime,string,System.DateTime,string,System.DateTime,System.DateTime,System.DateTime,System.DateTime,string,string,string,string,string,string>((string)pair.a.NO_SEJ_HAD, pair.a.NO_SEJ, (string)pair.a.NO_SEQ, (string)pair.a.NO_SOUS_SEQ, pair.a.NO_SEQ_SOUSEQ, (string)pair.a.IPP, (string)pair.b.SEXE, pair.a.DAT_NAISS, pair.a.DAT_ENT, (string)pair.a.MODENT_PROV, pair.a.DAT_SOR, (string)pair.a.MODSOR_DEST, pair.a.DAT_DEB_SEQ, pair.a.DAT_FIN_SEQ, pair.a.DAT_DEB_SOUS_SEQ, pair.a.DAT_FIN_SOUS_SEQ, (string)pair.a.DER_SOUS_SEQ, (string)pair.b.MPP, (string)pair.b.MPA, (string)pair.b.IK, (string)pair.b.AVQ, (string)pair.b.DP);
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

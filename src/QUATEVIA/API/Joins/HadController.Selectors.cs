@@ -130,17 +130,17 @@ namespace QUATEVIA.API.Joins
             // Sub-stay values fill the first six fields, and the last five are copied from the
             // summary row.
             return new HeaderRecord{
-                RecordType = pair.b.Level,
-                SequenceNumber = pair.b.Amount,
-                Title = pair.b.Category,
-                Revision = pair.b.Checksum,
-                CreatedOn = pair.b.OpeningDate,
-                ExpiresOn = pair.b.ClosingDate,
-                Sender = pair.a.MPP,
-                Receiver = pair.a.MPA,
-                Notes = pair.a.IK,
-                Signature = pair.a.AVQ,
-                Checksum = pair.a.DP
+                NO_SEQ_ENT = pair.b.Level,
+                NO_SEQ_FACT = pair.b.Amount,
+                NO_SEQ = pair.b.Category,
+                NO_SEQ_SOUSEQ = pair.b.Checksum,
+                DAT_DEB_SEQ = pair.b.OpeningDate,
+                DAT_FIN_SEQ = pair.b.ClosingDate,
+                MPP = pair.a.MPP,
+                MPA = pair.a.MPA,
+                IK = pair.a.IK,
+                AVQ = pair.a.AVQ,
+                DP = pair.a.DP
             };
         }
 

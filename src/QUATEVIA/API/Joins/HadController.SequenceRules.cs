@@ -23,7 +23,7 @@ namespace QUATEVIA.API.Joins
       // The units test keeps only values whose last four digits are 0001, so 20001 passes and
       // 10002 does not. The row is flagged when the due date differs from the header's creation
       // date.
-      return pair.a.Description == (string)pair.b.Title && pair.a.Units % 10000 == 1 && pair.a.DueDate != pair.b.CreatedOn;
+      return pair.a.Description == (string)pair.b.NO_SEQ && pair.a.Units % 10000 == 1 && pair.a.DueDate != pair.b.DAT_DEB_SEQ;
     }
     private static SejourRecord BuildSourceSummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -40,7 +40,7 @@ namespace QUATEVIA.API.Joins
     }
     /// <summary>
     /// Each key selector pair in this class must return comparable ints for the join: the source
-    /// Quantity on one side, and the header RecordType or sequence LineCount on the other.
+    /// Quantity on one side, and the header NO_SEQ_ENT or sequence LineCount on the other.
     /// </summary>
     private static int GetSourceSequence(DataRecord record)
     {
@@ -78,7 +78,7 @@ namespace QUATEVIA.API.Joins
     }
     private static int GetTargetEntryId(HeaderRecord header)
     {
-      return header.RecordType;
+      return header.NO_SEQ_ENT;
     }
     private static JoinedPair<DataRecord, HeaderRecord> PairTargetEntries(DataRecord record, HeaderRecord header)
     {
@@ -86,7 +86,7 @@ namespace QUATEVIA.API.Joins
     }
     private static bool IsUpdatedDifferently(JoinedPair<DataRecord, HeaderRecord> pair)
     {
-      return pair.a.Description == (string)pair.b.Title && pair.a.StartDate != pair.b.CreatedOn;
+      return pair.a.Description == (string)pair.b.NO_SEQ && pair.a.StartDate != pair.b.DAT_DEB_SEQ;
     }
     private static SejourRecord BuildTotalSummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -105,7 +105,7 @@ namespace QUATEVIA.API.Joins
     }
     private static int GetTargetNumber(HeaderRecord header)
     {
-      return header.RecordType;
+      return header.NO_SEQ_ENT;
     }
     private static JoinedPair<DataRecord, HeaderRecord> PairSourceEntries(DataRecord record, HeaderRecord header)
     {
@@ -115,7 +115,7 @@ namespace QUATEVIA.API.Joins
     {
       // Rows still carrying the default end date are skipped, so an open-ended record is never
       // reported as having a changed expiry.
-      return pair.a.EndDate != Utils.DATE_FIN_DEFAUT && pair.a.Description == (string)pair.b.Title && pair.a.EndDate != pair.b.ExpiresOn;
+      return pair.a.EndDate != Utils.DATE_FIN_DEFAUT && pair.a.Description == (string)pair.b.NO_SEQ && pair.a.EndDate != pair.b.DAT_FIN_SEQ;
     }
     private static SejourRecord BuildExpirySummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -134,7 +134,7 @@ namespace QUATEVIA.API.Joins
     }
     private static int GetTargetKeyNumber(HeaderRecord header)
     {
-      return header.RecordType;
+      return header.NO_SEQ_ENT;
     }
     private static JoinedPair<DataRecord, HeaderRecord> PairSourceTargetKeys(DataRecord record, HeaderRecord header)
     {
@@ -144,7 +144,7 @@ namespace QUATEVIA.API.Joins
     {
       // The casts make == and != compare strings. Two null strings count as equal, and a null on
       // only one side counts as different.
-      return pair.a.Description == (string)pair.b.Title && pair.a.Remarks != pair.b.Sender;
+      return pair.a.Description == (string)pair.b.NO_SEQ && pair.a.Remarks != pair.b.MPP;
     }
     private static SejourRecord BuildCategorySummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -163,7 +163,7 @@ namespace QUATEVIA.API.Joins
     }
     private static int GetTargetBatch(HeaderRecord header)
     {
-      return header.RecordType;
+      return header.NO_SEQ_ENT;
     }
     private static JoinedPair<DataRecord, HeaderRecord> PairSourceBatches(DataRecord record, HeaderRecord header)
     {
@@ -171,7 +171,7 @@ namespace QUATEVIA.API.Joins
     }
     private static bool HasDifferentStatus(JoinedPair<DataRecord, HeaderRecord> pair)
     {
-      return pair.a.Description == (string)pair.b.Title && pair.a.Currency != pair.b.Receiver;
+      return pair.a.Description == (string)pair.b.NO_SEQ && pair.a.Currency != pair.b.MPA;
     }
     private static SejourRecord BuildStatusSummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -190,7 +190,7 @@ namespace QUATEVIA.API.Joins
     }
     private static int GetTargetGroupNumber(HeaderRecord header)
     {
-      return header.RecordType;
+      return header.NO_SEQ_ENT;
     }
     private static JoinedPair<DataRecord, HeaderRecord> PairSourceGroups(DataRecord record, HeaderRecord header)
     {
@@ -198,7 +198,7 @@ namespace QUATEVIA.API.Joins
     }
     private static bool HasDifferentGroup(JoinedPair<DataRecord, HeaderRecord> pair)
     {
-      return pair.a.Description == (string)pair.b.Title && pair.a.Tax != pair.b.Notes;
+      return pair.a.Description == (string)pair.b.NO_SEQ && pair.a.Tax != pair.b.IK;
     }
     private static SejourRecord BuildGroupSummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {
@@ -217,7 +217,7 @@ namespace QUATEVIA.API.Joins
     }
     private static int GetTargetOrdinal(HeaderRecord header)
     {
-      return header.RecordType;
+      return header.NO_SEQ_ENT;
     }
     private static JoinedPair<DataRecord, HeaderRecord> PairSourceOrdinals(DataRecord record, HeaderRecord header)
     {
@@ -225,7 +225,7 @@ namespace QUATEVIA.API.Joins
     }
     private static bool HasDifferentNote(JoinedPair<DataRecord, HeaderRecord> pair)
     {
-      return pair.a.Description == (string)pair.b.Title && pair.a.Discount != pair.b.Signature;
+      return pair.a.Description == (string)pair.b.NO_SEQ && pair.a.Discount != pair.b.AVQ;
     }
     private static SejourRecord BuildNoteSummary(JoinedPair<DataRecord, HeaderRecord> pair)
     {

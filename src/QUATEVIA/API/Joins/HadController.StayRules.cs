@@ -372,12 +372,12 @@ namespace QUATEVIA.API.Joins
         }
 
         /// <summary>
-        /// Headers are keyed by RecordType, which is matched against the stay Quantity used by
+        /// Headers are keyed by NO_SEQ_ENT, which is matched against the stay Quantity used by
         /// GetHeaderCheckRecordKey.
         /// </summary>
         private static int GetHeaderKey(HeaderRecord header)
         {
-            return header.RecordType;
+            return header.NO_SEQ_ENT;
         }
     }
 }
