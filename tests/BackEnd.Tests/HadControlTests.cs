@@ -103,14 +103,14 @@ namespace BackEnd.Tests
 
         public static IEnumerable<object[]> Breaks => new[]
         {
-            new object[] { "JoinAndCollectC", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => l.DAT_SOR = new DateTime(2026, 3, 21)) },
-            new object[] { "JoinAndCollectD", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => l.MODSOR_DEST = "06") },
-            new object[] { "JoinAndCollectF", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ValidTo = l.DAT_SOR) },
-            new object[] { "JoinFirstPass", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.EndDate = new DateTime(2026, 3, 1)) },
-            new object[] { "JoinSecondPass", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => d.DAT_DEB_SEQ = new DateTime(2026, 3, 3)) },
-            new object[] { "JoinThirdPass", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => d.DAT_FIN_SEQ = new DateTime(2026, 3, 18)) },
-            new object[] { "BuildSecondJoin", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ProcessedDate = new DateTime(2026, 3, 3)) },
-            new object[] { "CollectFilteredItems", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ReviewDate = new DateTime(2026, 4, 1)) },
+            new object[] { "AppendExitDateAnomalies", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => l.DAT_SOR = new DateTime(2026, 3, 21)) },
+            new object[] { "AppendExitModeAnomalies", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => l.MODSOR_DEST = "06") },
+            new object[] { "AppendEarlierSubSequenceEndAnomalies", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ValidTo = l.DAT_SOR) },
+            new object[] { "AppendFirstSequenceStartAnomalies", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.EndDate = new DateTime(2026, 3, 1)) },
+            new object[] { "AppendSequenceStartAnomalies", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => d.DAT_DEB_SEQ = new DateTime(2026, 3, 3)) },
+            new object[] { "AppendSequenceEndAnomalies", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => d.DAT_FIN_SEQ = new DateTime(2026, 3, 18)) },
+            new object[] { "AppendFirstSubSequenceStartAnomalies", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ProcessedDate = new DateTime(2026, 3, 3)) },
+            new object[] { "AppendExitAfterPeriodAnomalies", (Action<FullRecord, LineRecord, CompactRecord>)((s, l, d) => s.ReviewDate = new DateTime(2026, 4, 1)) },
         };
 
         [Theory]
@@ -136,29 +136,29 @@ namespace BackEnd.Tests
             stay.ReviewDate = Utils.DATE_FIN_DEFAUT;
             stay.Suffix = Utils.MODSOR_DEST_DEFAUT;
             stay.ClosingDate = Utils.DATE_FIN_DEFAUT;
-            foreach (string stage in new[] { "JoinAndCollectC", "JoinAndCollectD", "JoinThirdPass", "CollectFilteredItems", "CollectConditionalItems" })
+            foreach (string stage in new[] { "AppendExitDateAnomalies", "AppendExitModeAnomalies", "AppendSequenceEndAnomalies", "AppendExitAfterPeriodAnomalies", "AppendSequenceEndAfterPeriodAnomalies" })
                 Assert.Empty(Run(stage, new[] { stay }, Latest(), Detail()));
 
             // A sub-sequence left open is not taken to end on an exit date left open.
             stay.ValidTo = Utils.DATE_FIN_DEFAUT;
             LineRecord latest = Latest();
             latest.DAT_SOR = Utils.DATE_FIN_DEFAUT;
-            Assert.Empty(Run("JoinAndCollectF", new[] { stay }, latest, Detail()));
+            Assert.Empty(Run("AppendEarlierSubSequenceEndAnomalies", new[] { stay }, latest, Detail()));
         }
 
         [Fact]
         public void Checks_across_the_records_of_a_stay()
         {
             // The same identity twice is reported once.
-            Assert.Single(Run("GroupAndCollect", new[] { Stay(), Stay() }, Latest(), Detail()));
+            Assert.Single(Run("AppendDuplicateAnomalies", new[] { Stay(), Stay() }, Latest(), Detail()));
 
             // A second sub-sequence must start the day after the first one ends.
             FullRecord second = Stay();
             second.Checksum = 10002;
             second.ProcessedDate = new DateTime(2026, 3, 19);
-            Assert.Empty(Run("BuildRecordEntries", new[] { Stay(), second }, Latest(), Detail()));
+            Assert.Empty(Run("AppendSequenceOrderAnomalies", new[] { Stay(), second }, Latest(), Detail()));
             second.ProcessedDate = new DateTime(2026, 3, 20);
-            Assert.Equal(10002, Assert.Single(Run("BuildRecordEntries", new[] { Stay(), second }, Latest(), Detail())).HashTotal);
+            Assert.Equal(10002, Assert.Single(Run("AppendSequenceOrderAnomalies", new[] { Stay(), second }, Latest(), Detail())).HashTotal);
         }
     }
 }

@@ -11,48 +11,48 @@ namespace QUATEVIA.API.Joins
         /// Each collect method appends to the shared output list and never clears it, so results
         /// from all checks accumulate.
         /// </summary>
-        private void JoinAndCollect()
+        private void AppendLastSequenceEndAnomalies()
         {
             var entries = ((IEnumerable<Ordering.FullRecord>)rpssRecords)
-                .Join((IEnumerable<Keys.LineRecord>)stayReferences, ReadSourceValue, ReadTargetValue, PairRecordsForValidation)
-                .Where(IsCodeMatchedWithinBatch)
-                .Select(BuildFifthResultItem);
+                .Join((IEnumerable<Keys.LineRecord>)stayReferences, GetLastSequenceEndCheckStayKey, GetLastSequenceEndCheckReferenceKey, PairForLastSequenceEndCheck)
+                .Where(LastSequenceEndDiffersFromExitDate)
+                .Select(CreateLastSequenceEndAnomaly);
 
             ((List<TrailerRecord>)output).AddRange(entries);
         }
 
-        private void GroupAndCollect()
+        private void AppendDuplicateAnomalies()
         {
             var entries = ((IEnumerable<Ordering.FullRecord>)rpssRecords)
                 .GroupBy(CreateSequenceKey)
                 .Select(CountGroupMembers)
                 .Where(HasMultipleMembers)
-                .Select(BuildGroupResultItem);
+                .Select(CreateDuplicateAnomaly);
 
             ((List<TrailerRecord>)output).AddRange(entries);
         }
 
-        private void JoinFilterAndCollect()
+        private void AppendLastSubSequenceEndAnomalies()
         {
             var entries = ((IEnumerable<Ordering.FullRecord>)rpssRecords)
-                .Join((IEnumerable<Keys.LineRecord>)stayReferences, ReadSourceIndex, ReadTargetIndex, PairRecordsForSequence)
-                .Where(IsSequenceDuplicated)
-                .Select(BuildSixthResultItem);
+                .Join((IEnumerable<Keys.LineRecord>)stayReferences, GetLastSubSequenceEndCheckStayKey, GetLastSubSequenceEndCheckReferenceKey, PairForLastSubSequenceEndCheck)
+                .Where(LastSubSequenceEndDiffers)
+                .Select(CreateLastSubSequenceEndAnomaly);
 
             ((List<TrailerRecord>)output).AddRange(entries);
         }
 
-        private void JoinAndCollectAlternate()
+        private void AppendBlankExitModeAnomalies()
         {
             var entries = ((IEnumerable<Ordering.FullRecord>)rpssRecords)
-                .Join((IEnumerable<Keys.LineRecord>)stayReferences, ReadSourceSlot, ReadTargetSlot, PairRecordsForBlank)
-                .Where(IsBlankDestination)
-                .Select(BuildSeventhResultItem);
+                .Join((IEnumerable<Keys.LineRecord>)stayReferences, GetBlankExitModeCheckStayKey, GetBlankExitModeCheckReferenceKey, PairForBlankExitModeCheck)
+                .Where(LastSubSequenceHasBlankExitMode)
+                .Select(CreateBlankExitModeAnomaly);
 
             ((List<TrailerRecord>)output).AddRange(entries);
         }
 
-        private void BuildRecordEntries()
+        private void AppendSequenceOrderAnomalies()
         {
             var results = (List<TrailerRecord>)output;
             var previousChecksum = -999;

@@ -99,13 +99,13 @@ namespace QUATEVIA.API.Joins
         /// after the end of the current Period/Year. A ReviewDate left at the default end date is
         /// therefore never reported.
         /// </summary>
-        private bool IsInReviewPeriod(Ordering.FullRecord record) => DatesDiffer(record.ReviewDate, Utils.DATE_FIN_DEFAUT) && IsAfter(record.ReviewDate, GetPeriodEnd(Period, Year));
+        private bool ExitsAfterPeriod(Ordering.FullRecord record) => DatesDiffer(record.ReviewDate, Utils.DATE_FIN_DEFAUT) && IsAfter(record.ReviewDate, GetPeriodEnd(Period, Year));
 
         /// <summary>
         /// Count and Checksum are copied so the error line joins back to its record on the same
         /// keys the other joins use.
         /// </summary>
-        private static TrailerRecordLayout.TrailerRecord BuildLine(Ordering.FullRecord record)
+        private static TrailerRecordLayout.TrailerRecord CreateExitAfterPeriodAnomaly(Ordering.FullRecord record)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = record.Count;
@@ -115,15 +115,15 @@ namespace QUATEVIA.API.Joins
         }
 
         /// <summary>
-        /// This uses the same rule as IsInReviewPeriod, but tests ClosingDate instead of
+        /// This uses the same rule as ExitsAfterPeriod, but tests ClosingDate instead of
         /// ReviewDate.
         /// </summary>
-        private bool IsInPeriodOfOrigin(Ordering.FullRecord record) => DatesDiffer(record.ClosingDate, Utils.DATE_FIN_DEFAUT) && IsAfter(record.ClosingDate, GetPeriodEnd(Period, Year));
+        private bool SequenceEndsAfterPeriod(Ordering.FullRecord record) => DatesDiffer(record.ClosingDate, Utils.DATE_FIN_DEFAUT) && IsAfter(record.ClosingDate, GetPeriodEnd(Period, Year));
 
         /// <summary>
-        /// This differs from BuildLine only in the error code written to Footer.
+        /// This differs from CreateExitAfterPeriodAnomaly only in the error code written to Footer.
         /// </summary>
-        private static TrailerRecordLayout.TrailerRecord BuildFilteredLine(Ordering.FullRecord record)
+        private static TrailerRecordLayout.TrailerRecord CreateSequenceEndAfterPeriodAnomaly(Ordering.FullRecord record)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = record.Count;
@@ -136,24 +136,24 @@ namespace QUATEVIA.API.Joins
 
         #region COMPARAISONS
 
-        private static int GetRecordNumber(Ordering.FullRecord record) => record.Count;
+        private static int GetIppCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int GetComparePeriod(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetIppCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairByPeriod(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForIppCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// Both sides are cast to string, so != compares values rather than references. Two nulls
         /// count as equal, and null against "" counts as different.
         /// </summary>
-        private static bool DiffersByName(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Label != (string)pair.b.IPP;
+        private static bool IppDiffers(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Label != (string)pair.b.IPP;
 
         /// <summary>
         /// Each comparison below is paired with its own builder. The builders differ only in the
         /// Footer code, so changing a comparison's builder changes which error that mismatch
         /// reports.
         /// </summary>
-        private static TrailerRecordLayout.TrailerRecord CreateStatusLineFirst(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateIppAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -162,19 +162,19 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int GetRecordCount(Ordering.FullRecord record) => record.Count;
+        private static int GetBirthDateCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int GetCompareNumber(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetBirthDateCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairByCode(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForBirthDateCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// A mismatch is flagged on any difference in BeginDate, so a difference in time of day
         /// alone also counts if the members hold full timestamps.
         /// </summary>
-        private static bool DiffersByKind(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.BeginDate != pair.b.DAT_NAISS;
+        private static bool BirthDateDiffers(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.BeginDate != pair.b.DAT_NAISS;
 
-        private static TrailerRecordLayout.TrailerRecord CreateStatusLineSecond(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateBirthDateAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -183,19 +183,19 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int GetRecordIndex(Ordering.FullRecord record) => record.Count;
+        private static int GetSexCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int GetCompareIndex(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetSexCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairByIndex(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForSexCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// This compares the record's Tag with the line's SEXE, which are crossed members.
-        /// DiffersByLabel makes the reverse crossing.
+        /// EntryModeDiffers makes the reverse crossing.
         /// </summary>
-        private static bool DiffersByCode(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Tag != (string)pair.b.SEXE;
+        private static bool SexDiffers(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Tag != (string)pair.b.SEXE;
 
-        private static TrailerRecordLayout.TrailerRecord CreateStatusLineThird(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateSexAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -204,18 +204,18 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int GetRecordOrder(Ordering.FullRecord record) => record.Count;
+        private static int GetEntryDateCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int GetCompareOrder(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetEntryDateCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairByOrder(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForEntryDateCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
-        /// This is the same exact-equality test as DiffersByKind, applied to EndDate.
+        /// This is the same exact-equality test as BirthDateDiffers, applied to EndDate.
         /// </summary>
-        private static bool DiffersByStatus(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.EndDate != pair.b.DAT_ENT;
+        private static bool EntryDateDiffers(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.EndDate != pair.b.DAT_ENT;
 
-        private static TrailerRecordLayout.TrailerRecord CreateStatusLineFourth(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateEntryDateAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -224,15 +224,15 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int GetRecordSequence(Ordering.FullRecord record) => record.Count;
+        private static int GetEntryModeCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int GetCompareSequence(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetEntryModeCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairBySequence(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForEntryModeCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
-        private static bool DiffersByLabel(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Status != (string)pair.b.MODENT_PROV;
+        private static bool EntryModeDiffers(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Status != (string)pair.b.MODENT_PROV;
 
-        private static TrailerRecordLayout.TrailerRecord CreateStatusLineFifth(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateEntryModeAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -241,18 +241,18 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int GetRecordPosition(Ordering.FullRecord record) => record.Count;
+        private static int GetExitDateCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int GetComparePosition(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetExitDateCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> NewRecordPair(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForExitDateCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// A ReviewDate still at the default end date is treated as not set.
         /// </summary>
-        private static bool HasValidEndDate(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.ReviewDate != Utils.DATE_FIN_DEFAUT && pair.a.ReviewDate != pair.b.DAT_SOR;
+        private static bool ExitDateDiffers(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.ReviewDate != Utils.DATE_FIN_DEFAUT && pair.a.ReviewDate != pair.b.DAT_SOR;
 
-        private static TrailerRecordLayout.TrailerRecord BuildFirstResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateExitDateAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -261,18 +261,18 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int GetSourceNumber(Ordering.FullRecord record) => record.Count;
+        private static int GetExitModeCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int GetTargetNumber(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetExitModeCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForSearch(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForExitModeCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// A Suffix still at the default exit mode is skipped rather than reported.
         /// </summary>
-        private static bool HasDestinationChanged(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Suffix != Utils.MODSOR_DEST_DEFAUT && (string)pair.a.Suffix != (string)pair.b.MODSOR_DEST;
+        private static bool ExitModeDiffers(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Suffix != Utils.MODSOR_DEST_DEFAUT && (string)pair.a.Suffix != (string)pair.b.MODSOR_DEST;
 
-        private static TrailerRecordLayout.TrailerRecord BuildSecondResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateExitModeAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -281,15 +281,15 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int ReadSourceCount(Ordering.FullRecord record) => record.Count;
+        private static int GetLastSubSequenceCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadTargetCount(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetLastSubSequenceCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForMatch(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForLastSubSequenceCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
-        private static bool IsFlaggedAndMismatched(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum != pair.b.NO_SEQ_SOUSEQ;
+        private static bool LastSubSequenceDiffers(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum != pair.b.NO_SEQ_SOUSEQ;
 
-        private static TrailerRecordLayout.TrailerRecord BuildThirdResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateLastSubSequenceAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -298,19 +298,19 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int ReadSourceTotal(Ordering.FullRecord record) => record.Count;
+        private static int GetEarlierSubSequenceEndCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadTargetTotal(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetEarlierSubSequenceEndCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForEarlierSubSequenceEndCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// This flags a match rather than a difference, for records that are not the last
         /// sub-sequence.
         /// </summary>
-        private static bool IsPendingMatchedDate(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category != TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.ValidTo == pair.b.DAT_SOR && pair.a.ValidTo != Utils.DATE_FIN_DEFAUT;
+        private static bool EarlierSubSequenceEndsOnExitDate(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category != TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.ValidTo == pair.b.DAT_SOR && pair.a.ValidTo != Utils.DATE_FIN_DEFAUT;
 
-        private static TrailerRecordLayout.TrailerRecord BuildFourthResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateEarlierSubSequenceEndAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -319,18 +319,18 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int ReadSourceValue(Ordering.FullRecord record) => record.Count;
+        private static int GetLastSequenceEndCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadTargetValue(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetLastSequenceEndCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForValidation(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForLastSequenceEndCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// Integer division compares only the sequence part of Checksum and NO_SEQ_SOUSEQ.
         /// </summary>
-        private static bool IsCodeMatchedWithinBatch(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.b.DER_SOUS_SEQ == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.ClosingDate != Utils.DATE_FIN_DEFAUT && pair.a.Checksum / 10000 == pair.b.NO_SEQ_SOUSEQ / 10000 && pair.a.ClosingDate != pair.b.DAT_SOR;
+        private static bool LastSequenceEndDiffersFromExitDate(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.b.DER_SOUS_SEQ == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.ClosingDate != Utils.DATE_FIN_DEFAUT && pair.a.Checksum / 10000 == pair.b.NO_SEQ_SOUSEQ / 10000 && pair.a.ClosingDate != pair.b.DAT_SOR;
 
-        private static TrailerRecordLayout.TrailerRecord BuildFifthResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateLastSequenceEndAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -348,7 +348,7 @@ namespace QUATEVIA.API.Joins
         /// <summary>
         /// One line per group of records sharing the same identity, whatever the group's size.
         /// </summary>
-        private static TrailerRecordLayout.TrailerRecord BuildGroupResultItem(CountedGroup<IGrouping<Composite<int, int, string, string, string>, Ordering.FullRecord>, int> counted)
+        private static TrailerRecordLayout.TrailerRecord CreateDuplicateAnomaly(CountedGroup<IGrouping<Composite<int, int, string, string, string>, Ordering.FullRecord>, int> counted)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = counted.g.Key.NO_SEJ;
@@ -357,19 +357,19 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int ReadSourceIndex(Ordering.FullRecord record) => record.Count;
+        private static int GetLastSubSequenceEndCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadTargetIndex(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetLastSubSequenceEndCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForSequence(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForLastSubSequenceEndCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// For the last sub-sequence, ValidTo must equal both ClosingDate and the line's
         /// DAT_SOR.
         /// </summary>
-        private static bool IsSequenceDuplicated(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum == pair.b.NO_SEQ_SOUSEQ && (pair.a.ValidTo != pair.a.ClosingDate || pair.a.ValidTo != pair.b.DAT_SOR);
+        private static bool LastSubSequenceEndDiffers(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum == pair.b.NO_SEQ_SOUSEQ && (pair.a.ValidTo != pair.a.ClosingDate || pair.a.ValidTo != pair.b.DAT_SOR);
 
-        private static TrailerRecordLayout.TrailerRecord BuildSixthResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateLastSubSequenceEndAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -378,15 +378,15 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int ReadSourceSlot(Ordering.FullRecord record) => record.Count;
+        private static int GetBlankExitModeCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadTargetSlot(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetBlankExitModeCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForBlank(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForBlankExitModeCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
-        private static bool IsBlankDestination(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum == pair.b.NO_SEQ_SOUSEQ && string.IsNullOrEmpty(((string)pair.a.Suffix ?? string.Empty).Trim());
+        private static bool LastSubSequenceHasBlankExitMode(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Category == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Checksum == pair.b.NO_SEQ_SOUSEQ && string.IsNullOrEmpty(((string)pair.a.Suffix ?? string.Empty).Trim());
 
-        private static TrailerRecordLayout.TrailerRecord BuildSeventhResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateBlankExitModeAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -395,18 +395,18 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int ReadSourceStatus(Ordering.FullRecord record) => record.Count;
+        private static int GetFirstSequenceStartCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadTargetStatus(Keys.LineRecord line) => line.NO_SEJ;
+        private static int GetFirstSequenceStartCheckReferenceKey(Keys.LineRecord line) => line.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairRecordsForRange(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
+        private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForFirstSequenceStartCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
         /// Only the record is read: for the first sequence, OpeningDate must equal EndDate.
         /// </summary>
-        private static bool IsFirstBatchChanged(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.Checksum / 10000 == 1 && pair.a.OpeningDate != pair.a.EndDate;
+        private static bool FirstSequenceStartDiffersFromEntryDate(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => pair.a.Checksum / 10000 == 1 && pair.a.OpeningDate != pair.a.EndDate;
 
-        private static TrailerRecordLayout.TrailerRecord BuildEighthResultItem(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateFirstSequenceStartAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -415,15 +415,15 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int ReadSourceFlag(Ordering.FullRecord record) => record.Count;
+        private static int GetSequenceStartCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadLookupNumber(Details.CompactRecord record) => record.NO_SEJ;
+        private static int GetSequenceStartCheckReferenceKey(Details.CompactRecord record) => record.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairRecordsForNumber(Ordering.FullRecord record, Details.CompactRecord detail) => new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(record, detail);
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairForSequenceStartCheck(Ordering.FullRecord record, Details.CompactRecord detail) => new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(record, detail);
 
-        private static bool IsLookupMatched(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair) => (string)pair.a.Reference == (string)pair.b.NO_SEQ && pair.a.OpeningDate != pair.b.DAT_DEB_SEQ;
+        private static bool SequenceStartDiffers(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair) => (string)pair.a.Reference == (string)pair.b.NO_SEQ && pair.a.OpeningDate != pair.b.DAT_DEB_SEQ;
 
-        private static TrailerRecordLayout.TrailerRecord BuildNinthResultItem(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateSequenceStartAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
             line.RecordCount = pair.a.Count;
@@ -432,13 +432,13 @@ namespace QUATEVIA.API.Joins
             return line;
         }
 
-        private static int ReadSourceLevel(Ordering.FullRecord record) => record.Count;
+        private static int GetSequenceEndCheckStayKey(Ordering.FullRecord record) => record.Count;
 
-        private static int ReadLookupLevel(Details.CompactRecord record) => record.NO_SEJ;
+        private static int GetSequenceEndCheckReferenceKey(Details.CompactRecord record) => record.NO_SEJ;
 
-        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairRecordsForLookupCheck(Ordering.FullRecord record, Details.CompactRecord detail) => new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(record, detail);
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairForSequenceEndCheck(Ordering.FullRecord record, Details.CompactRecord detail) => new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(record, detail);
 
-        private static bool IsLookupDateMatched(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair) => pair.a.ClosingDate != Utils.DATE_FIN_DEFAUT && (string)pair.a.Reference == (string)pair.b.NO_SEQ && pair.a.ClosingDate != pair.b.DAT_FIN_SEQ;
+        private static bool SequenceEndDiffers(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair) => pair.a.ClosingDate != Utils.DATE_FIN_DEFAUT && (string)pair.a.Reference == (string)pair.b.NO_SEQ && pair.a.ClosingDate != pair.b.DAT_FIN_SEQ;
 
         #endregion COMPARAISONS
     }

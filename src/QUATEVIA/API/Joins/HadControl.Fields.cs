@@ -38,7 +38,7 @@ namespace QUATEVIA.API.Joins
         private static Func<Entries.BatchRecord, int> RecordGroupRank;
         private static Func<Records.ExtendedRecord, string> RowLabel;
         private static Func<Trailer, int> AdmissionWeight;
-        private static Func<Ordering.FullRecord, int> CodeRecordKeySelector, VisitShift, VisitQueue;
+        private static Func<Ordering.FullRecord, int> CodeRecordKeySelector, AvqCheckStayKey, FirstSubSequenceStartCheckStayKey;
         private static Func<Trailer, Ordering.FullRecord, JoinedPair<Trailer, Ordering.FullRecord>> JoinResultSelector;
         private static Func<JoinedPair<Trailer, Ordering.FullRecord>, bool> HasMatchFilter;
         private static Func<JoinedPair<Trailer, Ordering.FullRecord>, Composite<int, int, string, string, string>> AdmissionGroupKey;
@@ -49,9 +49,9 @@ namespace QUATEVIA.API.Joins
         private static Func<Trailer, string> AdmissionCode, AdmissionTitle;
         private static Func<Trailer, CodeBox<string>> AdmissionOption;
         private static Func<CodeBox<string>, string> AdmissionOptionValue;
-        private static Func<Details.CompactRecord, int> DetailShift, DetailQueue;
-        private static Func<Ordering.FullRecord, Details.CompactRecord, JoinedPair<Ordering.FullRecord, Details.CompactRecord>> VisitDetailShift, VisitDetailQueue;
-        private static Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, bool> VisitDetailShiftMatch, VisitDetailQueueMatch;
-        private static Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, Trailer> VisitDetailShiftAdmission, VisitDetailQueueAdmission;
+        private static Func<Details.CompactRecord, int> AvqCheckReferenceKey, FirstSubSequenceStartCheckReferenceKey;
+        private static Func<Ordering.FullRecord, Details.CompactRecord, JoinedPair<Ordering.FullRecord, Details.CompactRecord>> AvqCheckPair, FirstSubSequenceStartCheckPair;
+        private static Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, bool> AvqCheckFilter, FirstSubSequenceStartCheckFilter;
+        private static Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, Trailer> AvqAnomaly, FirstSubSequenceStartAnomaly;
     }
 }

@@ -13,7 +13,7 @@ namespace QUATEVIA.API.Joins
         /// The entry copies Count and Checksum from the full record only; the compact record
         /// supplies no values to the message.
         /// </summary>
-        private static TrailerRecordLayout.TrailerRecord BuildFirstMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateSequenceEndAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
             message.RecordCount = pair.a.Count;
@@ -24,24 +24,24 @@ namespace QUATEVIA.API.Joins
             return message;
         }
 
-        private static int GetSourceKey(Ordering.FullRecord source)
+        private static int GetMppCheckStayKey(Ordering.FullRecord source)
         {
             // The pairing key is Count on the full side and NO_SEJ on the compact side (see
-            // GetFirstRecordKey). Both must stay int so the join compares them by value.
+            // GetMppCheckReferenceKey). Both must stay int so the join compares them by value.
             return source.Count;
         }
 
-        private static int GetFirstRecordKey(Details.CompactRecord record)
+        private static int GetMppCheckReferenceKey(Details.CompactRecord record)
         {
             return record.NO_SEJ;
         }
 
-        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeFirstPair(Ordering.FullRecord source, Details.CompactRecord record)
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairForMppCheck(Ordering.FullRecord source, Details.CompactRecord record)
         {
             return new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(source, record);
         }
 
-        private static bool IsFirstMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        private static bool MppDiffers(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             // The casts make == and != compare string values rather than object references. Two
             // null fields count as equal, but null and an empty string do not. The pair is flagged
@@ -49,7 +49,7 @@ namespace QUATEVIA.API.Joins
             return (string)pair.a.Reference == (string)pair.b.NO_SEQ && (string)pair.a.Amount != (string)pair.b.MPP;
         }
 
-        private static TrailerRecordLayout.TrailerRecord BuildSecondMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateMppAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
             message.RecordCount = pair.a.Count;
@@ -59,32 +59,32 @@ namespace QUATEVIA.API.Joins
         }
 
         /// <summary>
-        /// These key selectors match GetSourceKey and GetFirstRecordKey, so every check pairs
+        /// These key selectors match GetMppCheckStayKey and GetMppCheckReferenceKey, so every check pairs
         /// records the same way.
         /// </summary>
-        private static int GetSecondSourceKey(Ordering.FullRecord source)
+        private static int GetMpaCheckStayKey(Ordering.FullRecord source)
         {
             return source.Count;
         }
 
-        private static int GetSecondRecordKey(Details.CompactRecord record)
+        private static int GetMpaCheckReferenceKey(Details.CompactRecord record)
         {
             return record.NO_SEJ;
         }
 
-        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeSecondPair(Ordering.FullRecord source, Details.CompactRecord record)
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairForMpaCheck(Ordering.FullRecord source, Details.CompactRecord record)
         {
             return new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(source, record);
         }
 
-        private static bool IsSecondMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        private static bool MpaDiffers(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             // This is the same rule as the amount check, applied to Quantity against MPA. A pair
             // whose references differ is never flagged, whatever its quantities.
             return (string)pair.a.Reference == (string)pair.b.NO_SEQ && (string)pair.a.Quantity != (string)pair.b.MPA;
         }
 
-        private static TrailerRecordLayout.TrailerRecord BuildThirdMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateMpaAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
             message.RecordCount = pair.a.Count;
@@ -93,22 +93,22 @@ namespace QUATEVIA.API.Joins
             return message;
         }
 
-        private static int GetThirdSourceKey(Ordering.FullRecord source)
+        private static int GetIkCheckStayKey(Ordering.FullRecord source)
         {
             return source.Count;
         }
 
-        private static int GetThirdRecordKey(Details.CompactRecord record)
+        private static int GetIkCheckReferenceKey(Details.CompactRecord record)
         {
             return record.NO_SEJ;
         }
 
-        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeThirdPair(Ordering.FullRecord source, Details.CompactRecord record)
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairForIkCheck(Ordering.FullRecord source, Details.CompactRecord record)
         {
             return new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(source, record);
         }
 
-        private static bool IsThirdMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        private static bool IkDiffers(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             // This is the same rule, applied to Description against IK. The comparison is
             // ordinal and case-sensitive, so text that differs only in case or trailing spaces is
@@ -116,7 +116,7 @@ namespace QUATEVIA.API.Joins
             return (string)pair.a.Reference == (string)pair.b.NO_SEQ && (string)pair.a.Description != (string)pair.b.IK;
         }
 
-        private static TrailerRecordLayout.TrailerRecord BuildFourthMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateIkAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
             message.RecordCount = pair.a.Count;
@@ -125,28 +125,28 @@ namespace QUATEVIA.API.Joins
             return message;
         }
 
-        private static int GetFourthSourceKey(Ordering.FullRecord source)
+        private static int GetAvqCheckStayKey(Ordering.FullRecord source)
         {
             return source.Count;
         }
 
-        private static int GetFourthRecordKey(Details.CompactRecord record)
+        private static int GetAvqCheckReferenceKey(Details.CompactRecord record)
         {
             return record.NO_SEJ;
         }
 
-        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeFourthPair(Ordering.FullRecord source, Details.CompactRecord record)
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairForAvqCheck(Ordering.FullRecord source, Details.CompactRecord record)
         {
             return new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(source, record);
         }
 
-        private static bool IsFourthMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        private static bool AvqDiffers(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             // This is the same rule, applied to Flag against AVQ.
             return (string)pair.a.Reference == (string)pair.b.NO_SEQ && (string)pair.a.Flag != (string)pair.b.AVQ;
         }
 
-        private static TrailerRecordLayout.TrailerRecord BuildFifthMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateAvqAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
             message.RecordCount = pair.a.Count;
@@ -155,22 +155,22 @@ namespace QUATEVIA.API.Joins
             return message;
         }
 
-        private static int GetFifthSourceKey(Ordering.FullRecord source)
+        private static int GetFirstSubSequenceStartCheckStayKey(Ordering.FullRecord source)
         {
             return source.Count;
         }
 
-        private static int GetFifthRecordKey(Details.CompactRecord record)
+        private static int GetFirstSubSequenceStartCheckReferenceKey(Details.CompactRecord record)
         {
             return record.NO_SEJ;
         }
 
-        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> MakeFifthPair(Ordering.FullRecord source, Details.CompactRecord record)
+        private static JoinedPair<Ordering.FullRecord, Details.CompactRecord> PairForFirstSubSequenceStartCheck(Ordering.FullRecord source, Details.CompactRecord record)
         {
             return new JoinedPair<Ordering.FullRecord, Details.CompactRecord>(source, record);
         }
 
-        private static bool IsSpecialSlotMismatch(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        private static bool FirstSubSequenceStartDiffers(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             // Only records whose Checksum leaves a remainder of 1 modulo 10000 are checked for the
             // special slot, e.g. 30001 qualifies but 30010 does not. A negative Checksum never
@@ -179,7 +179,7 @@ namespace QUATEVIA.API.Joins
             return (string)pair.a.Reference == (string)pair.b.NO_SEQ && pair.a.Checksum % 10000 == 1 && pair.a.ProcessedDate != pair.b.DAT_DEB_SEQ;
         }
 
-        private static TrailerRecordLayout.TrailerRecord BuildSixthMessage(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
+        private static TrailerRecordLayout.TrailerRecord CreateFirstSubSequenceStartAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
             message.RecordCount = pair.a.Count;

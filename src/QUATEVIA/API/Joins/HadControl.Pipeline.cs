@@ -12,7 +12,7 @@ namespace QUATEVIA.API.Joins
     public partial class HadControl : IHadController
     {
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void ConvertFileLines()
+        void WriteRapssCopy()
         {
             StreamReader fi = null;
             StreamWriter fo = null;
@@ -71,36 +71,36 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void RunQueryPipeline()
+        void RunChecks()
         {
             // Report lines are appended to output in exactly this call order, so reordering the
             // calls reorders the report.
             try
             {
-                AppendJoinedMatches();
-                AppendFilteredJoinMatches();
-                AppendJoinedKeyMatches();
-                JoinAndCollectA();
-                JoinAndCollectB();
-                JoinAndCollectC();
-                JoinAndCollectD();
-                GroupAndCollect();
-                JoinFirstPass();
-                JoinAndCollectE();
-                JoinAndCollect();
-                JoinFilterAndCollect();
-                CollectFilteredItems();
-                CollectConditionalItems();
-                JoinAndCollectF();
-                JoinSecondPass();
-                JoinThirdPass();
-                JoinFourthPass();
-                JoinFifthPass();
-                JoinSixthPass();
-                BuildFirstJoin();
-                BuildSecondJoin();
-                BuildRecordEntries();
-                JoinAndCollectAlternate();
+                AppendIppAnomalies();
+                AppendBirthDateAnomalies();
+                AppendSexAnomalies();
+                AppendEntryDateAnomalies();
+                AppendEntryModeAnomalies();
+                AppendExitDateAnomalies();
+                AppendExitModeAnomalies();
+                AppendDuplicateAnomalies();
+                AppendFirstSequenceStartAnomalies();
+                AppendLastSubSequenceAnomalies();
+                AppendLastSequenceEndAnomalies();
+                AppendLastSubSequenceEndAnomalies();
+                AppendExitAfterPeriodAnomalies();
+                AppendSequenceEndAfterPeriodAnomalies();
+                AppendEarlierSubSequenceEndAnomalies();
+                AppendSequenceStartAnomalies();
+                AppendSequenceEndAnomalies();
+                AppendMppAnomalies();
+                AppendMpaAnomalies();
+                AppendIkAnomalies();
+                AppendAvqAnomalies();
+                AppendFirstSubSequenceStartAnomalies();
+                AppendSequenceOrderAnomalies();
+                AppendBlankExitModeAnomalies();
             }
             catch
             {
@@ -109,12 +109,12 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void CollectFilteredItems()
+        void AppendExitAfterPeriodAnomalies()
         {
             try
             {
                 // The query is deferred and is evaluated only by AddRange.
-                IEnumerable<TrailerRecord> lignes = from r in (IEnumerable<Ordering.FullRecord>)rpssRecords where IsInReviewPeriod(r) select BuildLine(r);
+                IEnumerable<TrailerRecord> lignes = from r in (IEnumerable<Ordering.FullRecord>)rpssRecords where ExitsAfterPeriod(r) select CreateExitAfterPeriodAnomaly(r);
                 ((List<TrailerRecord>)output).AddRange(lignes);
             }
             catch
@@ -124,13 +124,13 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void CollectConditionalItems()
+        void AppendSequenceEndAfterPeriodAnomalies()
         {
             try
             {
                 // Records outside the period are dropped; the rest are appended after the lines
-                // from CollectFilteredItems.
-                IEnumerable<TrailerRecord> lignes = from r in (IEnumerable<Ordering.FullRecord>)rpssRecords where IsInPeriodOfOrigin(r) select BuildFilteredLine(r);
+                // from AppendExitAfterPeriodAnomalies.
+                IEnumerable<TrailerRecord> lignes = from r in (IEnumerable<Ordering.FullRecord>)rpssRecords where SequenceEndsAfterPeriod(r) select CreateSequenceEndAfterPeriodAnomaly(r);
                 ((List<TrailerRecord>)output).AddRange(lignes);
             }
             catch
@@ -140,13 +140,13 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void AppendJoinedMatches()
+        void AppendIppAnomalies()
         {
             try
             {
                 // Each matching pair gives one line, so duplicate keys in stayReferences yield several
                 // lines for the same record.
-                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)rpssRecords join i in (IEnumerable<Keys.LineRecord>)stayReferences on GetRecordNumber(e) equals GetComparePeriod(i) select PairByPeriod(e, i)).Where(DiffersByName).Select(CreateStatusLineFirst);
+                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)rpssRecords join i in (IEnumerable<Keys.LineRecord>)stayReferences on GetIppCheckStayKey(e) equals GetIppCheckReferenceKey(i) select PairForIppCheck(e, i)).Where(IppDiffers).Select(CreateIppAnomaly);
                 ((List<TrailerRecord>)output).AddRange(lignes);
             }
             catch
@@ -156,11 +156,11 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void AppendFilteredJoinMatches()
+        void AppendBirthDateAnomalies()
         {
             try
             {
-                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)rpssRecords join i in (IEnumerable<Keys.LineRecord>)stayReferences on GetRecordCount(e) equals GetCompareNumber(i) select PairByCode(e, i)).Where(DiffersByKind).Select(CreateStatusLineSecond);
+                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)rpssRecords join i in (IEnumerable<Keys.LineRecord>)stayReferences on GetBirthDateCheckStayKey(e) equals GetBirthDateCheckReferenceKey(i) select PairForBirthDateCheck(e, i)).Where(BirthDateDiffers).Select(CreateBirthDateAnomaly);
                 ((List<TrailerRecord>)output).AddRange(lignes);
             }
             catch
@@ -170,11 +170,11 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        void AppendJoinedKeyMatches()
+        void AppendSexAnomalies()
         {
             try
             {
-                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)rpssRecords join i in (IEnumerable<Keys.LineRecord>)stayReferences on GetRecordIndex(e) equals GetCompareIndex(i) select PairByIndex(e, i)).Where(DiffersByCode).Select(CreateStatusLineThird);
+                IEnumerable<TrailerRecord> lignes = (from e in (IEnumerable<Ordering.FullRecord>)rpssRecords join i in (IEnumerable<Keys.LineRecord>)stayReferences on GetSexCheckStayKey(e) equals GetSexCheckReferenceKey(i) select PairForSexCheck(e, i)).Where(SexDiffers).Select(CreateSexAnomaly);
                 ((List<TrailerRecord>)output).AddRange(lignes);
             }
             catch

@@ -11,32 +11,32 @@ namespace QUATEVIA.API.Joins
 		/// reuse them.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void BuildFirstJoin()
+		private void AppendAvqAnomalies()
 		{	try 
 			{	var sources = (IEnumerable<Ordering.FullRecord>)rpssRecords;
 				var details = (IEnumerable<Details.CompactRecord>)sequenceReferences;
-				if(VisitShift == null)
-				{	VisitShift = new Func<Ordering.FullRecord, int>(GetFourthSourceKey); }
-				Func<Ordering.FullRecord, int> sourceKey = VisitShift;
-				if(DetailShift == null)
-				{	DetailShift = new Func<Details.CompactRecord, int>(GetFourthRecordKey); }
-				Func<Details.CompactRecord, int> detailKey = DetailShift;
-				if(VisitDetailShift == null)
-				{	VisitDetailShift = new Func<Ordering.FullRecord, Details.CompactRecord, JoinedPair<Ordering.FullRecord, Details.CompactRecord>>(MakeFourthPair); }
+				if(AvqCheckStayKey == null)
+				{	AvqCheckStayKey = new Func<Ordering.FullRecord, int>(GetAvqCheckStayKey); }
+				Func<Ordering.FullRecord, int> sourceKey = AvqCheckStayKey;
+				if(AvqCheckReferenceKey == null)
+				{	AvqCheckReferenceKey = new Func<Details.CompactRecord, int>(GetAvqCheckReferenceKey); }
+				Func<Details.CompactRecord, int> detailKey = AvqCheckReferenceKey;
+				if(AvqCheckPair == null)
+				{	AvqCheckPair = new Func<Ordering.FullRecord, Details.CompactRecord, JoinedPair<Ordering.FullRecord, Details.CompactRecord>>(PairForAvqCheck); }
 				// Inner join on the fourth key pair: stays with no matching detail record yield no
 				// pair and so no message, and a key matched by several details yields one pair per
 				// detail.
-				IEnumerable<JoinedPair<Ordering.FullRecord, Details.CompactRecord>> joined = sources.Join(details, sourceKey, detailKey, VisitDetailShift);
-				if(VisitDetailShiftMatch == null)
-				{	VisitDetailShiftMatch = new Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, bool>(IsFourthMismatch); }
+				IEnumerable<JoinedPair<Ordering.FullRecord, Details.CompactRecord>> joined = sources.Join(details, sourceKey, detailKey, AvqCheckPair);
+				if(AvqCheckFilter == null)
+				{	AvqCheckFilter = new Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, bool>(AvqDiffers); }
 				// Only pairs the mismatch test flags become messages; pairs whose linked data
 				// agree are dropped here.
-				IEnumerable<JoinedPair<Ordering.FullRecord, Details.CompactRecord>> mismatches = joined.Where(VisitDetailShiftMatch);
-				if(VisitDetailShiftAdmission == null)
-				{	VisitDetailShiftAdmission = new Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, TrailerRecordLayout.TrailerRecord>(BuildFifthMessage); }
+				IEnumerable<JoinedPair<Ordering.FullRecord, Details.CompactRecord>> mismatches = joined.Where(AvqCheckFilter);
+				if(AvqAnomaly == null)
+				{	AvqAnomaly = new Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, TrailerRecordLayout.TrailerRecord>(CreateAvqAnomaly); }
 				// Select is lazy, so the message builder runs only when AddRange enumerates; an
 				// exception from any selector surfaces at that call.
-				IEnumerable<TrailerRecordLayout.TrailerRecord> messages = mismatches.Select(VisitDetailShiftAdmission);
+				IEnumerable<TrailerRecordLayout.TrailerRecord> messages = mismatches.Select(AvqAnomaly);
 				((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(messages);
 			}
 			catch
@@ -49,27 +49,27 @@ namespace QUATEVIA.API.Joins
 		/// the special-slot test. It reads the same rpssRecords and sequenceReferences as the first join.
 		/// </summary>
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private void BuildSecondJoin()
+		private void AppendFirstSubSequenceStartAnomalies()
 		{	try 
 			{	var sources = (IEnumerable<Ordering.FullRecord>)rpssRecords;
 				var details = (IEnumerable<Details.CompactRecord>)sequenceReferences;
-				if(VisitQueue == null)
-				{	VisitQueue = new Func<Ordering.FullRecord, int>(GetFifthSourceKey); }
-				Func<Ordering.FullRecord, int> sourceKey = VisitQueue;
-				if(DetailQueue == null)
-				{	DetailQueue = new Func<Details.CompactRecord, int>(GetFifthRecordKey); }
-				Func<Details.CompactRecord, int> detailKey = DetailQueue;
-				if(VisitDetailQueue == null)
-				{	VisitDetailQueue = new Func<Ordering.FullRecord, Details.CompactRecord, JoinedPair<Ordering.FullRecord, Details.CompactRecord>>(MakeFifthPair); }
+				if(FirstSubSequenceStartCheckStayKey == null)
+				{	FirstSubSequenceStartCheckStayKey = new Func<Ordering.FullRecord, int>(GetFirstSubSequenceStartCheckStayKey); }
+				Func<Ordering.FullRecord, int> sourceKey = FirstSubSequenceStartCheckStayKey;
+				if(FirstSubSequenceStartCheckReferenceKey == null)
+				{	FirstSubSequenceStartCheckReferenceKey = new Func<Details.CompactRecord, int>(GetFirstSubSequenceStartCheckReferenceKey); }
+				Func<Details.CompactRecord, int> detailKey = FirstSubSequenceStartCheckReferenceKey;
+				if(FirstSubSequenceStartCheckPair == null)
+				{	FirstSubSequenceStartCheckPair = new Func<Ordering.FullRecord, Details.CompactRecord, JoinedPair<Ordering.FullRecord, Details.CompactRecord>>(PairForFirstSubSequenceStartCheck); }
 				// Same shape as the first join but keyed on the fifth key pair, with its own
 				// mismatch test and message builder.
-				IEnumerable<JoinedPair<Ordering.FullRecord, Details.CompactRecord>> joined = sources.Join(details, sourceKey, detailKey, VisitDetailQueue);
-				if(VisitDetailQueueMatch == null)
-				{	VisitDetailQueueMatch = new Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, bool>(IsSpecialSlotMismatch); }
-				IEnumerable<JoinedPair<Ordering.FullRecord, Details.CompactRecord>> mismatches = joined.Where(VisitDetailQueueMatch);
-				if(VisitDetailQueueAdmission == null)
-				{	VisitDetailQueueAdmission = new Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, TrailerRecordLayout.TrailerRecord>(BuildSixthMessage); }
-				IEnumerable<TrailerRecordLayout.TrailerRecord> messages = mismatches.Select(VisitDetailQueueAdmission);
+				IEnumerable<JoinedPair<Ordering.FullRecord, Details.CompactRecord>> joined = sources.Join(details, sourceKey, detailKey, FirstSubSequenceStartCheckPair);
+				if(FirstSubSequenceStartCheckFilter == null)
+				{	FirstSubSequenceStartCheckFilter = new Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, bool>(FirstSubSequenceStartDiffers); }
+				IEnumerable<JoinedPair<Ordering.FullRecord, Details.CompactRecord>> mismatches = joined.Where(FirstSubSequenceStartCheckFilter);
+				if(FirstSubSequenceStartAnomaly == null)
+				{	FirstSubSequenceStartAnomaly = new Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, TrailerRecordLayout.TrailerRecord>(CreateFirstSubSequenceStartAnomaly); }
+				IEnumerable<TrailerRecordLayout.TrailerRecord> messages = mismatches.Select(FirstSubSequenceStartAnomaly);
 				((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(messages);
 			}
 			catch
@@ -86,9 +86,9 @@ namespace QUATEVIA.API.Joins
 		{	try 
 			{	CheckFiles();
 				LoadData();
-				RunQueryPipeline();
+				RunChecks();
 				WriteResults();
-				ConvertFileLines();
+				WriteRapssCopy();
 			}
 			catch
 			{	throw; }

@@ -6,68 +6,68 @@ namespace QUATEVIA.API.Joins
 {
     public partial class HadControl: IHadController
     {
-		void JoinFirstPass()
+		void AppendFirstSequenceStartAnomalies()
 		{
 			// Inner join on equal keys: a source record with no matching key in the reference list
 			// yields no row, and one matching several entries yields one pair per match.
 			var _joinResult = ((Ordering.FullRecord[])rpssRecords)
-							  .Join((Keys.LineRecord[])stayReferences, ReadSourceStatus, ReadTargetStatus, PairRecordsForRange)
-							  .Where(IsFirstBatchChanged)
-							  .Select(BuildEighthResultItem);
+							  .Join((Keys.LineRecord[])stayReferences, GetFirstSequenceStartCheckStayKey, GetFirstSequenceStartCheckReferenceKey, PairForFirstSequenceStartCheck)
+							  .Where(FirstSequenceStartDiffersFromEntryDate)
+							  .Select(CreateFirstSequenceStartAnomaly);
 
 			// The query is lazy; the join, filter and projection run here, appending to the shared
 			// output list.
 			((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(_joinResult);
 		}
 
-		void JoinSecondPass()
+		void AppendSequenceStartAnomalies()
 		{
 			// All passes read the same rpssRecords and append to one output, so rows appear in the
 			// order the passes run.
 			var _joinResult = ((Ordering.FullRecord[])rpssRecords)
-							  .Join((Details.CompactRecord[])sequenceReferences, ReadSourceFlag, ReadLookupNumber, PairRecordsForNumber)
-							  .Where(IsLookupMatched)
-							  .Select(BuildNinthResultItem);
+							  .Join((Details.CompactRecord[])sequenceReferences, GetSequenceStartCheckStayKey, GetSequenceStartCheckReferenceKey, PairForSequenceStartCheck)
+							  .Where(SequenceStartDiffers)
+							  .Select(CreateSequenceStartAnomaly);
 
 			((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(_joinResult);
 		}
 
-		void JoinThirdPass()
+		void AppendSequenceEndAnomalies()
 		{
 			var _joinResult = ((Ordering.FullRecord[])rpssRecords)
-							  .Join((Details.CompactRecord[])sequenceReferences, ReadSourceLevel, ReadLookupLevel, PairRecordsForLookupCheck)
-							  .Where(IsLookupDateMatched)
-							  .Select(BuildFirstMessage);
+							  .Join((Details.CompactRecord[])sequenceReferences, GetSequenceEndCheckStayKey, GetSequenceEndCheckReferenceKey, PairForSequenceEndCheck)
+							  .Where(SequenceEndDiffers)
+							  .Select(CreateSequenceEndAnomaly);
 
 			((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(_joinResult);
 		}
 
-		void JoinFourthPass()
+		void AppendMppAnomalies()
 		{
 			var _joinResult = ((Ordering.FullRecord[])rpssRecords)
-							  .Join((Details.CompactRecord[])sequenceReferences, GetSourceKey, GetFirstRecordKey, MakeFirstPair)
-							  .Where(IsFirstMismatch)
-							  .Select(BuildSecondMessage);
+							  .Join((Details.CompactRecord[])sequenceReferences, GetMppCheckStayKey, GetMppCheckReferenceKey, PairForMppCheck)
+							  .Where(MppDiffers)
+							  .Select(CreateMppAnomaly);
 
 			((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(_joinResult);
 		}
 
-		void JoinFifthPass()
+		void AppendMpaAnomalies()
 		{
 			var _joinResult = ((Ordering.FullRecord[])rpssRecords)
-							  .Join((Details.CompactRecord[])sequenceReferences, GetSecondSourceKey, GetSecondRecordKey, MakeSecondPair)
-							  .Where(IsSecondMismatch)
-							  .Select(BuildThirdMessage);
+							  .Join((Details.CompactRecord[])sequenceReferences, GetMpaCheckStayKey, GetMpaCheckReferenceKey, PairForMpaCheck)
+							  .Where(MpaDiffers)
+							  .Select(CreateMpaAnomaly);
 
 			((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(_joinResult);
 		}
 
-		void JoinSixthPass()
+		void AppendIkAnomalies()
 		{
 			var _joinResult = ((Ordering.FullRecord[])rpssRecords)
-							  .Join((Details.CompactRecord[])sequenceReferences, GetThirdSourceKey, GetThirdRecordKey, MakeThirdPair)
-							  .Where(IsThirdMismatch)
-							  .Select(BuildFourthMessage);
+							  .Join((Details.CompactRecord[])sequenceReferences, GetIkCheckStayKey, GetIkCheckReferenceKey, PairForIkCheck)
+							  .Where(IkDiffers)
+							  .Select(CreateIkAnomaly);
 
 			((List<TrailerRecordLayout.TrailerRecord>)output).AddRange(_joinResult);
 		}
