@@ -54,8 +54,8 @@ namespace Entries
                 return null;
 
             int checksum;
-            // The key is built from the NO_SEQ and NO_SOUS_SEQ fields at 25 and 29, each zero-padded to 4.
-            // If it does not convert, it is set to -1.
+            // The key is built from the NO_SEQ and NO_SOUS_SEQ fields at 25 and 29, each zero-padded
+            // to 4. If it does not convert, it is set to -1.
             try
             {
                 checksum = Convert.ToInt32(string.Format(TextDecoder.DecodeBase64Unicode("ewAwAH0AewAxAH0A"),

@@ -86,18 +86,18 @@ namespace BackEnd.Tests
 
         public static IEnumerable<object[]> Breaks => new[]
         {
-            new object[] { "AppendJoinedRowsA", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.Supplier = "2") },
-            new object[] { "AppendJoinedRowsB", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.ShipDate = new DateTime(2026, 3, 3)) },
-            new object[] { "AppendJoinedRowsC", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.Tracking = "9 ") },
-            new object[] { "AppendJoinedRowsD", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.ReceivedDate = new DateTime(2026, 3, 21)) },
-            new object[] { "AppendJoinedRowsE", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.Channel = "06") },
-            new object[] { "AppendJoinedRowsF", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.StartDate = new DateTime(2026, 3, 3)) },
-            new object[] { "CollectSecondJoin", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.PaidDate = q.ExitDate) },
-            new object[] { "CollectFifthJoin", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.DueDate = new DateTime(2026, 3, 3)) },
-            new object[] { "AddMatchedRecordsSecond", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.StartDate = new DateTime(2026, 3, 3)) },
-            new object[] { "AppendJoinedSourceRows", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => h.IK = "021") },
-            new object[] { "AppendFilteredJoinRows", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => h.AVQ = "000011") },
-            new object[] { "AppendPrimaryRecords", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.ReceivedDate = new DateTime(2026, 4, 1)) },
+            new object[] { "AppendSexAnomalies", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.Supplier = "2") },
+            new object[] { "AppendEntryDateAnomalies", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.ShipDate = new DateTime(2026, 3, 3)) },
+            new object[] { "AppendEntryModeAnomalies", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.Tracking = "9 ") },
+            new object[] { "AppendExitDateAnomalies", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.ReceivedDate = new DateTime(2026, 3, 21)) },
+            new object[] { "AppendExitModeAnomalies", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.Channel = "06") },
+            new object[] { "AppendFirstSequenceStartAnomalies", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.StartDate = new DateTime(2026, 3, 3)) },
+            new object[] { "AppendEarlierSubSequenceEndAnomalies", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.PaidDate = q.ExitDate) },
+            new object[] { "AppendFirstSubSequenceStartAnomalies", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.DueDate = new DateTime(2026, 3, 3)) },
+            new object[] { "AppendSequenceStartAnomalies", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.StartDate = new DateTime(2026, 3, 3)) },
+            new object[] { "AppendIkAnomalies", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => h.IK = "021") },
+            new object[] { "AppendAvqAnomalies", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => h.AVQ = "000011") },
+            new object[] { "AppendExitAfterPeriodAnomalies", (Action<DataRecord, SequenceRecord, HeaderRecord>)((s, q, h) => s.ReceivedDate = new DateTime(2026, 4, 1)) },
         };
 
         [Theory]
@@ -124,14 +124,14 @@ namespace BackEnd.Tests
             DataRecord stay = Stay();
             stay.ReceivedDate = Utils.DATE_FIN_DEFAUT;
             stay.Channel = Utils.MODSOR_DEST_DEFAUT;
-            foreach (string stage in new[] { "AppendJoinedRowsD", "AppendJoinedRowsE", "AppendPrimaryRecords" })
+            foreach (string stage in new[] { "AppendExitDateAnomalies", "AppendExitModeAnomalies", "AppendExitAfterPeriodAnomalies" })
                 Assert.Empty(Run(stage, new[] { stay }, Sequence(), Header()));
         }
 
         [Fact]
         public void The_same_sequence_twice_is_reported_once()
         {
-            Assert.Single(Run("AppendIntermediateRows", new[] { Stay(), Stay() }, Sequence(), Header()));
+            Assert.Single(Run("AppendDuplicateAnomalies", new[] { Stay(), Stay() }, Sequence(), Header()));
         }
 
         [Fact]

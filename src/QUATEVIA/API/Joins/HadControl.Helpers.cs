@@ -59,8 +59,8 @@ namespace QUATEVIA.API.Joins
         }
 
         /// <summary>
-        /// These key selectors match GetMppCheckStayKey and GetMppCheckReferenceKey, so every check pairs
-        /// records the same way.
+        /// These key selectors match GetMppCheckStayKey and GetMppCheckReferenceKey, so every check
+        /// pairs records the same way.
         /// </summary>
         private static int GetMpaCheckStayKey(Ordering.FullRecord source)
         {

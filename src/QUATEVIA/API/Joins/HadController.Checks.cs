@@ -12,7 +12,7 @@ namespace QUATEVIA.API.Joins
 {
   public partial class HadController : IHadController
   {
-    private void BuildDateRangeRecords()
+    private void AppendSequenceOrderAnomalies()
     {
       DateTime start = Utils.DATE_DEB_DEFAUT;
       DateTime end = Utils.DATE_FIN_DEFAUT;
@@ -120,7 +120,7 @@ namespace QUATEVIA.API.Joins
       outputRecords.Add(entry);
     }
 
-    private void AddMatchedRecordsFirst()
+    private void AppendBlankExitModeAnomalies()
     {
       // This is an inner join, so records without a match on the other side produce no entry. The
       // pipeline is lazy and only runs at AddRange.
@@ -128,18 +128,18 @@ namespace QUATEVIA.API.Joins
         Enumerable.Join<DataRecord, SequenceRecord, int, JoinedPair<DataRecord, SequenceRecord>>(
           rpssRecords,
           stayReferences,
-          GetSourceSequence,
-          GetOtherSequence,
-          PairSourceWithOther);
+          GetBlankExitModeCheckStayKey,
+          GetBlankExitModeCheckReferenceKey,
+          PairForBlankExitModeCheck);
       IEnumerable<JoinedPair<DataRecord, SequenceRecord>> filtered =
-        Enumerable.Where<JoinedPair<DataRecord, SequenceRecord>>(joined, IsBlankOtherRecord);
+        Enumerable.Where<JoinedPair<DataRecord, SequenceRecord>>(joined, LastSubSequenceHasBlankExitMode);
       IEnumerable<SejourRecord> entries =
-        Enumerable.Select<JoinedPair<DataRecord, SequenceRecord>, SejourRecord>(filtered, BuildBlankOtherSummary);
+        Enumerable.Select<JoinedPair<DataRecord, SequenceRecord>, SejourRecord>(filtered, CreateBlankExitModeAnomaly);
 
       outputRecords.AddRange(entries);
     }
 
-    private void AddMatchedRecordsSecond()
+    private void AppendSequenceStartAnomalies()
     {
       // A record that matches several headers yields one pair per header, and each pair can add
       // its own entry.
@@ -147,110 +147,110 @@ namespace QUATEVIA.API.Joins
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
           rpssRecords,
           sequenceReferences,
-          GetSourceRecordNumber,
-          GetTargetEntryId,
-          PairTargetEntries);
+          GetSequenceStartCheckStayKey,
+          GetSequenceStartCheckReferenceKey,
+          PairForSequenceStartCheck);
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> filtered =
-        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, IsUpdatedDifferently);
+        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, SequenceStartDiffers);
       IEnumerable<SejourRecord> entries =
-        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildTotalSummary);
+        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, CreateSequenceStartAnomaly);
 
       outputRecords.AddRange(entries);
     }
 
-    private void AddMatchedRecordsThird()
+    private void AppendSequenceEndAnomalies()
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
           rpssRecords,
           sequenceReferences,
-          GetSourceNumber,
-          GetTargetNumber,
-          PairSourceEntries);
+          GetSequenceEndCheckStayKey,
+          GetSequenceEndCheckReferenceKey,
+          PairForSequenceEndCheck);
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> filtered =
-        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, HasExpiryChanged);
+        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, SequenceEndDiffers);
       IEnumerable<SejourRecord> entries =
-        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildExpirySummary);
+        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, CreateSequenceEndAnomaly);
 
       outputRecords.AddRange(entries);
     }
 
-    private void AddMatchedRecordsFourth()
+    private void AppendMppAnomalies()
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
           rpssRecords,
           sequenceReferences,
-          GetSourceKeyNumber,
-          GetTargetKeyNumber,
-          PairSourceTargetKeys);
+          GetMppCheckStayKey,
+          GetMppCheckReferenceKey,
+          PairForMppCheck);
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> filtered =
-        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, HasDifferentCategory);
+        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, MppDiffers);
       IEnumerable<SejourRecord> entries =
-        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildCategorySummary);
+        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, CreateMppAnomaly);
 
       outputRecords.AddRange(entries);
     }
 
-    private void AddMatchedRecordsFifth()
+    private void AppendMpaAnomalies()
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
           rpssRecords,
           sequenceReferences,
-          GetSourceBatch,
-          GetTargetBatch,
-          PairSourceBatches);
+          GetMpaCheckStayKey,
+          GetMpaCheckReferenceKey,
+          PairForMpaCheck);
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> filtered =
-        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, HasDifferentStatus);
+        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, MpaDiffers);
       IEnumerable<SejourRecord> entries =
-        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildStatusSummary);
+        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, CreateMpaAnomaly);
 
       outputRecords.AddRange(entries);
     }
 
-    private void AppendIntermediateRows()
+    private void AppendDuplicateAnomalies()
     {
       // One entry per group of records that share the four sequence identifiers.
       IEnumerable<SejourRecord> entries = rpssRecords
         .GroupBy(GetDuplicateKey)
         .Select(CreateGroupCount)
         .Where(HasMultipleGroupMembers)
-        .Select(BuildDuplicateSummary);
+        .Select(CreateDuplicateAnomaly);
 
       outputRecords.AddRange(entries);
     }
 
-    private void AppendJoinedSourceRows()
+    private void AppendIkAnomalies()
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
           rpssRecords,
           sequenceReferences,
-          GetSourceGroupNumber,
-          GetTargetGroupNumber,
-          PairSourceGroups);
+          GetIkCheckStayKey,
+          GetIkCheckReferenceKey,
+          PairForIkCheck);
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> filtered =
-        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, HasDifferentGroup);
+        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, IkDiffers);
       IEnumerable<SejourRecord> entries =
-        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildGroupSummary);
+        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, CreateIkAnomaly);
 
       outputRecords.AddRange(entries);
     }
 
-    private void AppendFilteredJoinRows()
+    private void AppendAvqAnomalies()
     {
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> joined =
         Enumerable.Join<DataRecord, HeaderRecord, int, JoinedPair<DataRecord, HeaderRecord>>(
           rpssRecords,
           sequenceReferences,
-          GetSourceOrdinal,
-          GetTargetOrdinal,
-          PairSourceOrdinals);
+          GetAvqCheckStayKey,
+          GetAvqCheckReferenceKey,
+          PairForAvqCheck);
       IEnumerable<JoinedPair<DataRecord, HeaderRecord>> filtered =
-        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, HasDifferentNote);
+        Enumerable.Where<JoinedPair<DataRecord, HeaderRecord>>(joined, AvqDiffers);
       IEnumerable<SejourRecord> entries =
-        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, BuildNoteSummary);
+        Enumerable.Select<JoinedPair<DataRecord, HeaderRecord>, SejourRecord>(filtered, CreateAvqAnomaly);
 
       outputRecords.AddRange(entries);
     }

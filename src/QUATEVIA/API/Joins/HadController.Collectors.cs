@@ -11,35 +11,35 @@ namespace QUATEVIA.API.Joins
   public partial class HadController : IHadController
   {
     /// <summary>
-    /// Each of the five collectors runs one inner join of the account records against a second
+    /// Each of the five collectors runs one inner join of the stay records against a second
     /// source and appends the stay records from the surviving pairs to outputRecords.
     /// </summary>
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void CollectFirstJoin()
+    private void AppendLastSubSequenceAnomalies()
     {
       try
       {
         // Delegates are created on first use and cached in fields, so later calls reuse the same
         // instances.
-        if (accountChannelKey == null)
-          accountChannelKey = GetContactUnitsCheckRecordKey;
-        if (innerKeySelectorA == null)
-          innerKeySelectorA = GetContactUnitsCheckSequenceKey;
-        if (joinAccountByChannel == null)
-          joinAccountByChannel = PairForContactUnitsCheck;
+        if (lastSubSequenceCheckStayKey == null)
+          lastSubSequenceCheckStayKey = GetLastSubSequenceCheckStayKey;
+        if (lastSubSequenceCheckReferenceKey == null)
+          lastSubSequenceCheckReferenceKey = GetLastSubSequenceCheckReferenceKey;
+        if (lastSubSequenceCheckPair == null)
+          lastSubSequenceCheckPair = PairForLastSubSequenceCheck;
         // Join is lazy: no key is read and no pair is formed until AddRange enumerates the query,
         // so a throwing selector or filter surfaces from that call.
-        var joined = rpssRecords.Join(stayReferences, accountChannelKey,
-                                   innerKeySelectorA, joinAccountByChannel);
-        if (joinedChannelFilter == null)
-          joinedChannelFilter = ContactUnitsDifferFromStatus;
-        var filtered = joined.Where(joinedChannelFilter);
-        if (selectProjectorA == null)
-          selectProjectorA = CreateContactUnitsAnomaly;
-        var records = filtered.Select(selectProjectorA);
+        var joined = rpssRecords.Join(stayReferences, lastSubSequenceCheckStayKey,
+                                   lastSubSequenceCheckReferenceKey, lastSubSequenceCheckPair);
+        if (lastSubSequenceCheckFilter == null)
+          lastSubSequenceCheckFilter = LastSubSequenceDiffers;
+        var filtered = joined.Where(lastSubSequenceCheckFilter);
+        if (lastSubSequenceAnomaly == null)
+          lastSubSequenceAnomaly = CreateLastSubSequenceAnomaly;
+        var records = filtered.Select(lastSubSequenceAnomaly);
 
         // The append order follows the order the collectors are called; records from each join
-        // keep account order.
+        // keep stay order.
         outputRecords.AddRange(records);
       }
       catch
@@ -50,24 +50,24 @@ namespace QUATEVIA.API.Joins
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void CollectSecondJoin()
+    private void AppendEarlierSubSequenceEndAnomalies()
     {
       try
       {
-        if (accountBatchKey == null)
-          accountBatchKey = GetPaidDateCheckRecordKey;
-        if (innerKeySelectorB == null)
-          innerKeySelectorB = GetPaidDateCheckSequenceKey;
-        if (joinAccountByBatch == null)
-          joinAccountByBatch = PairForPaidDateCheck;
-        var joined = rpssRecords.Join(stayReferences, accountBatchKey,
-                                   innerKeySelectorB, joinAccountByBatch);
-        if (joinedBatchFilter == null)
-          joinedBatchFilter = PaidDateMatchesExitDateWithoutContact;
-        var filtered = joined.Where(joinedBatchFilter);
-        if (selectProjectorB == null)
-          selectProjectorB = CreatePaidDateAnomaly;
-        var records = filtered.Select(selectProjectorB);
+        if (earlierSubSequenceEndCheckStayKey == null)
+          earlierSubSequenceEndCheckStayKey = GetEarlierSubSequenceEndCheckStayKey;
+        if (earlierSubSequenceEndCheckReferenceKey == null)
+          earlierSubSequenceEndCheckReferenceKey = GetEarlierSubSequenceEndCheckReferenceKey;
+        if (earlierSubSequenceEndCheckPair == null)
+          earlierSubSequenceEndCheckPair = PairForEarlierSubSequenceEndCheck;
+        var joined = rpssRecords.Join(stayReferences, earlierSubSequenceEndCheckStayKey,
+                                   earlierSubSequenceEndCheckReferenceKey, earlierSubSequenceEndCheckPair);
+        if (earlierSubSequenceEndCheckFilter == null)
+          earlierSubSequenceEndCheckFilter = EarlierSubSequenceEndsOnExitDate;
+        var filtered = joined.Where(earlierSubSequenceEndCheckFilter);
+        if (earlierSubSequenceEndAnomaly == null)
+          earlierSubSequenceEndAnomaly = CreateEarlierSubSequenceEndAnomaly;
+        var records = filtered.Select(earlierSubSequenceEndAnomaly);
 
         outputRecords.AddRange(records);
       }
@@ -78,24 +78,24 @@ namespace QUATEVIA.API.Joins
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void CollectThirdJoin()
+    private void AppendLastSequenceEndAnomalies()
     {
       try
       {
-        if (accountGroupKey == null)
-          accountGroupKey = GetEndDateCheckRecordKey;
-        if (innerKeySelectorC == null)
-          innerKeySelectorC = GetEndDateCheckSequenceKey;
-        if (joinAccountByGroup == null)
-          joinAccountByGroup = PairForEndDateCheck;
-        var joined = rpssRecords.Join(stayReferences, accountGroupKey,
-                                   innerKeySelectorC, joinAccountByGroup);
-        if (joinedGroupFilter == null)
-          joinedGroupFilter = EndDateDiffersFromExitDate;
-        var filtered = joined.Where(joinedGroupFilter);
-        if (selectProjectorC == null)
-          selectProjectorC = CreateEndDateAnomaly;
-        var records = filtered.Select(selectProjectorC);
+        if (lastSequenceEndCheckStayKey == null)
+          lastSequenceEndCheckStayKey = GetLastSequenceEndCheckStayKey;
+        if (lastSequenceEndCheckReferenceKey == null)
+          lastSequenceEndCheckReferenceKey = GetLastSequenceEndCheckReferenceKey;
+        if (lastSequenceEndCheckPair == null)
+          lastSequenceEndCheckPair = PairForLastSequenceEndCheck;
+        var joined = rpssRecords.Join(stayReferences, lastSequenceEndCheckStayKey,
+                                   lastSequenceEndCheckReferenceKey, lastSequenceEndCheckPair);
+        if (lastSequenceEndCheckFilter == null)
+          lastSequenceEndCheckFilter = LastSequenceEndDiffersFromExitDate;
+        var filtered = joined.Where(lastSequenceEndCheckFilter);
+        if (lastSequenceEndAnomaly == null)
+          lastSequenceEndAnomaly = CreateLastSequenceEndAnomaly;
+        var records = filtered.Select(lastSequenceEndAnomaly);
 
         outputRecords.AddRange(records);
       }
@@ -106,24 +106,24 @@ namespace QUATEVIA.API.Joins
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void CollectFourthJoin()
+    private void AppendLastSubSequenceEndAnomalies()
     {
       try
       {
-        if (accountLaneKey == null)
-          accountLaneKey = GetContactDatesCheckRecordKey;
-        if (innerKeySelectorD == null)
-          innerKeySelectorD = GetContactDatesCheckSequenceKey;
-        if (joinAccountByLane == null)
-          joinAccountByLane = PairForContactDatesCheck;
-        var joined = rpssRecords.Join(stayReferences, accountLaneKey,
-                                   innerKeySelectorD, joinAccountByLane);
-        if (joinedLaneFilter == null)
-          joinedLaneFilter = ContactDatesInconsistent;
-        var filtered = joined.Where(joinedLaneFilter);
-        if (selectProjectorD == null)
-          selectProjectorD = CreateContactDatesAnomaly;
-        var records = filtered.Select(selectProjectorD);
+        if (lastSubSequenceEndCheckStayKey == null)
+          lastSubSequenceEndCheckStayKey = GetLastSubSequenceEndCheckStayKey;
+        if (lastSubSequenceEndCheckReferenceKey == null)
+          lastSubSequenceEndCheckReferenceKey = GetLastSubSequenceEndCheckReferenceKey;
+        if (lastSubSequenceEndCheckPair == null)
+          lastSubSequenceEndCheckPair = PairForLastSubSequenceEndCheck;
+        var joined = rpssRecords.Join(stayReferences, lastSubSequenceEndCheckStayKey,
+                                   lastSubSequenceEndCheckReferenceKey, lastSubSequenceEndCheckPair);
+        if (lastSubSequenceEndCheckFilter == null)
+          lastSubSequenceEndCheckFilter = LastSubSequenceEndDiffers;
+        var filtered = joined.Where(lastSubSequenceEndCheckFilter);
+        if (lastSubSequenceEndAnomaly == null)
+          lastSubSequenceEndAnomaly = CreateLastSubSequenceEndAnomaly;
+        var records = filtered.Select(lastSubSequenceEndAnomaly);
 
         outputRecords.AddRange(records);
       }
@@ -134,25 +134,25 @@ namespace QUATEVIA.API.Joins
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    private void CollectFifthJoin()
+    private void AppendFirstSubSequenceStartAnomalies()
     {
       try
       {
-        // The fifth join pairs accounts with header records rather than sequence records.
-        if (accountSlotKey == null)
-          accountSlotKey = GetHeaderCheckRecordKey;
-        if (innerKeySelectorE == null)
-          innerKeySelectorE = GetHeaderKey;
-        if (joinAccountByInvoice == null)
-          joinAccountByInvoice = PairRecords;
-        var joined = rpssRecords.Join(sequenceReferences, accountSlotKey,
-                                   innerKeySelectorE, joinAccountByInvoice);
-        if (joinedInvoiceFilter == null)
-          joinedInvoiceFilter = IsPrimaryCodeMatch;
-        var filtered = joined.Where(joinedInvoiceFilter);
-        if (selectProjectorE == null)
-          selectProjectorE = BuildSourceSummary;
-        var records = filtered.Select(selectProjectorE);
+        // This join pairs stays with header records rather than sequence records.
+        if (firstSubSequenceStartCheckStayKey == null)
+          firstSubSequenceStartCheckStayKey = GetFirstSubSequenceStartCheckStayKey;
+        if (firstSubSequenceStartCheckReferenceKey == null)
+          firstSubSequenceStartCheckReferenceKey = GetFirstSubSequenceStartCheckReferenceKey;
+        if (firstSubSequenceStartCheckPair == null)
+          firstSubSequenceStartCheckPair = PairForFirstSubSequenceStartCheck;
+        var joined = rpssRecords.Join(sequenceReferences, firstSubSequenceStartCheckStayKey,
+                                   firstSubSequenceStartCheckReferenceKey, firstSubSequenceStartCheckPair);
+        if (firstSubSequenceStartCheckFilter == null)
+          firstSubSequenceStartCheckFilter = FirstSubSequenceStartDiffers;
+        var filtered = joined.Where(firstSubSequenceStartCheckFilter);
+        if (firstSubSequenceStartAnomaly == null)
+          firstSubSequenceStartAnomaly = CreateFirstSubSequenceStartAnomaly;
+        var records = filtered.Select(firstSubSequenceStartAnomaly);
 
         outputRecords.AddRange(records);
       }

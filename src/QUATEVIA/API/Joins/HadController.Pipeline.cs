@@ -15,9 +15,9 @@ namespace QUATEVIA.API.Joins
         private void ReadLegacyRecords()
         {
             var lines = (IEnumerable<string>)ReadAllLinesWithEncoding(LegFile, GetDefaultEncoding());
-            if (rapssLineParser == null)
-                rapssLineParser = SplitSequenceText;
-            var legLines = lines.Select(rapssLineParser);
+            if (legLineParser == null)
+                legLineParser = SplitSequenceText;
+            var legLines = lines.Select(legLineParser);
 
             string[] codes;
             foreach (var legLine in legLines)
@@ -62,11 +62,11 @@ namespace QUATEVIA.API.Joins
             if (traRecords == null)
             {
                 var traLines = (IEnumerable<string>)ReadAllLinesWithEncoding(TraFile, GetDefaultEncoding());
-                if (parseRow == null)
-                    parseRow = ParseSubStay;
+                if (traLineParser == null)
+                    traLineParser = ParseSubStay;
                 // OfType drops lines whose parse result is null or not a PageRecord, so malformed
                 // lines vanish silently rather than failing the run.
-                traRecords = traLines.Select(parseRow).OfType<PageRecord>().ToArray();
+                traRecords = traLines.Select(traLineParser).OfType<PageRecord>().ToArray();
             }
             if (anoRecords == null)
             {
@@ -78,9 +78,9 @@ namespace QUATEVIA.API.Joins
             if (rapssRecords == null)
             {
                 var rapssLines = (IEnumerable<string>)ReadAllLinesWithEncoding(RapssFile, GetDefaultEncoding());
-                if (parseOrderLine == null)
-                    parseOrderLine = ParseStay;
-                rapssRecords = rapssLines.Select(parseOrderLine).OfType<ReportRecord>().ToArray();
+                if (rapssLineParser == null)
+                    rapssLineParser = ParseStay;
+                rapssRecords = rapssLines.Select(rapssLineParser).OfType<ReportRecord>().ToArray();
             }
 
             // These three stages run in this order because each builds a field that later stages
@@ -131,106 +131,106 @@ namespace QUATEVIA.API.Joins
         /// </summary>
         private void ExecuteStages()
         {
-            JoinPrimaryWithSecondary();
-            JoinFallbackRecords();
+            AppendIppAnomalies();
+            AppendBirthDateAnomalies();
 
-            AppendJoinedRowsA();
-            AppendJoinedRowsB();
-            AppendJoinedRowsC();
-            AppendJoinedRowsD();
-            AppendJoinedRowsE();
-            AppendIntermediateRows();
-            AppendJoinedRowsF();
+            AppendSexAnomalies();
+            AppendEntryDateAnomalies();
+            AppendEntryModeAnomalies();
+            AppendExitDateAnomalies();
+            AppendExitModeAnomalies();
+            AppendDuplicateAnomalies();
+            AppendFirstSequenceStartAnomalies();
 
-            CollectFirstJoin();
-            CollectThirdJoin();
-            CollectFourthJoin();
+            AppendLastSubSequenceAnomalies();
+            AppendLastSequenceEndAnomalies();
+            AppendLastSubSequenceEndAnomalies();
 
-            AppendPrimaryRecords();
+            AppendExitAfterPeriodAnomalies();
 
-            AddMatchedRecordsSecond();
-            AddMatchedRecordsThird();
-            AddMatchedRecordsFourth();
-            AddMatchedRecordsFifth();
+            AppendSequenceStartAnomalies();
+            AppendSequenceEndAnomalies();
+            AppendMppAnomalies();
+            AppendMpaAnomalies();
 
-            AppendJoinedSourceRows();
-            AppendFilteredJoinRows();
-            CollectFifthJoin();
+            AppendIkAnomalies();
+            AppendAvqAnomalies();
+            AppendFirstSubSequenceStartAnomalies();
 
-            AppendSecondaryRecords();
+            AppendSequenceEndAfterPeriodAnomalies();
 
-            CollectSecondJoin();
-            BuildDateRangeRecords();
-            AddMatchedRecordsFirst();
+            AppendEarlierSubSequenceEndAnomalies();
+            AppendSequenceOrderAnomalies();
+            AppendBlankExitModeAnomalies();
         }
 
-        private void AppendPrimaryRecords()
+        private void AppendExitAfterPeriodAnomalies()
         {
-            var stays = rpssRecords.Where(p => HasOpenEndSequence(p));
-            if (itemToRecord == null)
-                itemToRecord = BuildEntryState;
-            var records = stays.Select(itemToRecord);
+            var stays = rpssRecords.Where(p => ExitsAfterPeriod(p));
+            if (exitAfterPeriodAnomaly == null)
+                exitAfterPeriodAnomaly = CreateExitAfterPeriodAnomaly;
+            var records = stays.Select(exitAfterPeriodAnomaly);
 
             outputRecords.AddRange(records);
         }
-        private void AppendSecondaryRecords()
+        private void AppendSequenceEndAfterPeriodAnomalies()
         {
-            var stays = rpssRecords.Where(p => HasOpenEndSubSequence(p));
-            if (itemSelector == null)
-                itemSelector = BuildExitState;
-            var records = stays.Select(itemSelector);
+            var stays = rpssRecords.Where(p => SequenceEndsAfterPeriod(p));
+            if (sequenceEndAfterPeriodAnomaly == null)
+                sequenceEndAfterPeriodAnomaly = CreateSequenceEndAfterPeriodAnomaly;
+            var records = stays.Select(sequenceEndAfterPeriodAnomaly);
 
             outputRecords.AddRange(records);
         }
-        private void JoinPrimaryWithSecondary()
+        private void AppendIppAnomalies()
         {
-            if (accountSequenceKey == null)
-                accountSequenceKey = GetStayEntryDate;
-            if (lookupKey == null)
-                lookupKey = GetRecordEntryDate;
-            if (joinAccountWithShipment == null)
-                joinAccountWithShipment = PairStayWithRecord;
+            if (ippCheckStayKey == null)
+                ippCheckStayKey = GetIppCheckStayKey;
+            if (ippCheckReferenceKey == null)
+                ippCheckReferenceKey = GetIppCheckReferenceKey;
+            if (ippCheckPair == null)
+                ippCheckPair = PairForIppCheck;
             // Join is an inner join: stays whose entry date has no matching sequence record
             // produce nothing here, and a key matching several records yields one pair per match.
             var joined = rpssRecords.Join(
                 stayReferences,
-                accountSequenceKey,
-                lookupKey,
-                joinAccountWithShipment);
+                ippCheckStayKey,
+                ippCheckReferenceKey,
+                ippCheckPair);
 
-            if (isJoinedMatch == null)
-                isJoinedMatch = IsDifferentSource;
-            var matched = joined.Where(isJoinedMatch);
+            if (ippCheckFilter == null)
+                ippCheckFilter = IppDiffers;
+            var matched = joined.Where(ippCheckFilter);
 
-            if (joinedToRecord == null)
-                joinedToRecord = CreateOpenStayState;
-            var records = matched.Select(joinedToRecord);
+            if (ippAnomaly == null)
+                ippAnomaly = CreateIppAnomaly;
+            var records = matched.Select(ippAnomaly);
 
             outputRecords.AddRange(records);
         }
-        private void JoinFallbackRecords()
+        private void AppendBirthDateAnomalies()
         {
-            if (accountRegionKey == null)
-                accountRegionKey = GetStayEntryCode;
-            if (lookupKeyOf == null)
-                lookupKeyOf = GetRecordEntryCode;
-            if (joinAccountByRegion == null)
-                joinAccountByRegion = PairStayWithRecordDate;
+            if (birthDateCheckStayKey == null)
+                birthDateCheckStayKey = GetBirthDateCheckStayKey;
+            if (birthDateCheckReferenceKey == null)
+                birthDateCheckReferenceKey = GetBirthDateCheckReferenceKey;
+            if (birthDateCheckPair == null)
+                birthDateCheckPair = PairForBirthDateCheck;
             // Same inner join as above but keyed on entry code, keeping only pairs whose entry
             // mode differs.
             var joined = rpssRecords.Join(
                 stayReferences,
-                accountRegionKey,
-                lookupKeyOf,
-                joinAccountByRegion);
+                birthDateCheckStayKey,
+                birthDateCheckReferenceKey,
+                birthDateCheckPair);
 
-            if (isJoinedValid == null)
-                isJoinedValid = IsDifferentEntryMode;
-            var matched = joined.Where(isJoinedValid);
+            if (birthDateCheckFilter == null)
+                birthDateCheckFilter = BirthDateDiffers;
+            var matched = joined.Where(birthDateCheckFilter);
 
-            if (joinedToRecordAlt == null)
-                joinedToRecordAlt = CreateTransferState;
-            var records = matched.Select(joinedToRecordAlt);
+            if (birthDateAnomaly == null)
+                birthDateAnomaly = CreateBirthDateAnomaly;
+            var records = matched.Select(birthDateAnomaly);
 
             outputRecords.AddRange(records);
         }

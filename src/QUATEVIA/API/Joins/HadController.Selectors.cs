@@ -265,7 +265,7 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool HasOpenEndSequence(DataRecord stay) {
+        private bool ExitsAfterPeriod(DataRecord stay) {
             // Both conditions must hold. A record still carrying the default end date is treated
             // as open, not as ending after the period. Only a real exit date later than the
             // period's last day marks the sequence.
@@ -273,11 +273,11 @@ namespace QUATEVIA.API.Joins
         }
 
         /// <summary>
-        /// The event code tells this entry-side result apart from the exit-side one built by
-        /// BuildExitState. Both copy the same four sequence numbers.
+        /// The event code tells this exit-date result apart from the sequence-end one built by
+        /// CreateSequenceEndAfterPeriodAnomaly. Both copy the same four sequence numbers.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static SejourRecord BuildEntryState(DataRecord stay) {
+        private static SejourRecord CreateExitAfterPeriodAnomaly(DataRecord stay) {
             return new SejourRecord{
                 SeqEntryNumber = stay.Quantity,
                 SeqFactNumber = stay.Priority,
@@ -288,18 +288,18 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool HasOpenEndSubSequence(DataRecord stay) {
-            // This uses the same rule as HasOpenEndSequence but tests the sub-sequence end date. A
+        private bool SequenceEndsAfterPeriod(DataRecord stay) {
+            // This uses the same rule as ExitsAfterPeriod but tests the sequence end date. A
             // stay can match one check, both or neither.
             return DateNotEqual(stay.EndDate, Utils.DATE_FIN_DEFAUT) && IsAfter(stay.EndDate, GetLastDayOfPeriod(Period, Year));
         }
 
         /// <summary>
-        /// This shares its key fields with BuildEntryState and differs only in the event code, so
-        /// downstream checks rely on the code alone to tell the two apart.
+        /// This shares its key fields with CreateExitAfterPeriodAnomaly and differs only in the
+        /// event code, so downstream checks rely on the code alone to tell the two apart.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static SejourRecord BuildExitState(DataRecord stay) {
+        private static SejourRecord CreateSequenceEndAfterPeriodAnomaly(DataRecord stay) {
             return new SejourRecord{
                 SeqEntryNumber = stay.Quantity,
                 SeqFactNumber = stay.Priority,
@@ -310,22 +310,22 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetStayEntryDate(DataRecord stay) {
+        private static int GetIppCheckStayKey(DataRecord stay) {
             return stay.Quantity;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetRecordEntryDate(SequenceRecord record) {
+        private static int GetIppCheckReferenceKey(SequenceRecord record) {
             return record.LineCount;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static JoinedPair<DataRecord, SequenceRecord> PairStayWithRecord(DataRecord stay, SequenceRecord record) {
+        private static JoinedPair<DataRecord, SequenceRecord> PairForIppCheck(DataRecord stay, SequenceRecord record) {
             return new JoinedPair<DataRecord, SequenceRecord>(stay, record);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static bool IsDifferentSource(JoinedPair<DataRecord, SequenceRecord> pair) {
+        private static bool IppDiffers(JoinedPair<DataRecord, SequenceRecord> pair) {
             // The casts make this a string comparison, so the values are compared, not the
             // references. Two nulls count as equal, and a null against a non-null counts as
             // different.
@@ -333,11 +333,11 @@ namespace QUATEVIA.API.Joins
         }
 
         /// <summary>
-        /// Built only for pairs that IsDifferentSource accepts. The event code separates this
-        /// result from the entry-mode mismatch produced by CreateTransferState.
+        /// Built only for pairs that IppDiffers accepts. The event code separates this
+        /// result from the birth-date mismatch produced by CreateBirthDateAnomaly.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static SejourRecord CreateOpenStayState(JoinedPair<DataRecord, SequenceRecord> pair) {
+        private static SejourRecord CreateIppAnomaly(JoinedPair<DataRecord, SequenceRecord> pair) {
             return new SejourRecord{
                 SeqEntryNumber = pair.a.Quantity,
                 SeqFactNumber = pair.a.Priority,
@@ -348,32 +348,32 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetStayEntryCode(DataRecord stay) {
+        private static int GetBirthDateCheckStayKey(DataRecord stay) {
             return stay.Quantity;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetRecordEntryCode(SequenceRecord record) {
+        private static int GetBirthDateCheckReferenceKey(SequenceRecord record) {
             return record.LineCount;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static JoinedPair<DataRecord, SequenceRecord> PairStayWithRecordDate(DataRecord stay, SequenceRecord record) {
+        private static JoinedPair<DataRecord, SequenceRecord> PairForBirthDateCheck(DataRecord stay, SequenceRecord record) {
             return new JoinedPair<DataRecord, SequenceRecord>(stay, record);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static bool IsDifferentEntryMode(JoinedPair<DataRecord, SequenceRecord> pair) {
+        private static bool BirthDateDiffers(JoinedPair<DataRecord, SequenceRecord> pair) {
             // The two DateTime values are compared by value, and a difference in the time part
             // alone already counts as a mismatch.
             return pair.a.OrderDate != pair.b.StartDate;
         }
 
         /// <summary>
-        /// Built only for pairs whose dates differ according to IsDifferentEntryMode.
+        /// Built only for pairs whose dates differ according to BirthDateDiffers.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static SejourRecord CreateTransferState(JoinedPair<DataRecord, SequenceRecord> pair) {
+        private static SejourRecord CreateBirthDateAnomaly(JoinedPair<DataRecord, SequenceRecord> pair) {
             return new SejourRecord{
                 SeqEntryNumber = pair.a.Quantity,
                 SeqFactNumber = pair.a.Priority,
@@ -384,17 +384,17 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetStayExitCode(DataRecord stay) {
+        private static int GetSexCheckStayKey(DataRecord stay) {
             return stay.Quantity;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetRecordExitCode(SequenceRecord record) {
+        private static int GetSexCheckReferenceKey(SequenceRecord record) {
             return record.LineCount;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static JoinedPair<DataRecord, SequenceRecord> PairStayWithExitRecord(DataRecord stay, SequenceRecord record) {
+        private static JoinedPair<DataRecord, SequenceRecord> PairForSexCheck(DataRecord stay, SequenceRecord record) {
             return new JoinedPair<DataRecord, SequenceRecord>(stay, record);
         }
     }

@@ -10,7 +10,7 @@ namespace QUATEVIA.API.Joins
 {
   public partial class HadController : IHadController
   {
-    private static JoinedPair<DataRecord, HeaderRecord> PairRecords(DataRecord record, HeaderRecord header)
+    private static JoinedPair<DataRecord, HeaderRecord> PairForFirstSubSequenceStartCheck(DataRecord record, HeaderRecord header)
     {
       return new JoinedPair<DataRecord, HeaderRecord>(record, header);
     }
@@ -18,14 +18,14 @@ namespace QUATEVIA.API.Joins
     /// Pairs from the join are flagged only when the description equals the header title, so a row
     /// matched by number alone with a different title is ignored.
     /// </summary>
-    private static bool IsPrimaryCodeMatch(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static bool FirstSubSequenceStartDiffers(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       // The units test keeps only values whose last four digits are 0001, so 20001 passes and
       // 10002 does not. The row is flagged when the due date differs from the header's creation
       // date.
       return pair.a.Description == (string)pair.b.NO_SEQ && pair.a.Units % 10000 == 1 && pair.a.DueDate != pair.b.DAT_DEB_SEQ;
     }
-    private static SejourRecord BuildSourceSummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static SejourRecord CreateFirstSubSequenceStartAnomaly(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       // Every summary row copies the same four identifying fields from the source row. Only the
       // event code differs, which lets later grouping treat the rows alike.
@@ -42,26 +42,26 @@ namespace QUATEVIA.API.Joins
     /// Each key selector pair in this class must return comparable ints for the join: the source
     /// Quantity on one side, and the header NO_SEQ_ENT or sequence LineCount on the other.
     /// </summary>
-    private static int GetSourceSequence(DataRecord record)
+    private static int GetBlankExitModeCheckStayKey(DataRecord record)
     {
       return record.Quantity;
     }
-    private static int GetOtherSequence(SequenceRecord sequence)
+    private static int GetBlankExitModeCheckReferenceKey(SequenceRecord sequence)
     {
       return sequence.LineCount;
     }
-    private static JoinedPair<DataRecord, SequenceRecord> PairSourceWithOther(DataRecord record, SequenceRecord sequence)
+    private static JoinedPair<DataRecord, SequenceRecord> PairForBlankExitModeCheck(DataRecord record, SequenceRecord sequence)
     {
       return new JoinedPair<DataRecord, SequenceRecord>(record, sequence);
     }
-    private static bool IsBlankOtherRecord(JoinedPair<DataRecord, SequenceRecord> pair)
+    private static bool LastSubSequenceHasBlankExitMode(JoinedPair<DataRecord, SequenceRecord> pair)
     {
       // A null channel is turned into an empty string before trimming, so null, empty and
       // whitespace-only channels all count as blank. The contact must also equal the decoded
       // value, and the units must equal the sequence status code.
       return pair.a.Contact == TextDecoder.DecodeBase64Unicode("MQA=") && pair.a.Units == pair.b.StatusCode && string.IsNullOrEmpty((pair.a.Channel ?? string.Empty).Trim());
     }
-    private static SejourRecord BuildBlankOtherSummary(JoinedPair<DataRecord, SequenceRecord> pair)
+    private static SejourRecord CreateBlankExitModeAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
     {
       return new SejourRecord()
       {
@@ -72,23 +72,23 @@ namespace QUATEVIA.API.Joins
         EventCode = TextDecoder.DecodeBase64Unicode("UgA4ADAAMgA=")
       };
     }
-    private static int GetSourceRecordNumber(DataRecord record)
+    private static int GetSequenceStartCheckStayKey(DataRecord record)
     {
       return record.Quantity;
     }
-    private static int GetTargetEntryId(HeaderRecord header)
+    private static int GetSequenceStartCheckReferenceKey(HeaderRecord header)
     {
       return header.NO_SEQ_ENT;
     }
-    private static JoinedPair<DataRecord, HeaderRecord> PairTargetEntries(DataRecord record, HeaderRecord header)
+    private static JoinedPair<DataRecord, HeaderRecord> PairForSequenceStartCheck(DataRecord record, HeaderRecord header)
     {
       return new JoinedPair<DataRecord, HeaderRecord>(record, header);
     }
-    private static bool IsUpdatedDifferently(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static bool SequenceStartDiffers(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       return pair.a.Description == (string)pair.b.NO_SEQ && pair.a.StartDate != pair.b.DAT_DEB_SEQ;
     }
-    private static SejourRecord BuildTotalSummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static SejourRecord CreateSequenceStartAnomaly(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       return new SejourRecord()
       {
@@ -99,25 +99,25 @@ namespace QUATEVIA.API.Joins
         EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADUAMAA=")
       };
     }
-    private static int GetSourceNumber(DataRecord record)
+    private static int GetSequenceEndCheckStayKey(DataRecord record)
     {
       return record.Quantity;
     }
-    private static int GetTargetNumber(HeaderRecord header)
+    private static int GetSequenceEndCheckReferenceKey(HeaderRecord header)
     {
       return header.NO_SEQ_ENT;
     }
-    private static JoinedPair<DataRecord, HeaderRecord> PairSourceEntries(DataRecord record, HeaderRecord header)
+    private static JoinedPair<DataRecord, HeaderRecord> PairForSequenceEndCheck(DataRecord record, HeaderRecord header)
     {
       return new JoinedPair<DataRecord, HeaderRecord>(record, header);
     }
-    private static bool HasExpiryChanged(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static bool SequenceEndDiffers(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       // Rows still carrying the default end date are skipped, so an open-ended record is never
       // reported as having a changed expiry.
       return pair.a.EndDate != Utils.DATE_FIN_DEFAUT && pair.a.Description == (string)pair.b.NO_SEQ && pair.a.EndDate != pair.b.DAT_FIN_SEQ;
     }
-    private static SejourRecord BuildExpirySummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static SejourRecord CreateSequenceEndAnomaly(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       return new SejourRecord()
       {
@@ -128,25 +128,25 @@ namespace QUATEVIA.API.Joins
         EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADUAMQA=")
       };
     }
-    private static int GetSourceKeyNumber(DataRecord record)
+    private static int GetMppCheckStayKey(DataRecord record)
     {
       return record.Quantity;
     }
-    private static int GetTargetKeyNumber(HeaderRecord header)
+    private static int GetMppCheckReferenceKey(HeaderRecord header)
     {
       return header.NO_SEQ_ENT;
     }
-    private static JoinedPair<DataRecord, HeaderRecord> PairSourceTargetKeys(DataRecord record, HeaderRecord header)
+    private static JoinedPair<DataRecord, HeaderRecord> PairForMppCheck(DataRecord record, HeaderRecord header)
     {
       return new JoinedPair<DataRecord, HeaderRecord>(record, header);
     }
-    private static bool HasDifferentCategory(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static bool MppDiffers(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       // The casts make == and != compare strings. Two null strings count as equal, and a null on
       // only one side counts as different.
       return pair.a.Description == (string)pair.b.NO_SEQ && pair.a.Remarks != pair.b.MPP;
     }
-    private static SejourRecord BuildCategorySummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static SejourRecord CreateMppAnomaly(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       return new SejourRecord()
       {
@@ -157,23 +157,23 @@ namespace QUATEVIA.API.Joins
         EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADUAMgA=")
       };
     }
-    private static int GetSourceBatch(DataRecord record)
+    private static int GetMpaCheckStayKey(DataRecord record)
     {
       return record.Quantity;
     }
-    private static int GetTargetBatch(HeaderRecord header)
+    private static int GetMpaCheckReferenceKey(HeaderRecord header)
     {
       return header.NO_SEQ_ENT;
     }
-    private static JoinedPair<DataRecord, HeaderRecord> PairSourceBatches(DataRecord record, HeaderRecord header)
+    private static JoinedPair<DataRecord, HeaderRecord> PairForMpaCheck(DataRecord record, HeaderRecord header)
     {
       return new JoinedPair<DataRecord, HeaderRecord>(record, header);
     }
-    private static bool HasDifferentStatus(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static bool MpaDiffers(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       return pair.a.Description == (string)pair.b.NO_SEQ && pair.a.Currency != pair.b.MPA;
     }
-    private static SejourRecord BuildStatusSummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static SejourRecord CreateMpaAnomaly(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       return new SejourRecord()
       {
@@ -184,23 +184,23 @@ namespace QUATEVIA.API.Joins
         EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADUAMwA=")
       };
     }
-    private static int GetSourceGroupNumber(DataRecord record)
+    private static int GetIkCheckStayKey(DataRecord record)
     {
       return record.Quantity;
     }
-    private static int GetTargetGroupNumber(HeaderRecord header)
+    private static int GetIkCheckReferenceKey(HeaderRecord header)
     {
       return header.NO_SEQ_ENT;
     }
-    private static JoinedPair<DataRecord, HeaderRecord> PairSourceGroups(DataRecord record, HeaderRecord header)
+    private static JoinedPair<DataRecord, HeaderRecord> PairForIkCheck(DataRecord record, HeaderRecord header)
     {
       return new JoinedPair<DataRecord, HeaderRecord>(record, header);
     }
-    private static bool HasDifferentGroup(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static bool IkDiffers(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       return pair.a.Description == (string)pair.b.NO_SEQ && pair.a.Tax != pair.b.IK;
     }
-    private static SejourRecord BuildGroupSummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static SejourRecord CreateIkAnomaly(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       return new SejourRecord()
       {
@@ -211,23 +211,23 @@ namespace QUATEVIA.API.Joins
         EventCode = TextDecoder.DecodeBase64Unicode("UwA2ADUANAA=")
       };
     }
-    private static int GetSourceOrdinal(DataRecord record)
+    private static int GetAvqCheckStayKey(DataRecord record)
     {
       return record.Quantity;
     }
-    private static int GetTargetOrdinal(HeaderRecord header)
+    private static int GetAvqCheckReferenceKey(HeaderRecord header)
     {
       return header.NO_SEQ_ENT;
     }
-    private static JoinedPair<DataRecord, HeaderRecord> PairSourceOrdinals(DataRecord record, HeaderRecord header)
+    private static JoinedPair<DataRecord, HeaderRecord> PairForAvqCheck(DataRecord record, HeaderRecord header)
     {
       return new JoinedPair<DataRecord, HeaderRecord>(record, header);
     }
-    private static bool HasDifferentNote(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static bool AvqDiffers(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       return pair.a.Description == (string)pair.b.NO_SEQ && pair.a.Discount != pair.b.AVQ;
     }
-    private static SejourRecord BuildNoteSummary(JoinedPair<DataRecord, HeaderRecord> pair)
+    private static SejourRecord CreateAvqAnomaly(JoinedPair<DataRecord, HeaderRecord> pair)
     {
       return new SejourRecord()
       {
@@ -258,7 +258,7 @@ namespace QUATEVIA.API.Joins
       // summary, not three.
       return counted.DoublonsCount > 1;
     }
-    private static SejourRecord BuildDuplicateSummary(CountedGroup<IGrouping<CompositeKey2<int, int, string, string>, DataRecord>, int> counted)
+    private static SejourRecord CreateDuplicateAnomaly(CountedGroup<IGrouping<CompositeKey2<int, int, string, string>, DataRecord>, int> counted)
     {
       // The duplicate summary takes its identifying fields from the grouping key rather than from
       // any member row, because all members share those values.

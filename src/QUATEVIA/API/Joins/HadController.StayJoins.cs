@@ -11,20 +11,20 @@ namespace QUATEVIA.API.Joins
     public partial class HadController : IHadController
     {
         /// <summary>
-        /// Not inlined, so this step keeps its own stack frame. It is one of six parallel steps (A
-        /// to F) that differ only in the key, filter and conversion used.
+        /// Not inlined, so this step keeps its own stack frame. It is one of six parallel steps
+        /// that differ only in the filter and conversion used.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        void AppendJoinedRowsA()
+        void AppendSexAnomalies()
         {
             // Key selectors and the pair selector are cached in fields on first use, so later
             // calls reuse the same delegates instead of creating new ones.
-            if (accountTierKey == null)
-                accountTierKey = GetStayExitCode;
-            if (shipmentTierKey == null)
-                shipmentTierKey = GetRecordExitCode;
-            if (joinAccountByTier == null)
-                joinAccountByTier = PairStayWithExitRecord;
+            if (sexCheckStayKey == null)
+                sexCheckStayKey = GetSexCheckStayKey;
+            if (sexCheckReferenceKey == null)
+                sexCheckReferenceKey = GetSexCheckReferenceKey;
+            if (sexCheckPair == null)
+                sexCheckPair = PairForSexCheck;
 
             // An inner equi-join: a stay record with no sequence record of the same key yields
             // nothing, and a key shared by n stays and m sequences yields n × m pairs, e.g. 2 × 3
@@ -32,19 +32,19 @@ namespace QUATEVIA.API.Joins
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
                 rpssRecords.Join(
                     stayReferences,
-                    accountTierKey, shipmentTierKey, joinAccountByTier);
+                    sexCheckStayKey, sexCheckReferenceKey, sexCheckPair);
 
-            if (joinedTierFilter == null)
-                joinedTierFilter = SupplierDiffersFromNote;
+            if (sexCheckFilter == null)
+                sexCheckFilter = SexDiffers;
             // Where and Select are deferred, so the join, the filter and the conversion all run
             // only when AddRange below enumerates the result.
-            var failingPairs = joinedPairs.Where(joinedTierFilter);
+            var failingPairs = joinedPairs.Where(sexCheckFilter);
 
-            if (toLedgerFromTier == null)
-                toLedgerFromTier = CreateSupplierAnomaly;
+            if (sexAnomaly == null)
+                sexAnomaly = CreateSexAnomaly;
             // Each pair kept by the filter becomes exactly one stay entry, so the entries appended
             // equal the filtered pairs in count and order.
-            var anomalies = failingPairs.Select(toLedgerFromTier);
+            var anomalies = failingPairs.Select(sexAnomaly);
 
             // The join runs here, and its results are appended after any entries already in the
             // list. Nothing is cleared, so calling a step twice adds its entries twice.
@@ -53,153 +53,153 @@ namespace QUATEVIA.API.Joins
         }
 
         /// <summary>
-        /// Same pipeline as AppendJoinedRowsA, but pairs records on the status key.
+        /// Same pipeline as AppendSexAnomalies, for the entry date.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        void AppendJoinedRowsB()
+        void AppendEntryDateAnomalies()
         {
-            if (accountStatusKey == null)
-                accountStatusKey = GetShipDateCheckRecordKey;
-            if (shipmentStatusKey == null)
-                shipmentStatusKey = GetShipDateCheckSequenceKey;
-            if (joinAccountByStatus == null)
-                joinAccountByStatus = PairForShipDateCheck;
+            if (entryDateCheckStayKey == null)
+                entryDateCheckStayKey = GetEntryDateCheckStayKey;
+            if (entryDateCheckReferenceKey == null)
+                entryDateCheckReferenceKey = GetEntryDateCheckReferenceKey;
+            if (entryDateCheckPair == null)
+                entryDateCheckPair = PairForEntryDateCheck;
 
             // Pairs come out in the order of the stay records, and within one stay in the order of
             // its matching sequence records.
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
                 rpssRecords.Join(
                     stayReferences,
-                    accountStatusKey, shipmentStatusKey, joinAccountByStatus);
+                    entryDateCheckStayKey, entryDateCheckReferenceKey, entryDateCheckPair);
 
-            if (joinedStatusFilter == null)
-                joinedStatusFilter = ShipDateDiffersFromEndDate;
-            var failingPairs = joinedPairs.Where(joinedStatusFilter);
+            if (entryDateCheckFilter == null)
+                entryDateCheckFilter = EntryDateDiffers;
+            var failingPairs = joinedPairs.Where(entryDateCheckFilter);
 
-            if (toLedgerFromStatus == null)
-                toLedgerFromStatus = CreateShipDateAnomaly;
-            var anomalies = failingPairs.Select(toLedgerFromStatus);
+            if (entryDateAnomaly == null)
+                entryDateAnomaly = CreateEntryDateAnomaly;
+            var anomalies = failingPairs.Select(entryDateAnomaly);
 
             outputRecords
                 .AddRange(anomalies);
         }
 
         /// <summary>
-        /// Same pipeline, but pairs records on the weight key.
+        /// Same pipeline, for the entry mode.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        void AppendJoinedRowsC()
+        void AppendEntryModeAnomalies()
         {
-            if (accountWeightKey == null)
-                accountWeightKey = GetTrackingCheckRecordKey;
-            if (shipmentWeightKey == null)
-                shipmentWeightKey = GetTrackingCheckSequenceKey;
-            if (joinAccountByWeight == null)
-                joinAccountByWeight = PairForTrackingCheck;
+            if (entryModeCheckStayKey == null)
+                entryModeCheckStayKey = GetEntryModeCheckStayKey;
+            if (entryModeCheckReferenceKey == null)
+                entryModeCheckReferenceKey = GetEntryModeCheckReferenceKey;
+            if (entryModeCheckPair == null)
+                entryModeCheckPair = PairForEntryModeCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
                 rpssRecords.Join(
                     stayReferences,
-                    accountWeightKey, shipmentWeightKey, joinAccountByWeight);
+                    entryModeCheckStayKey, entryModeCheckReferenceKey, entryModeCheckPair);
 
-            if (joinedWeightFilter == null)
-                joinedWeightFilter = TrackingDiffersFromReference;
-            var failingPairs = joinedPairs.Where(joinedWeightFilter);
+            if (entryModeCheckFilter == null)
+                entryModeCheckFilter = EntryModeDiffers;
+            var failingPairs = joinedPairs.Where(entryModeCheckFilter);
 
-            if (toLedgerFromWeight == null)
-                toLedgerFromWeight = CreateTrackingAnomaly;
-            var anomalies = failingPairs.Select(toLedgerFromWeight);
+            if (entryModeAnomaly == null)
+                entryModeAnomaly = CreateEntryModeAnomaly;
+            var anomalies = failingPairs.Select(entryModeAnomaly);
 
             outputRecords
                 .AddRange(anomalies);
         }
 
         /// <summary>
-        /// Same pipeline, but pairs records on the priority key.
+        /// Same pipeline, for the exit date.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        void AppendJoinedRowsD()
+        void AppendExitDateAnomalies()
         {
-            if (accountPriorityKey == null)
-                accountPriorityKey = GetReceivedDateCheckRecordKey;
-            if (shipmentPriorityKey == null)
-                shipmentPriorityKey = GetReceivedDateCheckSequenceKey;
-            if (joinAccountByPriority == null)
-                joinAccountByPriority = PairForReceivedDateCheck;
+            if (exitDateCheckStayKey == null)
+                exitDateCheckStayKey = GetExitDateCheckStayKey;
+            if (exitDateCheckReferenceKey == null)
+                exitDateCheckReferenceKey = GetExitDateCheckReferenceKey;
+            if (exitDateCheckPair == null)
+                exitDateCheckPair = PairForExitDateCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
                 rpssRecords.Join(
                     stayReferences,
-                    accountPriorityKey, shipmentPriorityKey, joinAccountByPriority);
+                    exitDateCheckStayKey, exitDateCheckReferenceKey, exitDateCheckPair);
 
-            if (joinedPriorityFilter == null)
-                joinedPriorityFilter = ReceivedDateDiffersFromExitDate;
-            var failingPairs = joinedPairs.Where(joinedPriorityFilter);
+            if (exitDateCheckFilter == null)
+                exitDateCheckFilter = ExitDateDiffers;
+            var failingPairs = joinedPairs.Where(exitDateCheckFilter);
 
-            if (toLedgerFromPriority == null)
-                toLedgerFromPriority = CreateReceivedDateAnomaly;
-            var anomalies = failingPairs.Select(toLedgerFromPriority);
+            if (exitDateAnomaly == null)
+                exitDateAnomaly = CreateExitDateAnomaly;
+            var anomalies = failingPairs.Select(exitDateAnomaly);
 
             outputRecords
                 .AddRange(anomalies);
         }
 
         /// <summary>
-        /// Same pipeline, but pairs records on the code key.
+        /// Same pipeline, for the exit mode.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        void AppendJoinedRowsE()
+        void AppendExitModeAnomalies()
         {
-            if (accountCodeKey == null)
-                accountCodeKey = GetChannelCheckRecordKey;
-            if (shipmentCodeKey == null)
-                shipmentCodeKey = GetChannelCheckSequenceKey;
-            if (joinAccountByCode == null)
-                joinAccountByCode = PairForChannelCheck;
+            if (exitModeCheckStayKey == null)
+                exitModeCheckStayKey = GetExitModeCheckStayKey;
+            if (exitModeCheckReferenceKey == null)
+                exitModeCheckReferenceKey = GetExitModeCheckReferenceKey;
+            if (exitModeCheckPair == null)
+                exitModeCheckPair = PairForExitModeCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
                 rpssRecords.Join(
                     stayReferences,
-                    accountCodeKey, shipmentCodeKey, joinAccountByCode);
+                    exitModeCheckStayKey, exitModeCheckReferenceKey, exitModeCheckPair);
 
-            if (joinedCodeFilter == null)
-                joinedCodeFilter = ChannelDiffersFromDestination;
-            var failingPairs = joinedPairs.Where(joinedCodeFilter);
+            if (exitModeCheckFilter == null)
+                exitModeCheckFilter = ExitModeDiffers;
+            var failingPairs = joinedPairs.Where(exitModeCheckFilter);
 
-            if (toLedgerFromCode == null)
-                toLedgerFromCode = CreateChannelAnomaly;
-            var anomalies = failingPairs.Select(toLedgerFromCode);
+            if (exitModeAnomaly == null)
+                exitModeAnomaly = CreateExitModeAnomaly;
+            var anomalies = failingPairs.Select(exitModeAnomaly);
 
             outputRecords
                 .AddRange(anomalies);
         }
 
         /// <summary>
-        /// Same pipeline, but pairs records on the zone key. The order in which the six steps run
+        /// Same pipeline, for the start of the first sequence. The order in which the six steps run
         /// decides where each group of entries sits in the output list.
         /// </summary>
         [MethodImplAttribute(MethodImplOptions.NoInlining)]
-        void AppendJoinedRowsF()
+        void AppendFirstSequenceStartAnomalies()
         {
-            if (accountZoneKey == null)
-                accountZoneKey = GetStartDateCheckRecordKey;
-            if (shipmentZoneKey == null)
-                shipmentZoneKey = GetStartDateCheckSequenceKey;
-            if (joinAccountByZone == null)
-                joinAccountByZone = PairForStartDateCheck;
+            if (firstSequenceStartCheckStayKey == null)
+                firstSequenceStartCheckStayKey = GetFirstSequenceStartCheckStayKey;
+            if (firstSequenceStartCheckReferenceKey == null)
+                firstSequenceStartCheckReferenceKey = GetFirstSequenceStartCheckReferenceKey;
+            if (firstSequenceStartCheckPair == null)
+                firstSequenceStartCheckPair = PairForFirstSequenceStartCheck;
 
             IEnumerable<JoinedPair<DataRecord, SequenceRecord>> joinedPairs =
                 rpssRecords.Join(
                     stayReferences,
-                    accountZoneKey, shipmentZoneKey, joinAccountByZone);
+                    firstSequenceStartCheckStayKey, firstSequenceStartCheckReferenceKey, firstSequenceStartCheckPair);
 
-            if (joinedZoneFilter == null)
-                joinedZoneFilter = StartDateDiffersFromShipDate;
-            var failingPairs = joinedPairs.Where(joinedZoneFilter);
+            if (firstSequenceStartCheckFilter == null)
+                firstSequenceStartCheckFilter = FirstSequenceStartDiffersFromEntryDate;
+            var failingPairs = joinedPairs.Where(firstSequenceStartCheckFilter);
 
-            if (toLedgerFromZone == null)
-                toLedgerFromZone = CreateStartDateAnomaly;
-            var anomalies = failingPairs.Select(toLedgerFromZone);
+            if (firstSequenceStartAnomaly == null)
+                firstSequenceStartAnomaly = CreateFirstSequenceStartAnomaly;
+            var anomalies = failingPairs.Select(firstSequenceStartAnomaly);
 
             outputRecords
                 .AddRange(anomalies);

@@ -11,7 +11,7 @@ namespace QUATEVIA.API.Joins
         /// <summary>
         /// Stay supplier is compared with the sequence Note, both as strings.
         /// </summary>
-        private static bool SupplierDiffersFromNote(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static bool SexDiffers(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return pair.First.Supplier != (string)pair.Second.Note;
         }
@@ -21,7 +21,7 @@ namespace QUATEVIA.API.Joins
         /// builders differ only in EventCode, so each check is identified downstream by its code
         /// alone.
         /// </summary>
-        private static SejourRecord CreateSupplierAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static SejourRecord CreateSexAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return new SejourRecord
             {
@@ -37,17 +37,17 @@ namespace QUATEVIA.API.Joins
         /// Each check joins a stay's Quantity to a sequence's LineCount. Every check has its own
         /// selector pair, so changing one key affects only that check.
         /// </summary>
-        private static int GetShipDateCheckRecordKey(DataRecord record)
+        private static int GetEntryDateCheckStayKey(DataRecord record)
         {
             return record.Quantity;
         }
 
-        private static int GetShipDateCheckSequenceKey(SequenceRecord sequence)
+        private static int GetEntryDateCheckReferenceKey(SequenceRecord sequence)
         {
             return sequence.LineCount;
         }
 
-        private static JoinedPair<DataRecord, SequenceRecord> PairForShipDateCheck(DataRecord record, SequenceRecord sequence)
+        private static JoinedPair<DataRecord, SequenceRecord> PairForEntryDateCheck(DataRecord record, SequenceRecord sequence)
         {
             return new JoinedPair<DataRecord, SequenceRecord>(record, sequence);
         }
@@ -56,12 +56,12 @@ namespace QUATEVIA.API.Joins
         /// ShipDate is compared with EndDate with no default-date exclusion, unlike the received,
         /// paid and end date checks.
         /// </summary>
-        private static bool ShipDateDiffersFromEndDate(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static bool EntryDateDiffers(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return pair.First.ShipDate != pair.Second.EndDate;
         }
 
-        private static SejourRecord CreateShipDateAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static SejourRecord CreateEntryDateAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return new SejourRecord
             {
@@ -73,17 +73,17 @@ namespace QUATEVIA.API.Joins
             };
         }
 
-        private static int GetTrackingCheckRecordKey(DataRecord record)
+        private static int GetEntryModeCheckStayKey(DataRecord record)
         {
             return record.Quantity;
         }
 
-        private static int GetTrackingCheckSequenceKey(SequenceRecord sequence)
+        private static int GetEntryModeCheckReferenceKey(SequenceRecord sequence)
         {
             return sequence.LineCount;
         }
 
-        private static JoinedPair<DataRecord, SequenceRecord> PairForTrackingCheck(DataRecord record, SequenceRecord sequence)
+        private static JoinedPair<DataRecord, SequenceRecord> PairForEntryModeCheck(DataRecord record, SequenceRecord sequence)
         {
             return new JoinedPair<DataRecord, SequenceRecord>(record, sequence);
         }
@@ -91,12 +91,12 @@ namespace QUATEVIA.API.Joins
         /// <summary>
         /// Tracking is compared directly with Reference. There is no default-value exclusion here.
         /// </summary>
-        private static bool TrackingDiffersFromReference(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static bool EntryModeDiffers(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return pair.First.Tracking != (string)pair.Second.Reference;
         }
 
-        private static SejourRecord CreateTrackingAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static SejourRecord CreateEntryModeAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return new SejourRecord
             {
@@ -108,17 +108,17 @@ namespace QUATEVIA.API.Joins
             };
         }
 
-        private static int GetReceivedDateCheckRecordKey(DataRecord record)
+        private static int GetExitDateCheckStayKey(DataRecord record)
         {
             return record.Quantity;
         }
 
-        private static int GetReceivedDateCheckSequenceKey(SequenceRecord sequence)
+        private static int GetExitDateCheckReferenceKey(SequenceRecord sequence)
         {
             return sequence.LineCount;
         }
 
-        private static JoinedPair<DataRecord, SequenceRecord> PairForReceivedDateCheck(DataRecord record, SequenceRecord sequence)
+        private static JoinedPair<DataRecord, SequenceRecord> PairForExitDateCheck(DataRecord record, SequenceRecord sequence)
         {
             return new JoinedPair<DataRecord, SequenceRecord>(record, sequence);
         }
@@ -127,12 +127,12 @@ namespace QUATEVIA.API.Joins
         /// A ReceivedDate still at the default end date is treated as not set and is never compared
         /// with ExitDate.
         /// </summary>
-        private static bool ReceivedDateDiffersFromExitDate(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static bool ExitDateDiffers(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return pair.First.ReceivedDate != Utils.DATE_FIN_DEFAUT && pair.First.ReceivedDate != pair.Second.ExitDate;
         }
 
-        private static SejourRecord CreateReceivedDateAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static SejourRecord CreateExitDateAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return new SejourRecord
             {
@@ -144,17 +144,17 @@ namespace QUATEVIA.API.Joins
             };
         }
 
-        private static int GetChannelCheckRecordKey(DataRecord record)
+        private static int GetExitModeCheckStayKey(DataRecord record)
         {
             return record.Quantity;
         }
 
-        private static int GetChannelCheckSequenceKey(SequenceRecord sequence)
+        private static int GetExitModeCheckReferenceKey(SequenceRecord sequence)
         {
             return sequence.LineCount;
         }
 
-        private static JoinedPair<DataRecord, SequenceRecord> PairForChannelCheck(DataRecord record, SequenceRecord sequence)
+        private static JoinedPair<DataRecord, SequenceRecord> PairForExitModeCheck(DataRecord record, SequenceRecord sequence)
         {
             return new JoinedPair<DataRecord, SequenceRecord>(record, sequence);
         }
@@ -163,12 +163,12 @@ namespace QUATEVIA.API.Joins
         /// A Channel still at the default destination value is skipped rather than reported as a
         /// mismatch.
         /// </summary>
-        private static bool ChannelDiffersFromDestination(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static bool ExitModeDiffers(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return pair.First.Channel != Utils.MODSOR_DEST_DEFAUT && pair.First.Channel != (string)pair.Second.Destination;
         }
 
-        private static SejourRecord CreateChannelAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static SejourRecord CreateExitModeAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return new SejourRecord
             {
@@ -180,17 +180,17 @@ namespace QUATEVIA.API.Joins
             };
         }
 
-        private static int GetStartDateCheckRecordKey(DataRecord record)
+        private static int GetFirstSequenceStartCheckStayKey(DataRecord record)
         {
             return record.Quantity;
         }
 
-        private static int GetStartDateCheckSequenceKey(SequenceRecord sequence)
+        private static int GetFirstSequenceStartCheckReferenceKey(SequenceRecord sequence)
         {
             return sequence.LineCount;
         }
 
-        private static JoinedPair<DataRecord, SequenceRecord> PairForStartDateCheck(DataRecord record, SequenceRecord sequence)
+        private static JoinedPair<DataRecord, SequenceRecord> PairForFirstSequenceStartCheck(DataRecord record, SequenceRecord sequence)
         {
             return new JoinedPair<DataRecord, SequenceRecord>(record, sequence);
         }
@@ -200,12 +200,12 @@ namespace QUATEVIA.API.Joins
         /// 19999. For example 10523 / 10000 = 1, while 9999 / 10000 = 0. Only the stay record is
         /// read, so the joined sequence plays no part in the result.
         /// </summary>
-        private static bool StartDateDiffersFromShipDate(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static bool FirstSequenceStartDiffersFromEntryDate(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return pair.First.Units / 10000 == 1 && pair.First.StartDate != pair.First.ShipDate;
         }
 
-        private static SejourRecord CreateStartDateAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static SejourRecord CreateFirstSequenceStartAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return new SejourRecord
             {
@@ -217,32 +217,32 @@ namespace QUATEVIA.API.Joins
             };
         }
 
-        private static int GetContactUnitsCheckRecordKey(DataRecord record)
+        private static int GetLastSubSequenceCheckStayKey(DataRecord record)
         {
             return record.Quantity;
         }
 
-        private static int GetContactUnitsCheckSequenceKey(SequenceRecord sequence)
+        private static int GetLastSubSequenceCheckReferenceKey(SequenceRecord sequence)
         {
             return sequence.LineCount;
         }
 
-        private static JoinedPair<DataRecord, SequenceRecord> PairForContactUnitsCheck(DataRecord record, SequenceRecord sequence)
+        private static JoinedPair<DataRecord, SequenceRecord> PairForLastSubSequenceCheck(DataRecord record, SequenceRecord sequence)
         {
             return new JoinedPair<DataRecord, SequenceRecord>(record, sequence);
         }
 
         /// <summary>
         /// Contact rows split between two checks on whether Units equals StatusCode. When they
-        /// differ this check fires; when they are equal only ContactDatesInconsistent can fire.
+        /// differ this check fires; when they are equal only LastSubSequenceEndDiffers can fire.
         /// Keep the two conditions complementary when editing either.
         /// </summary>
-        private static bool ContactUnitsDifferFromStatus(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static bool LastSubSequenceDiffers(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return pair.First.Contact == TextDecoder.DecodeBase64Unicode("MQA=") && !(pair.First.Units == pair.Second.StatusCode);
         }
 
-        private static SejourRecord CreateContactUnitsAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static SejourRecord CreateLastSubSequenceAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return new SejourRecord
             {
@@ -254,17 +254,17 @@ namespace QUATEVIA.API.Joins
             };
         }
 
-        private static int GetPaidDateCheckRecordKey(DataRecord record)
+        private static int GetEarlierSubSequenceEndCheckStayKey(DataRecord record)
         {
             return record.Quantity;
         }
 
-        private static int GetPaidDateCheckSequenceKey(SequenceRecord sequence)
+        private static int GetEarlierSubSequenceEndCheckReferenceKey(SequenceRecord sequence)
         {
             return sequence.LineCount;
         }
 
-        private static JoinedPair<DataRecord, SequenceRecord> PairForPaidDateCheck(DataRecord record, SequenceRecord sequence)
+        private static JoinedPair<DataRecord, SequenceRecord> PairForEarlierSubSequenceEndCheck(DataRecord record, SequenceRecord sequence)
         {
             return new JoinedPair<DataRecord, SequenceRecord>(record, sequence);
         }
@@ -274,12 +274,12 @@ namespace QUATEVIA.API.Joins
         /// only to rows whose Contact is not the coded value, and a PaidDate left at the default
         /// end date never counts as a match.
         /// </summary>
-        private static bool PaidDateMatchesExitDateWithoutContact(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static bool EarlierSubSequenceEndsOnExitDate(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return pair.First.Contact != TextDecoder.DecodeBase64Unicode("MQA=") && pair.First.PaidDate == pair.Second.ExitDate && pair.First.PaidDate != Utils.DATE_FIN_DEFAUT;
         }
 
-        private static SejourRecord CreatePaidDateAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static SejourRecord CreateEarlierSubSequenceEndAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return new SejourRecord
             {
@@ -291,17 +291,17 @@ namespace QUATEVIA.API.Joins
             };
         }
 
-        private static int GetEndDateCheckRecordKey(DataRecord record)
+        private static int GetLastSequenceEndCheckStayKey(DataRecord record)
         {
             return record.Quantity;
         }
 
-        private static int GetEndDateCheckSequenceKey(SequenceRecord sequence)
+        private static int GetLastSequenceEndCheckReferenceKey(SequenceRecord sequence)
         {
             return sequence.LineCount;
         }
 
-        private static JoinedPair<DataRecord, SequenceRecord> PairForEndDateCheck(DataRecord record, SequenceRecord sequence)
+        private static JoinedPair<DataRecord, SequenceRecord> PairForLastSequenceEndCheck(DataRecord record, SequenceRecord sequence)
         {
             return new JoinedPair<DataRecord, SequenceRecord>(record, sequence);
         }
@@ -312,12 +312,12 @@ namespace QUATEVIA.API.Joins
         /// though the full values differ. The check also needs the sequence Origin to be the coded
         /// value and an EndDate other than the default.
         /// </summary>
-        private static bool EndDateDiffersFromExitDate(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static bool LastSequenceEndDiffersFromExitDate(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return (string)pair.Second.Origin == TextDecoder.DecodeBase64Unicode("MQA=") && pair.First.EndDate != Utils.DATE_FIN_DEFAUT && pair.First.Units / 10000 == pair.Second.StatusCode / 10000 && pair.First.EndDate != pair.Second.ExitDate;
         }
 
-        private static SejourRecord CreateEndDateAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static SejourRecord CreateLastSequenceEndAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return new SejourRecord
             {
@@ -329,17 +329,17 @@ namespace QUATEVIA.API.Joins
             };
         }
 
-        private static int GetContactDatesCheckRecordKey(DataRecord record)
+        private static int GetLastSubSequenceEndCheckStayKey(DataRecord record)
         {
             return record.Quantity;
         }
 
-        private static int GetContactDatesCheckSequenceKey(SequenceRecord sequence)
+        private static int GetLastSubSequenceEndCheckReferenceKey(SequenceRecord sequence)
         {
             return sequence.LineCount;
         }
 
-        private static JoinedPair<DataRecord, SequenceRecord> PairForContactDatesCheck(DataRecord record, SequenceRecord sequence)
+        private static JoinedPair<DataRecord, SequenceRecord> PairForLastSubSequenceEndCheck(DataRecord record, SequenceRecord sequence)
         {
             return new JoinedPair<DataRecord, SequenceRecord>(record, sequence);
         }
@@ -349,12 +349,12 @@ namespace QUATEVIA.API.Joins
         /// two of them flags the pair, but only for contact rows whose Units equal StatusCode
         /// exactly.
         /// </summary>
-        private static bool ContactDatesInconsistent(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static bool LastSubSequenceEndDiffers(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return pair.First.Contact == TextDecoder.DecodeBase64Unicode("MQA=") && pair.First.Units == pair.Second.StatusCode && (!(pair.First.PaidDate == pair.First.EndDate) || !(pair.First.PaidDate == pair.Second.ExitDate));
         }
 
-        private static SejourRecord CreateContactDatesAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
+        private static SejourRecord CreateLastSubSequenceEndAnomaly(JoinedPair<DataRecord, SequenceRecord> pair)
         {
             return new SejourRecord
             {
@@ -366,16 +366,16 @@ namespace QUATEVIA.API.Joins
             };
         }
 
-        private static int GetHeaderCheckRecordKey(DataRecord record)
+        private static int GetFirstSubSequenceStartCheckStayKey(DataRecord record)
         {
             return record.Quantity;
         }
 
         /// <summary>
         /// Headers are keyed by NO_SEQ_ENT, which is matched against the stay Quantity used by
-        /// GetHeaderCheckRecordKey.
+        /// GetFirstSubSequenceStartCheckStayKey.
         /// </summary>
-        private static int GetHeaderKey(HeaderRecord header)
+        private static int GetFirstSubSequenceStartCheckReferenceKey(HeaderRecord header)
         {
             return header.NO_SEQ_ENT;
         }

@@ -22,21 +22,21 @@ namespace QUATEVIA.API.Joins
         private List<Finance.SejourRecord> outputRecords;
 
         // Delegates cached on first use by the stages.
-        private static Func<string, LegLine<string, string[]>> rapssLineParser;
-        private static Func<string, Reporting.PageRecord> parseRow;
+        private static Func<string, LegLine<string, string[]>> legLineParser;
+        private static Func<string, Reporting.PageRecord> traLineParser;
         private static Func<string, Customers.SummaryRecord> anoLineParser;
-        private static Func<string, Orders.ReportRecord> parseOrderLine;
+        private static Func<string, Orders.ReportRecord> rapssLineParser;
         private static Func<Orders.ReportRecord, string> maxSequenceSelector;
-        private static Func<Accounts.DataRecord, Finance.SejourRecord> itemToRecord, itemSelector;
-        private static Func<Accounts.DataRecord, int> accountSequenceKey, accountRegionKey, accountTierKey, accountStatusKey, accountWeightKey, accountPriorityKey, accountCodeKey, accountZoneKey, accountChannelKey, accountBatchKey, accountGroupKey, accountLaneKey, accountSlotKey;
-        private static Func<Inner.SequenceRecord, int> lookupKey, lookupKeyOf, shipmentTierKey, shipmentStatusKey, shipmentWeightKey, shipmentPriorityKey, shipmentCodeKey, shipmentZoneKey, innerKeySelectorA, innerKeySelectorB, innerKeySelectorC, innerKeySelectorD;
-        private static Func<Accounts.DataRecord, Inner.SequenceRecord, JoinedPair<Accounts.DataRecord, Inner.SequenceRecord>> joinAccountWithShipment, joinAccountByRegion, joinAccountByTier, joinAccountByStatus, joinAccountByWeight, joinAccountByPriority, joinAccountByCode, joinAccountByZone, joinAccountByChannel, joinAccountByBatch, joinAccountByGroup, joinAccountByLane;
-        private static Func<JoinedPair<Accounts.DataRecord, Inner.SequenceRecord>, bool> isJoinedMatch, isJoinedValid, joinedTierFilter, joinedStatusFilter, joinedWeightFilter, joinedPriorityFilter, joinedCodeFilter, joinedZoneFilter, joinedChannelFilter, joinedBatchFilter, joinedGroupFilter, joinedLaneFilter;
-        private static Func<JoinedPair<Accounts.DataRecord, Inner.SequenceRecord>, Finance.SejourRecord> joinedToRecord, joinedToRecordAlt, toLedgerFromTier, toLedgerFromStatus, toLedgerFromWeight, toLedgerFromPriority, toLedgerFromCode, toLedgerFromZone, selectProjectorA, selectProjectorB, selectProjectorC, selectProjectorD;
-        private static Func<Billing.HeaderRecord, int> innerKeySelectorE;
-        private static Func<Accounts.DataRecord, Billing.HeaderRecord, JoinedPair<Accounts.DataRecord, Billing.HeaderRecord>> joinAccountByInvoice;
-        private static Func<JoinedPair<Accounts.DataRecord, Billing.HeaderRecord>, bool> joinedInvoiceFilter;
-        private static Func<JoinedPair<Accounts.DataRecord, Billing.HeaderRecord>, Finance.SejourRecord> selectProjectorE;
+        private static Func<Accounts.DataRecord, Finance.SejourRecord> exitAfterPeriodAnomaly, sequenceEndAfterPeriodAnomaly;
+        private static Func<Accounts.DataRecord, int> ippCheckStayKey, birthDateCheckStayKey, sexCheckStayKey, entryDateCheckStayKey, entryModeCheckStayKey, exitDateCheckStayKey, exitModeCheckStayKey, firstSequenceStartCheckStayKey, lastSubSequenceCheckStayKey, earlierSubSequenceEndCheckStayKey, lastSequenceEndCheckStayKey, lastSubSequenceEndCheckStayKey, firstSubSequenceStartCheckStayKey;
+        private static Func<Inner.SequenceRecord, int> ippCheckReferenceKey, birthDateCheckReferenceKey, sexCheckReferenceKey, entryDateCheckReferenceKey, entryModeCheckReferenceKey, exitDateCheckReferenceKey, exitModeCheckReferenceKey, firstSequenceStartCheckReferenceKey, lastSubSequenceCheckReferenceKey, earlierSubSequenceEndCheckReferenceKey, lastSequenceEndCheckReferenceKey, lastSubSequenceEndCheckReferenceKey;
+        private static Func<Accounts.DataRecord, Inner.SequenceRecord, JoinedPair<Accounts.DataRecord, Inner.SequenceRecord>> ippCheckPair, birthDateCheckPair, sexCheckPair, entryDateCheckPair, entryModeCheckPair, exitDateCheckPair, exitModeCheckPair, firstSequenceStartCheckPair, lastSubSequenceCheckPair, earlierSubSequenceEndCheckPair, lastSequenceEndCheckPair, lastSubSequenceEndCheckPair;
+        private static Func<JoinedPair<Accounts.DataRecord, Inner.SequenceRecord>, bool> ippCheckFilter, birthDateCheckFilter, sexCheckFilter, entryDateCheckFilter, entryModeCheckFilter, exitDateCheckFilter, exitModeCheckFilter, firstSequenceStartCheckFilter, lastSubSequenceCheckFilter, earlierSubSequenceEndCheckFilter, lastSequenceEndCheckFilter, lastSubSequenceEndCheckFilter;
+        private static Func<JoinedPair<Accounts.DataRecord, Inner.SequenceRecord>, Finance.SejourRecord> ippAnomaly, birthDateAnomaly, sexAnomaly, entryDateAnomaly, entryModeAnomaly, exitDateAnomaly, exitModeAnomaly, firstSequenceStartAnomaly, lastSubSequenceAnomaly, earlierSubSequenceEndAnomaly, lastSequenceEndAnomaly, lastSubSequenceEndAnomaly;
+        private static Func<Billing.HeaderRecord, int> firstSubSequenceStartCheckReferenceKey;
+        private static Func<Accounts.DataRecord, Billing.HeaderRecord, JoinedPair<Accounts.DataRecord, Billing.HeaderRecord>> firstSubSequenceStartCheckPair;
+        private static Func<JoinedPair<Accounts.DataRecord, Billing.HeaderRecord>, bool> firstSubSequenceStartCheckFilter;
+        private static Func<JoinedPair<Accounts.DataRecord, Billing.HeaderRecord>, Finance.SejourRecord> firstSubSequenceStartAnomaly;
 
         /// <summary>
         /// Le finess du CH
