@@ -7,10 +7,10 @@ namespace TrailerRecordLayout
     class TrailerRecord
     {
         // no d'enregistrement a la ligne
-        public int RecordCount;
-        public int HashTotal;
+        public int StayNumber;
+        public int SeqSousSeqNumber;
 
         // code de l'erreur
-        public object Footer;
+        public object ErrorCode;
     }
 }

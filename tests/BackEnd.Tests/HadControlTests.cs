@@ -125,8 +125,8 @@ namespace BackEnd.Tests
             ((Action<FullRecord, LineRecord, CompactRecord>)breakRule)(stay, latest, detail);
             TrailerRecord reported = Assert.Single(Run(stage, new[] { stay }, latest, detail));
 
-            Assert.Equal(1, reported.RecordCount);
-            Assert.Equal(10001, reported.HashTotal);
+            Assert.Equal(1, reported.StayNumber);
+            Assert.Equal(10001, reported.SeqSousSeqNumber);
         }
 
         [Fact]
@@ -158,7 +158,7 @@ namespace BackEnd.Tests
             second.ProcessedDate = new DateTime(2026, 3, 19);
             Assert.Empty(Run("AppendSequenceOrderAnomalies", new[] { Stay(), second }, Latest(), Detail()));
             second.ProcessedDate = new DateTime(2026, 3, 20);
-            Assert.Equal(10002, Assert.Single(Run("AppendSequenceOrderAnomalies", new[] { Stay(), second }, Latest(), Detail())).HashTotal);
+            Assert.Equal(10002, Assert.Single(Run("AppendSequenceOrderAnomalies", new[] { Stay(), second }, Latest(), Detail())).SeqSousSeqNumber);
         }
     }
 }

@@ -96,9 +96,9 @@ namespace QUATEVIA.API.Joins
                     {
                         results.Add(new TrailerRecord
                         {
-                            RecordCount = record.Count,
-                            HashTotal = previousChecksum,
-                            Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAAOAA=")
+                            StayNumber = record.Count,
+                            SeqSousSeqNumber = previousChecksum,
+                            ErrorCode = TextDecoder.DecodeBase64Unicode("RQA3ADAAOAA=")
                         });
                     }
 
@@ -118,9 +118,9 @@ namespace QUATEVIA.API.Joins
                         {
                             results.Add(new TrailerRecord
                             {
-                                RecordCount = record.Count,
-                                HashTotal = record.Checksum,
-                                Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAAMAA=")
+                                StayNumber = record.Count,
+                                SeqSousSeqNumber = record.Checksum,
+                                ErrorCode = TextDecoder.DecodeBase64Unicode("RQA3ADAAMAA=")
                             });
                         }
 
@@ -128,9 +128,9 @@ namespace QUATEVIA.API.Joins
                         {
                             results.Add(new TrailerRecord
                             {
-                                RecordCount = record.Count,
-                                HashTotal = record.Checksum,
-                                Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAAMQA=")
+                                StayNumber = record.Count,
+                                SeqSousSeqNumber = record.Checksum,
+                                ErrorCode = TextDecoder.DecodeBase64Unicode("RQA3ADAAMQA=")
                             });
                         }
                     }
@@ -152,9 +152,9 @@ namespace QUATEVIA.API.Joins
                     {
                         results.Add(new TrailerRecord
                         {
-                            RecordCount = record.Count,
-                            HashTotal = record.Checksum,
-                            Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAANQA=")
+                            StayNumber = record.Count,
+                            SeqSousSeqNumber = record.Checksum,
+                            ErrorCode = TextDecoder.DecodeBase64Unicode("RQA3ADAANQA=")
                         });
                     }
 
@@ -162,9 +162,9 @@ namespace QUATEVIA.API.Joins
                     {
                         results.Add(new TrailerRecord
                         {
-                            RecordCount = record.Count,
-                            HashTotal = record.Checksum,
-                            Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAANgA=")
+                            StayNumber = record.Count,
+                            SeqSousSeqNumber = record.Checksum,
+                            ErrorCode = TextDecoder.DecodeBase64Unicode("RQA3ADAANgA=")
                         });
                     }
                 }

@@ -24,24 +24,24 @@ namespace QUATEVIA.API.Joins
 
         private static Records.ExtendedRecord ToReference(string text) => (Records.ExtendedRecord)ResolveSecondValue(text);
 
-        private static int GetLineCode(TrailerRecordLayout.TrailerRecord line) => line.RecordCount;
+        private static int GetLineCode(TrailerRecordLayout.TrailerRecord line) => line.StayNumber;
 
         private static int GetRecordPeriod(Ordering.FullRecord record) => record.Count;
 
         private static JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord> PairLines(TrailerRecordLayout.TrailerRecord line, Ordering.FullRecord record) => new JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>(line, record);
 
         /// <summary>
-        /// A trailer line belongs to a record only when its HashTotal equals the record's Checksum.
-        /// The line builders below copy Checksum into HashTotal so that generated lines pass this
-        /// test.
+        /// A trailer line belongs to a record only when its SeqSousSeqNumber equals the record's
+        /// Checksum. The line builders below copy Checksum into SeqSousSeqNumber so that generated
+        /// lines pass this test.
         /// </summary>
-        private static bool MatchesYear(JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord> pair) => pair.a.HashTotal == pair.b.Checksum;
+        private static bool MatchesYear(JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord> pair) => pair.a.SeqSousSeqNumber == pair.b.Checksum;
 
         /// <summary>
-        /// The grouping key combines the line's RecordCount and HashTotal with the record's Header,
-        /// Reference and Code. Lines that agree on all five collapse into one group.
+        /// The grouping key combines the line's StayNumber and SeqSousSeqNumber with the record's
+        /// Header, Reference and Code. Lines that agree on all five collapse into one group.
         /// </summary>
-        private static Composite<int, int, string, string, string> BuildSequenceKey(JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord> pair) => new Composite<int, int, string, string, string>(pair.a.RecordCount, pair.a.HashTotal, (string)pair.b.Header, (string)pair.b.Reference, (string)pair.b.Code);
+        private static Composite<int, int, string, string, string> BuildSequenceKey(JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord> pair) => new Composite<int, int, string, string, string>(pair.a.StayNumber, pair.a.SeqSousSeqNumber, (string)pair.b.Header, (string)pair.b.Reference, (string)pair.b.Code);
 
         private static TrailerRecordLayout.TrailerRecord SelectLine(JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord> pair) => pair.a;
 
@@ -53,15 +53,15 @@ namespace QUATEVIA.API.Joins
 
         private static string GetSubSequence(IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord> group) => group.Key.NO_SOUS_SEQ;
 
-        private static string GetLineText(TrailerRecordLayout.TrailerRecord line) => (string)line.Footer;
+        private static string GetLineText(TrailerRecordLayout.TrailerRecord line) => (string)line.ErrorCode;
 
-        private static string GetLineValue(TrailerRecordLayout.TrailerRecord line) => (string)line.Footer;
+        private static string GetLineValue(TrailerRecordLayout.TrailerRecord line) => (string)line.ErrorCode;
 
-        private static CodeBox<string> WrapError(TrailerRecordLayout.TrailerRecord line) => new CodeBox<string>((string)line.Footer);
+        private static CodeBox<string> WrapError(TrailerRecordLayout.TrailerRecord line) => new CodeBox<string>((string)line.ErrorCode);
 
         private static string GetErrorCode(CodeBox<string> box) => box.CODE_ERR;
 
-        private static int GetLineIndex(TrailerRecordLayout.TrailerRecord line) => line.RecordCount;
+        private static int GetLineIndex(TrailerRecordLayout.TrailerRecord line) => line.StayNumber;
 
         #endregion LIGNES
 
@@ -72,13 +72,14 @@ namespace QUATEVIA.API.Joins
         private static JoinedPair<TrailerRecordLayout.TrailerRecord, Entries.BatchRecord> PairLineDetail(TrailerRecordLayout.TrailerRecord line, Entries.BatchRecord detail) => new JoinedPair<TrailerRecordLayout.TrailerRecord, Entries.BatchRecord>(line, detail);
 
         /// <summary>
-        /// Three conditions must all hold: the HashTotal/Checksum pair must match, FinishDate must
-        /// be strictly later than the decoded cut-off date, and Footer must begin with one of three
-        /// decoded prefixes. A null Footer throws here rather than filtering the pair out.
+        /// Three conditions must all hold: the SeqSousSeqNumber/NO_SEQ_SOUSEQ pair must match,
+        /// DAT_FIN_SOUS_SEQ must be strictly later than the decoded cut-off date, and ErrorCode must
+        /// begin with one of three decoded prefixes. A null ErrorCode throws here rather than
+        /// filtering the pair out.
         /// </summary>
-        private static bool IsActiveDetail(JoinedPair<TrailerRecordLayout.TrailerRecord, Entries.BatchRecord> pair) => pair.a.HashTotal == pair.b.NO_SEQ_SOUSEQ && pair.b.DAT_FIN_SOUS_SEQ > DateTime.ParseExact(TextDecoder.DecodeBase64Unicode("MgA4AC8AMAAyAC8AMgAwADEAMAA="), Utils.DATE_FORMAT, Utils.DATE_PROVIDER) && (((string)pair.a.Footer).StartsWith(TextDecoder.DecodeBase64Unicode("UwA=")) || ((string)pair.a.Footer).StartsWith(TextDecoder.DecodeBase64Unicode("RQA=")) || ((string)pair.a.Footer).StartsWith(TextDecoder.DecodeBase64Unicode("UgA=")));
+        private static bool IsActiveDetail(JoinedPair<TrailerRecordLayout.TrailerRecord, Entries.BatchRecord> pair) => pair.a.SeqSousSeqNumber == pair.b.NO_SEQ_SOUSEQ && pair.b.DAT_FIN_SOUS_SEQ > DateTime.ParseExact(TextDecoder.DecodeBase64Unicode("MgA4AC8AMAAyAC8AMgAwADEAMAA="), Utils.DATE_FORMAT, Utils.DATE_PROVIDER) && (((string)pair.a.ErrorCode).StartsWith(TextDecoder.DecodeBase64Unicode("UwA=")) || ((string)pair.a.ErrorCode).StartsWith(TextDecoder.DecodeBase64Unicode("RQA=")) || ((string)pair.a.ErrorCode).StartsWith(TextDecoder.DecodeBase64Unicode("UgA=")));
 
-        private static CodeEntry<int, string> BuildErrorLine(JoinedPair<TrailerRecordLayout.TrailerRecord, Entries.BatchRecord> pair) => new CodeEntry<int, string>(pair.b.NO_LIG, (string)pair.a.Footer);
+        private static CodeEntry<int, string> BuildErrorLine(JoinedPair<TrailerRecordLayout.TrailerRecord, Entries.BatchRecord> pair) => new CodeEntry<int, string>(pair.b.NO_LIG, (string)pair.a.ErrorCode);
 
         /// <summary>
         /// True when the code is absent from LOF_ERR_NON_BLOQ. A null CODE_ERR is passed straight
@@ -108,9 +109,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateExitAfterPeriodAnomaly(Ordering.FullRecord record)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = record.Count;
-            line.HashTotal = record.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UgA4ADAAMwA=");
+            line.StayNumber = record.Count;
+            line.SeqSousSeqNumber = record.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UgA4ADAAMwA=");
             return line;
         }
 
@@ -121,14 +122,14 @@ namespace QUATEVIA.API.Joins
         private bool SequenceEndsAfterPeriod(Ordering.FullRecord record) => DatesDiffer(record.ClosingDate, Utils.DATE_FIN_DEFAUT) && IsAfter(record.ClosingDate, GetPeriodEnd(Period, Year));
 
         /// <summary>
-        /// This differs from CreateExitAfterPeriodAnomaly only in the error code written to Footer.
+        /// This differs from CreateExitAfterPeriodAnomaly only in the error code written to ErrorCode.
         /// </summary>
         private static TrailerRecordLayout.TrailerRecord CreateSequenceEndAfterPeriodAnomaly(Ordering.FullRecord record)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = record.Count;
-            line.HashTotal = record.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UgA4ADAANAA=");
+            line.StayNumber = record.Count;
+            line.SeqSousSeqNumber = record.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UgA4ADAANAA=");
             return line;
         }
 
@@ -150,15 +151,15 @@ namespace QUATEVIA.API.Joins
 
         /// <summary>
         /// Each comparison below is paired with its own builder. The builders differ only in the
-        /// Footer code, so changing a comparison's builder changes which error that mismatch
+        /// error code, so changing a comparison's builder changes which error that mismatch
         /// reports.
         /// </summary>
         private static TrailerRecordLayout.TrailerRecord CreateIppAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADAAMAA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADAAMAA=");
             return line;
         }
 
@@ -177,9 +178,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateBirthDateAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADAAMQA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADAAMQA=");
             return line;
         }
 
@@ -198,9 +199,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateSexAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADAAMgA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADAAMgA=");
             return line;
         }
 
@@ -218,9 +219,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateEntryDateAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADAAMwA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADAAMwA=");
             return line;
         }
 
@@ -235,9 +236,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateEntryModeAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADAANAA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADAANAA=");
             return line;
         }
 
@@ -255,9 +256,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateExitDateAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADAANQA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADAANQA=");
             return line;
         }
 
@@ -275,9 +276,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateExitModeAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADAANgA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADAANgA=");
             return line;
         }
 
@@ -292,9 +293,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateLastSubSequenceAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UgA4ADAAMQA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UgA4ADAAMQA=");
             return line;
         }
 
@@ -313,9 +314,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateEarlierSubSequenceEndAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UgA4ADAANQA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UgA4ADAANQA=");
             return line;
         }
 
@@ -333,9 +334,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateLastSequenceEndAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAAMwA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("RQA3ADAAMwA=");
             return line;
         }
 
@@ -351,9 +352,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateDuplicateAnomaly(CountedGroup<IGrouping<Composite<int, int, string, string, string>, Ordering.FullRecord>, int> counted)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = counted.g.Key.NO_SEJ;
-            line.HashTotal = counted.g.Key.NO_SEQ_SOUSEQ;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UgA4ADAAMAA=");
+            line.StayNumber = counted.g.Key.NO_SEJ;
+            line.SeqSousSeqNumber = counted.g.Key.NO_SEQ_SOUSEQ;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UgA4ADAAMAA=");
             return line;
         }
 
@@ -372,9 +373,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateLastSubSequenceEndAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAANAA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("RQA3ADAANAA=");
             return line;
         }
 
@@ -389,9 +390,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateBlankExitModeAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UgA4ADAAMgA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UgA4ADAAMgA=");
             return line;
         }
 
@@ -409,9 +410,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateFirstSequenceStartAnomaly(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAAMgA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("RQA3ADAAMgA=");
             return line;
         }
 
@@ -426,9 +427,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateSequenceStartAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord line = new TrailerRecordLayout.TrailerRecord();
-            line.RecordCount = pair.a.Count;
-            line.HashTotal = pair.a.Checksum;
-            line.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADUAMAA=");
+            line.StayNumber = pair.a.Count;
+            line.SeqSousSeqNumber = pair.a.Checksum;
+            line.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADUAMAA=");
             return line;
         }
 

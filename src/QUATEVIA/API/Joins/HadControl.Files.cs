@@ -25,9 +25,9 @@ namespace QUATEVIA.API.Joins
                 {
                     string code = codes[i];
                     TrailerRecordLayout.TrailerRecord record = new TrailerRecordLayout.TrailerRecord();
-                    record.RecordCount = recordCount;
-                    record.HashTotal = hashTotal;
-                    record.Footer = TrimText(code);
+                    record.StayNumber = recordCount;
+                    record.SeqSousSeqNumber = hashTotal;
+                    record.ErrorCode = TrimText(code);
                     ((List<TrailerRecordLayout.TrailerRecord>)output).Add(record);
                 }
             }

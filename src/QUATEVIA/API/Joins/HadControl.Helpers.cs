@@ -16,11 +16,11 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateSequenceEndAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
-            message.RecordCount = pair.a.Count;
-            message.HashTotal = pair.a.Checksum;
+            message.StayNumber = pair.a.Count;
+            message.SeqSousSeqNumber = pair.a.Checksum;
             // Each builder differs only in this encoded footer, which identifies the error kind.
             // The literal must be passed to the decoder unchanged.
-            message.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADUAMQA=");
+            message.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADUAMQA=");
             return message;
         }
 
@@ -52,9 +52,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateMppAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
-            message.RecordCount = pair.a.Count;
-            message.HashTotal = pair.a.Checksum;
-            message.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADUAMgA=");
+            message.StayNumber = pair.a.Count;
+            message.SeqSousSeqNumber = pair.a.Checksum;
+            message.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADUAMgA=");
             return message;
         }
 
@@ -87,9 +87,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateMpaAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
-            message.RecordCount = pair.a.Count;
-            message.HashTotal = pair.a.Checksum;
-            message.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADUAMwA=");
+            message.StayNumber = pair.a.Count;
+            message.SeqSousSeqNumber = pair.a.Checksum;
+            message.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADUAMwA=");
             return message;
         }
 
@@ -119,9 +119,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateIkAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
-            message.RecordCount = pair.a.Count;
-            message.HashTotal = pair.a.Checksum;
-            message.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADUANAA=");
+            message.StayNumber = pair.a.Count;
+            message.SeqSousSeqNumber = pair.a.Checksum;
+            message.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADUANAA=");
             return message;
         }
 
@@ -149,9 +149,9 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateAvqAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
-            message.RecordCount = pair.a.Count;
-            message.HashTotal = pair.a.Checksum;
-            message.Footer = TextDecoder.DecodeBase64Unicode("UwA2ADUANQA=");
+            message.StayNumber = pair.a.Count;
+            message.SeqSousSeqNumber = pair.a.Checksum;
+            message.ErrorCode = TextDecoder.DecodeBase64Unicode("UwA2ADUANQA=");
             return message;
         }
 
@@ -182,11 +182,11 @@ namespace QUATEVIA.API.Joins
         private static TrailerRecordLayout.TrailerRecord CreateFirstSubSequenceStartAnomaly(JoinedPair<Ordering.FullRecord, Details.CompactRecord> pair)
         {
             TrailerRecordLayout.TrailerRecord message = new TrailerRecordLayout.TrailerRecord();
-            message.RecordCount = pair.a.Count;
-            message.HashTotal = pair.a.Checksum;
+            message.StayNumber = pair.a.Count;
+            message.SeqSousSeqNumber = pair.a.Checksum;
             // This footer is the one error kind whose entry follows the special-slot date check
             // rather than a field comparison.
-            message.Footer = TextDecoder.DecodeBase64Unicode("RQA3ADAANwA=");
+            message.ErrorCode = TextDecoder.DecodeBase64Unicode("RQA3ADAANwA=");
             return message;
         }
 
