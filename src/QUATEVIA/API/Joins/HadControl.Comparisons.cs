@@ -9,7 +9,7 @@ namespace QUATEVIA.API.Joins
     {
         #region LIGNES
 
-        private static int GetRecordYear(Ordering.FullRecord record) => record.Checksum;
+        private static int GetRecordSequenceKey(Ordering.FullRecord record) => record.Checksum;
 
         /// <summary>
         /// Splits the text on the decoded separator and takes the first two pieces: the first is
@@ -18,15 +18,15 @@ namespace QUATEVIA.API.Joins
         /// </summary>
         private static LegLine<string, string[]> ParseLine(string text) => new LegLine<string, string[]>(text.Split(TextDecoder.DecodeBase64Unicode("fAA=").ToCharArray())[0], text.Split(TextDecoder.DecodeBase64Unicode("fAA=").ToCharArray())[1].Split(TextDecoder.DecodeBase64Unicode("OwA=").ToCharArray()));
 
-        private static Entries.BatchRecord ToDetail(string text) => (Entries.BatchRecord)LookupValue(text);
+        private static Entries.BatchRecord ParseTraLine(string text) => (Entries.BatchRecord)LookupValue(text);
 
-        private static Customers.SummaryRecord ToHadItem(string text) => (Customers.SummaryRecord)ResolveDisplayValue(text);
+        private static Customers.SummaryRecord ParseAnoLine(string text) => (Customers.SummaryRecord)ResolveDisplayValue(text);
 
-        private static Records.ExtendedRecord ToReference(string text) => (Records.ExtendedRecord)ResolveSecondValue(text);
+        private static Records.ExtendedRecord ParseRapssLine(string text) => (Records.ExtendedRecord)ResolveSecondValue(text);
 
-        private static int GetLineCode(TrailerRecordLayout.TrailerRecord line) => line.StayNumber;
+        private static int GetLineStayNumber(TrailerRecordLayout.TrailerRecord line) => line.StayNumber;
 
-        private static int GetRecordPeriod(Ordering.FullRecord record) => record.Count;
+        private static int GetRecordStayNumber(Ordering.FullRecord record) => record.Count;
 
         private static JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord> PairLines(TrailerRecordLayout.TrailerRecord line, Ordering.FullRecord record) => new JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>(line, record);
 
@@ -35,7 +35,7 @@ namespace QUATEVIA.API.Joins
         /// Checksum. The line builders below copy Checksum into SeqSousSeqNumber so that generated
         /// lines pass this test.
         /// </summary>
-        private static bool MatchesYear(JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord> pair) => pair.a.SeqSousSeqNumber == pair.b.Checksum;
+        private static bool MatchesSequenceKey(JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord> pair) => pair.a.SeqSousSeqNumber == pair.b.Checksum;
 
         /// <summary>
         /// The grouping key combines the line's StayNumber and SeqSousSeqNumber with the record's
@@ -47,7 +47,7 @@ namespace QUATEVIA.API.Joins
 
         private static IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord> PassThroughGroup(IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord> group) => group;
 
-        private static int GetKeyNumber(IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord> group) => group.Key.NO_SEJ;
+        private static int GetKeyStayNumber(IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord> group) => group.Key.NO_SEJ;
 
         private static string GetSequence(IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord> group) => group.Key.NO_SEQ;
 

@@ -32,23 +32,23 @@ namespace QUATEVIA.API.Joins
 
         // Delegates cached on first use by the loads and the checks.
         private static Func<string, LegLine<string, string[]>> LegLineSelector;
-        private static Func<string, Entries.BatchRecord> ToRecord;
+        private static Func<string, Entries.BatchRecord> TraLineParser;
         private static Func<string, Customers.SummaryRecord> AnoRecordSelector;
         private static Func<string, Records.ExtendedRecord> RapssRecordSelector;
-        private static Func<Entries.BatchRecord, int> RecordGroupRank;
-        private static Func<Records.ExtendedRecord, string> RowLabel;
-        private static Func<Trailer, int> AdmissionWeight;
-        private static Func<Ordering.FullRecord, int> CodeRecordKeySelector, AvqCheckStayKey, FirstSubSequenceStartCheckStayKey;
-        private static Func<Trailer, Ordering.FullRecord, JoinedPair<Trailer, Ordering.FullRecord>> JoinResultSelector;
-        private static Func<JoinedPair<Trailer, Ordering.FullRecord>, bool> HasMatchFilter;
-        private static Func<JoinedPair<Trailer, Ordering.FullRecord>, Composite<int, int, string, string, string>> AdmissionGroupKey;
-        private static Func<JoinedPair<Trailer, Ordering.FullRecord>, Trailer> AdmissionFromJoin;
-        private static Func<IGrouping<Composite<int, int, string, string, string>, Trailer>, IGrouping<Composite<int, int, string, string, string>, Trailer>> AdmissionGroupPick;
-        private static Func<IGrouping<Composite<int, int, string, string, string>, Trailer>, int> AdmissionGroupCount;
-        private static Func<IGrouping<Composite<int, int, string, string, string>, Trailer>, string> AdmissionGroupLabel, AdmissionGroupName;
-        private static Func<Trailer, string> AdmissionCode, AdmissionTitle;
-        private static Func<Trailer, CodeBox<string>> AdmissionOption;
-        private static Func<CodeBox<string>, string> AdmissionOptionValue;
+        private static Func<Entries.BatchRecord, int> TraSequenceKey;
+        private static Func<Records.ExtendedRecord, string> RapssSubSequence;
+        private static Func<Trailer, int> LineStayNumber;
+        private static Func<Ordering.FullRecord, int> RecordStayNumber, AvqCheckStayKey, FirstSubSequenceStartCheckStayKey;
+        private static Func<Trailer, Ordering.FullRecord, JoinedPair<Trailer, Ordering.FullRecord>> LineRecordPair;
+        private static Func<JoinedPair<Trailer, Ordering.FullRecord>, bool> SameSequenceKeyFilter;
+        private static Func<JoinedPair<Trailer, Ordering.FullRecord>, Composite<int, int, string, string, string>> ResultGroupKey;
+        private static Func<JoinedPair<Trailer, Ordering.FullRecord>, Trailer> ResultLine;
+        private static Func<IGrouping<Composite<int, int, string, string, string>, Trailer>, IGrouping<Composite<int, int, string, string, string>, Trailer>> ResultGroup;
+        private static Func<IGrouping<Composite<int, int, string, string, string>, Trailer>, int> ResultGroupStayNumber;
+        private static Func<IGrouping<Composite<int, int, string, string, string>, Trailer>, string> ResultGroupSequence, ResultGroupSubSequence;
+        private static Func<Trailer, string> ResultErrorCode, LogErrorCode;
+        private static Func<Trailer, CodeBox<string>> BoxedErrorCode;
+        private static Func<CodeBox<string>, string> BoxedErrorCodeValue;
         private static Func<Details.CompactRecord, int> AvqCheckReferenceKey, FirstSubSequenceStartCheckReferenceKey;
         private static Func<Ordering.FullRecord, Details.CompactRecord, JoinedPair<Ordering.FullRecord, Details.CompactRecord>> AvqCheckPair, FirstSubSequenceStartCheckPair;
         private static Func<JoinedPair<Ordering.FullRecord, Details.CompactRecord>, bool> AvqCheckFilter, FirstSubSequenceStartCheckFilter;

@@ -43,18 +43,18 @@ namespace QUATEVIA.API.Joins
             if (traRecords == null)
             {
                 object traLines = ReadAllLinesWithEncoding(TraFile, GetDefaultEncoding());
-                if (ToRecord == null)
+                if (TraLineParser == null)
                 {
-                    ToRecord = new Func<string, Entries.BatchRecord>(ToDetail);
+                    TraLineParser = new Func<string, Entries.BatchRecord>(ParseTraLine);
                 }
-                traRecords = ((IEnumerable<string>)traLines).Select(ToRecord).OfType<Entries.BatchRecord>().ToArray();
+                traRecords = ((IEnumerable<string>)traLines).Select(TraLineParser).OfType<Entries.BatchRecord>().ToArray();
             }
             if (anoRecords == null)
             {
                 object anoLines = ReadAllLinesWithEncoding(AnoFile, GetDefaultEncoding());
                 if (AnoRecordSelector == null)
                 {
-                    AnoRecordSelector = new Func<string, Customers.SummaryRecord>(ToHadItem);
+                    AnoRecordSelector = new Func<string, Customers.SummaryRecord>(ParseAnoLine);
                 }
                 anoRecords = ((IEnumerable<string>)anoLines).Select(AnoRecordSelector).OfType<Customers.SummaryRecord>().ToArray();
             }
@@ -63,7 +63,7 @@ namespace QUATEVIA.API.Joins
                 object rapssLines = ReadAllLinesWithEncoding(RapssFile, GetDefaultEncoding());
                 if (RapssRecordSelector == null)
                 {
-                    RapssRecordSelector = new Func<string, Records.ExtendedRecord>(ToReference);
+                    RapssRecordSelector = new Func<string, Records.ExtendedRecord>(ParseRapssLine);
                 }
                 rapssRecords = ((IEnumerable<string>)rapssLines).Select(RapssRecordSelector).OfType<Records.ExtendedRecord>().ToArray();
             }
@@ -132,56 +132,56 @@ namespace QUATEVIA.API.Joins
                 writer = new StreamWriter(ResultFile, false, (Encoding)GetDefaultEncoding());
                 logWriter = new StreamWriter((string)FormatText(TextDecoder.DecodeBase64Unicode("ewAwAH0ALgBsAG8AZwAuAHQAeAB0AA=="), ResultFile), false, (Encoding)GetDefaultEncoding());
 
-                if (AdmissionWeight == null)
+                if (LineStayNumber == null)
                 {
-                    AdmissionWeight = new Func<TrailerRecordLayout.TrailerRecord, int>(GetLineCode);
+                    LineStayNumber = new Func<TrailerRecordLayout.TrailerRecord, int>(GetLineStayNumber);
                 }
-                if (CodeRecordKeySelector == null)
+                if (RecordStayNumber == null)
                 {
-                    CodeRecordKeySelector = new Func<Ordering.FullRecord, int>(GetRecordPeriod);
+                    RecordStayNumber = new Func<Ordering.FullRecord, int>(GetRecordStayNumber);
                 }
-                if (JoinResultSelector == null)
+                if (LineRecordPair == null)
                 {
-                    JoinResultSelector = new Func<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord, JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>>(PairLines);
+                    LineRecordPair = new Func<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord, JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>>(PairLines);
                 }
-                IEnumerable<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>> pairs = ((IEnumerable<TrailerRecordLayout.TrailerRecord>)output).Join((IEnumerable<Ordering.FullRecord>)rpssRecords, AdmissionWeight, CodeRecordKeySelector, JoinResultSelector);
+                IEnumerable<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>> pairs = ((IEnumerable<TrailerRecordLayout.TrailerRecord>)output).Join((IEnumerable<Ordering.FullRecord>)rpssRecords, LineStayNumber, RecordStayNumber, LineRecordPair);
 
-                if (HasMatchFilter == null)
+                if (SameSequenceKeyFilter == null)
                 {
-                    HasMatchFilter = new Func<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>, bool>(MatchesYear);
+                    SameSequenceKeyFilter = new Func<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>, bool>(MatchesSequenceKey);
                 }
-                if (AdmissionGroupKey == null)
+                if (ResultGroupKey == null)
                 {
-                    AdmissionGroupKey = new Func<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>, Composite<int, int, string, string, string>>(BuildSequenceKey);
+                    ResultGroupKey = new Func<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>, Composite<int, int, string, string, string>>(BuildSequenceKey);
                 }
-                if (AdmissionFromJoin == null)
+                if (ResultLine == null)
                 {
-                    AdmissionFromJoin = new Func<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>, TrailerRecordLayout.TrailerRecord>(SelectLine);
+                    ResultLine = new Func<JoinedPair<TrailerRecordLayout.TrailerRecord, Ordering.FullRecord>, TrailerRecordLayout.TrailerRecord>(SelectLine);
                 }
-                if (AdmissionGroupPick == null)
+                if (ResultGroup == null)
                 {
-                    AdmissionGroupPick = new Func<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>, IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>>(PassThroughGroup);
+                    ResultGroup = new Func<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>, IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>>(PassThroughGroup);
                 }
-                if (AdmissionGroupCount == null)
+                if (ResultGroupStayNumber == null)
                 {
-                    AdmissionGroupCount = new Func<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>, int>(GetKeyNumber);
+                    ResultGroupStayNumber = new Func<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>, int>(GetKeyStayNumber);
                 }
-                if (AdmissionGroupLabel == null)
+                if (ResultGroupSequence == null)
                 {
-                    AdmissionGroupLabel = new Func<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>, string>(GetSequence);
+                    ResultGroupSequence = new Func<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>, string>(GetSequence);
                 }
-                if (AdmissionGroupName == null)
+                if (ResultGroupSubSequence == null)
                 {
-                    AdmissionGroupName = new Func<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>, string>(GetSubSequence);
+                    ResultGroupSubSequence = new Func<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>, string>(GetSubSequence);
                 }
                 IEnumerable<IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord>> groups = pairs
-                    .Where(HasMatchFilter)
-                    .GroupBy(AdmissionGroupKey, AdmissionFromJoin)
-                    .Select(AdmissionGroupPick)
+                    .Where(SameSequenceKeyFilter)
+                    .GroupBy(ResultGroupKey, ResultLine)
+                    .Select(ResultGroup)
                     .Distinct()
-                    .OrderBy(AdmissionGroupCount)
-                    .ThenBy(AdmissionGroupLabel)
-                    .ThenBy(AdmissionGroupName);
+                    .OrderBy(ResultGroupStayNumber)
+                    .ThenBy(ResultGroupSequence)
+                    .ThenBy(ResultGroupSubSequence);
 
                 foreach (IGrouping<Composite<int, int, string, string, string>, TrailerRecordLayout.TrailerRecord> group in groups)
                 {
@@ -192,11 +192,11 @@ namespace QUATEVIA.API.Joins
                     resultArgs[3] = PadLeftText(group.Key.NO_SEJ.ToString(), 5, '0');
                     resultArgs[4] = group.Key.NO_SEQ;
                     resultArgs[5] = group.Key.NO_SOUS_SEQ;
-                    if (AdmissionCode == null)
+                    if (ResultErrorCode == null)
                     {
-                        AdmissionCode = new Func<TrailerRecordLayout.TrailerRecord, string>(GetLineText);
+                        ResultErrorCode = new Func<TrailerRecordLayout.TrailerRecord, string>(GetLineText);
                     }
-                    resultArgs[6] = group.Select(AdmissionCode).Distinct().Count();
+                    resultArgs[6] = group.Select(ResultErrorCode).Distinct().Count();
                     WriteFormattedArgs(writer, TextDecoder.DecodeBase64Unicode(""), resultArgs);
 
                     object[] logArgs = new object[7];
@@ -206,23 +206,23 @@ namespace QUATEVIA.API.Joins
                     logArgs[3] = group.Key.NO_SEJ_HAD;
                     logArgs[4] = group.Key.NO_SEQ;
                     logArgs[5] = group.Key.NO_SOUS_SEQ;
-                    if (AdmissionTitle == null)
+                    if (LogErrorCode == null)
                     {
-                        AdmissionTitle = new Func<TrailerRecordLayout.TrailerRecord, string>(GetLineValue);
+                        LogErrorCode = new Func<TrailerRecordLayout.TrailerRecord, string>(GetLineValue);
                     }
-                    logArgs[6] = group.Select(AdmissionTitle).Distinct().Count();
+                    logArgs[6] = group.Select(LogErrorCode).Distinct().Count();
                     WriteFormattedArgs(logWriter, TextDecoder.DecodeBase64Unicode(""), logArgs);
 
-                    if (AdmissionOption == null)
+                    if (BoxedErrorCode == null)
                     {
-                        AdmissionOption = new Func<TrailerRecordLayout.TrailerRecord, CodeBox<string>>(WrapError);
+                        BoxedErrorCode = new Func<TrailerRecordLayout.TrailerRecord, CodeBox<string>>(WrapError);
                     }
-                    IEnumerable<CodeBox<string>> codes = group.Select(AdmissionOption).Distinct();
-                    if (AdmissionOptionValue == null)
+                    IEnumerable<CodeBox<string>> codes = group.Select(BoxedErrorCode).Distinct();
+                    if (BoxedErrorCodeValue == null)
                     {
-                        AdmissionOptionValue = new Func<CodeBox<string>, string>(GetErrorCode);
+                        BoxedErrorCodeValue = new Func<CodeBox<string>, string>(GetErrorCode);
                     }
-                    foreach (CodeBox<string> code in codes.OrderBy(AdmissionOptionValue))
+                    foreach (CodeBox<string> code in codes.OrderBy(BoxedErrorCodeValue))
                     {
                         WriteFormattedValue(writer, TextDecoder.DecodeBase64Unicode("OwB7ADAAfQA="), code.CODE_ERR);
                         WriteFormattedValue(logWriter, TextDecoder.DecodeBase64Unicode("OwB7ADAAfQA="), code.CODE_ERR);

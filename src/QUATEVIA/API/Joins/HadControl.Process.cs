@@ -104,26 +104,26 @@ namespace QUATEVIA.API.Joins
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetSubSequenceEnd(Entries.BatchRecord record)
+		private static int GetTraStayNumber(Entries.BatchRecord record)
 		{	return record.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static IntPair<int, int> BuildMaxSequenceGroup(System.Linq.IGrouping<int, Entries.BatchRecord> group)
-		{	if(RecordGroupRank == null)
-			{	RecordGroupRank = new Func<Entries.BatchRecord, int>(GetSubSequenceNumber); }
+		{	if(TraSequenceKey == null)
+			{	TraSequenceKey = new Func<Entries.BatchRecord, int>(GetSubSequenceNumber); }
 			// The cached selector picks NO_SEQ_SOUSEQ, so the pair holds the highest NO_SEQ_SOUSEQ for each
 			// NO_SEJ key; Max throws on an empty group, but GroupBy never yields one.
-			return new IntPair<int, int>(group.Key, group.Max(RecordGroupRank));
+			return new IntPair<int, int>(group.Key, group.Max(TraSequenceKey));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetSubSequenceEndValue(Entries.BatchRecord record)
+		private static int GetTraStayNumberForMaximum(Entries.BatchRecord record)
 		{	return record.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetPairFirst(IntPair<int, int> pair)
+		private static int GetMaximumStayNumber(IntPair<int, int> pair)
 		{	return pair.NO_SEJ;
 		}
 
@@ -148,12 +148,12 @@ namespace QUATEVIA.API.Joins
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetMergedRecordFirst(ImportRow<string, int, int, string, DateTime, DateTime, string, DateTime, string, string> row)
+		private static int GetMergedRecordStayNumber(ImportRow<string, int, int, string, DateTime, DateTime, string, DateTime, string, string> row)
 		{	return row.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetDestinationCode(Records.ExtendedRecord record)
+		private static int GetRapssStayNumber(Records.ExtendedRecord record)
 		{	return record.NO_SEJ;
 		}
 
@@ -205,20 +205,20 @@ namespace QUATEVIA.API.Joins
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
 		private static GroupRow<int, string, string> BuildMaxTextGroup(System.Linq.IGrouping<GroupKey2<int, string>, Records.ExtendedRecord> group)
-		{	if(RowLabel == null)
-			{	RowLabel = new Func<Records.ExtendedRecord, string>(GetSourceName); }
+		{	if(RapssSubSequence == null)
+			{	RapssSubSequence = new Func<Records.ExtendedRecord, string>(GetRapssSubSequence); }
 			// The maximum here is ordinal string comparison on NO_SOUS_SEQ, not numeric: "9" beats
 			// "10", so zero-padded values are needed for the largest to be the latest.
-			return new GroupRow <int,string,string>(group.Key.NO_SEJ, group.Key.NO_SEQ, group.Max(RowLabel));
+			return new GroupRow <int,string,string>(group.Key.NO_SEJ, group.Key.NO_SEQ, group.Max(RapssSubSequence));
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetCodeValue(Records.ExtendedRecord record)
+		private static int GetRapssStayNumberForSequences(Records.ExtendedRecord record)
 		{	return record.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetGroupCode(GroupRow<int, string, string> row)
+		private static int GetGroupStayNumber(GroupRow<int, string, string> row)
 		{	return row.NO_SEJ;
 		}
 
@@ -242,12 +242,12 @@ namespace QUATEVIA.API.Joins
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetWideRecordCode(DetailRow<int, string, int, string, string, string, string, string> row)
+		private static int GetDetailRowStayNumber(DetailRow<int, string, int, string, string, string, string, string> row)
 		{	return row.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetSubSequenceEndCode(Entries.BatchRecord record)
+		private static int GetTraStayNumberForSequences(Entries.BatchRecord record)
 		{	return record.NO_SEJ;
 		}
 
@@ -287,17 +287,17 @@ namespace QUATEVIA.API.Joins
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static string GetSourceName(Records.ExtendedRecord record)
+		private static string GetRapssSubSequence(Records.ExtendedRecord record)
 		{	return (string)record.NO_SOUS_SEQ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetSubSequenceEndIndex(Entries.BatchRecord record)
+		private static int GetTraStayNumberForStays(Entries.BatchRecord record)
 		{	return record.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetDestinationIndex(Records.ExtendedRecord record)
+		private static int GetRapssStayNumberForStays(Records.ExtendedRecord record)
 		{	return record.NO_SEJ;
 		}
 
@@ -325,12 +325,12 @@ namespace QUATEVIA.API.Joins
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetJoinedRecordCode(FullRecord<string, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> record)
+		private static int GetJoinedRecordStayNumber(FullRecord<string, int, string, string, int, string, string, DateTime, DateTime, string, DateTime, string, DateTime, DateTime, DateTime, DateTime, string, string, string, string, string, string> record)
 		{	return record.NO_SEJ;
 		}
 
 		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-		private static int GetSex(Customers.SummaryRecord summary)
+		private static int GetAnoStayNumber(Customers.SummaryRecord summary)
 		{	return summary.NOSEQ_SEJ_ENT;
 		}
 

@@ -32,17 +32,17 @@ namespace QUATEVIA.API.Joins
         private void AlimenteLignes()
         {
             // Séquence maximale par fin de sous-séquence
-            var groupes = ((Entries.BatchRecord[])this.traRecords).GroupBy(GetSubSequenceEnd).Select(BuildMaxSequenceGroup);
+            var groupes = ((Entries.BatchRecord[])this.traRecords).GroupBy(GetTraStayNumber).Select(BuildMaxSequenceGroup);
 
             // Each record is paired with its group's maximum, then the filter keeps only records
             // that match it, so a group can yield several records if they tie.
             var fusions = ((Entries.BatchRecord[])this.traRecords)
-                .Join(groupes, GetSubSequenceEndValue, GetPairFirst, PairWithMaxSequence)
+                .Join(groupes, GetTraStayNumberForMaximum, GetMaximumStayNumber, PairWithMaxSequence)
                 .Where(MatchesMaxSequence)
                 .Select(ToMergedRecord);
 
             var lignes = fusions
-                .Join((Records.ExtendedRecord[])this.rapssRecords, GetMergedRecordFirst, GetDestinationCode, PairMergedWithSubStay)
+                .Join((Records.ExtendedRecord[])this.rapssRecords, GetMergedRecordStayNumber, GetRapssStayNumber, PairMergedWithSubStay)
                 .Where(MatchesMergedSequence)
                 .Select(MapToExportRow);
 
@@ -58,12 +58,12 @@ namespace QUATEVIA.API.Joins
             var groupes = ((Records.ExtendedRecord[])this.rapssRecords).GroupBy(ToKeyPair).Select(BuildMaxTextGroup);
 
             var details = ((Records.ExtendedRecord[])this.rapssRecords)
-                .Join(groupes, GetCodeValue, GetGroupCode, PairWithGroup)
+                .Join(groupes, GetRapssStayNumberForSequences, GetGroupStayNumber, PairWithGroup)
                 .Where(MatchesGroupBounds)
                 .Select(ToWideRecord);
 
             var lignes = details
-                .Join((Entries.BatchRecord[])this.traRecords, GetWideRecordCode, GetSubSequenceEndCode, PairWideWithSequence)
+                .Join((Entries.BatchRecord[])this.traRecords, GetDetailRowStayNumber, GetTraStayNumberForSequences, PairWideWithSequence)
                 .Where(MatchesWideSequence)
                 .Select(MapToSequenceRow);
 
@@ -75,17 +75,17 @@ namespace QUATEVIA.API.Joins
         {
             // Alimente le tableau VenueExDg
             var venues = ((Entries.BatchRecord[])this.traRecords)
-                .Join((Records.ExtendedRecord[])this.rapssRecords, GetSubSequenceEndIndex, GetDestinationIndex, PairSequenceWithRecord)
+                .Join((Records.ExtendedRecord[])this.rapssRecords, GetTraStayNumberForStays, GetRapssStayNumberForStays, PairSequenceWithRecord)
                 .Where(MatchesRecordStart)
                 .Select(ToJoinedRecord);
 
             // Inner join: a joined record with no matching patient summary produces no stay and is
             // dropped.
-            var sejours = venues.Join((Customers.SummaryRecord[])this.anoRecords, GetJoinedRecordCode, GetSex, MapToStayRecord);
+            var sejours = venues.Join((Customers.SummaryRecord[])this.anoRecords, GetJoinedRecordStayNumber, GetAnoStayNumber, MapToStayRecord);
 
             // Sorted by stay code, then record year, so consumers of rpssRecords can rely on that
             // order.
-            this.rpssRecords = sejours.OrderBy(GetStayCode).ThenBy(GetRecordYear).ToArray();
+            this.rpssRecords = sejours.OrderBy(GetStayCode).ThenBy(GetRecordSequenceKey).ToArray();
         }
         #endregion
     }

@@ -16,7 +16,7 @@ namespace QUATEVIA.API.Joins
         {
             var lines = (IEnumerable<string>)ReadAllLinesWithEncoding(LegFile, GetDefaultEncoding());
             if (legLineParser == null)
-                legLineParser = SplitSequenceText;
+                legLineParser = SplitLegLine;
             var legLines = lines.Select(legLineParser);
 
             string[] codes;
@@ -63,7 +63,7 @@ namespace QUATEVIA.API.Joins
             {
                 var traLines = (IEnumerable<string>)ReadAllLinesWithEncoding(TraFile, GetDefaultEncoding());
                 if (traLineParser == null)
-                    traLineParser = ParseSubStay;
+                    traLineParser = ParseTraLine;
                 // OfType drops lines whose parse result is null or not a PageRecord, so malformed
                 // lines vanish silently rather than failing the run.
                 traRecords = traLines.Select(traLineParser).OfType<PageRecord>().ToArray();
@@ -72,14 +72,14 @@ namespace QUATEVIA.API.Joins
             {
                 var anoLines = (IEnumerable<string>)ReadAllLinesWithEncoding(AnoFile, GetDefaultEncoding());
                 if (anoLineParser == null)
-                    anoLineParser = ParsePatientStay;
+                    anoLineParser = ParseAnoLine;
                 anoRecords = anoLines.Select(anoLineParser).OfType<SummaryRecord>().ToArray();
             }
             if (rapssRecords == null)
             {
                 var rapssLines = (IEnumerable<string>)ReadAllLinesWithEncoding(RapssFile, GetDefaultEncoding());
                 if (rapssLineParser == null)
-                    rapssLineParser = ParseStay;
+                    rapssLineParser = ParseRapssLine;
                 rapssRecords = rapssLines.Select(rapssLineParser).OfType<ReportRecord>().ToArray();
             }
 

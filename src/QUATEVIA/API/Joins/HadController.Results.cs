@@ -119,17 +119,17 @@ namespace QUATEVIA.API.Joins
 
         #endregion
 
-        private static int GetSequenceValue(PageRecord record)
+        private static int GetTraEntryNumber(PageRecord record)
         {
             return record.Level;
         }
 
         private static CountedGroup2<int, int> MaxSequenceByKey(IGrouping<int, PageRecord> group)
         {
-            return new CountedGroup2<int, int>(group.Key, group.Max<PageRecord, int>(GetSubStayNumber));
+            return new CountedGroup2<int, int>(group.Key, group.Max<PageRecord, int>(GetTraSequenceKey));
         }
 
-        private static int GetRecordSequence(PageRecord record)
+        private static int GetTraEntryNumberForMaximum(PageRecord record)
         {
             return record.Level;
         }
@@ -171,7 +171,7 @@ namespace QUATEVIA.API.Joins
             return row.NO_SEQ_ENT;
         }
 
-        private static int GetSummaryCount(ReportRecord record)
+        private static int GetRapssEntryNumber(ReportRecord record)
         {
             return record.NO_SEQ_ENT;
         }

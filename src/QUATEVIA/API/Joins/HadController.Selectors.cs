@@ -45,12 +45,12 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetSubStayNumber(PageRecord subStay) {
+        private static int GetTraSequenceKey(PageRecord subStay) {
             return subStay.Checksum;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static CompositeKey<int, string> MakeModeKey(ReportRecord record) {
+        private static CompositeKey<int, string> MakeEntrySequenceKey(ReportRecord record) {
             // The group key is the entry code plus the sequence text, so sub-sequences are grouped
             // per sequence within one entry.
             return new CompositeKey<int, string>(record.NO_SEQ_ENT, record.NO_SEQ);
@@ -65,7 +65,7 @@ namespace QUATEVIA.API.Joins
             // The selector delegate is created on the first call and kept in a static field, so
             // later groups reuse the same instance.
             if (maxSequenceSelector == null) {
-                maxSequenceSelector = new Func<ReportRecord, string>(GetDestinationText);
+                maxSequenceSelector = new Func<ReportRecord, string>(GetRapssSubSequence);
             }
             // Max over strings uses the default string comparer and skips null values. It returns
             // null only when every record in the group has a null destination text. A group from
@@ -74,12 +74,12 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetAdmissionCode(ReportRecord record) {
+        private static int GetRapssEntryNumberForGroups(ReportRecord record) {
             return record.NO_SEQ_ENT;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetGroupSequenceNumber(GroupSummary<int, string, string> summary) {
+        private static int GetGroupEntryNumber(GroupSummary<int, string, string> summary) {
             return summary.NO_SEQ_ENT;
         }
 
@@ -89,7 +89,7 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static bool IsSameDestination(JoinedPair<ReportRecord, GroupSummary<int, string, string>> pair) {
+        private static bool IsLastSubSequenceOfSequence(JoinedPair<ReportRecord, GroupSummary<int, string, string>> pair) {
             // Keeps only the records whose sub-sequence text equals the group's maximum, which is
             // the last sub-sequence of each sequence. If several records share that maximum, all
             // of them pass and each yields a summary row.
@@ -104,12 +104,12 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetSummarySequenceNumber(DetailRecord<int, string, int, string, string, string, string, string> row) {
+        private static int GetDetailRowEntryNumber(DetailRecord<int, string, int, string, string, string, string, string> row) {
             return row.NO_SEQ_ENT;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetSubStayDuration(PageRecord subStay) {
+        private static int GetTraEntryNumberForSequences(PageRecord subStay) {
             return subStay.Level;
         }
 
@@ -145,17 +145,17 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static string GetDestinationText(ReportRecord record) {
+        private static string GetRapssSubSequence(ReportRecord record) {
             return record.NO_SOUS_SEQ;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetSubStayDays(PageRecord subStay) {
+        private static int GetTraEntryNumberForStays(PageRecord subStay) {
             return subStay.Level;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetEntryCode(ReportRecord record) {
+        private static int GetRapssEntryNumberForStays(ReportRecord record) {
             return record.NO_SEQ_ENT;
         }
 
@@ -184,7 +184,7 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetPatientProvenance(SummaryRecord summary) {
+        private static int GetAnoStayNumber(SummaryRecord summary) {
             return summary.NOSEQ_SEJ_ENT;
         }
 
@@ -231,12 +231,12 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static int GetStayEntryMode(DataRecord stay) {
+        private static int GetStaySequenceKey(DataRecord stay) {
             return stay.Units;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static LegLine<string, string[]> SplitSequenceText(string text) {
+        private static LegLine<string, string[]> SplitLegLine(string text) {
             // The text must contain the first separator: element [1] of the split throws
             // IndexOutOfRangeException when it is missing. Only the part before the first
             // separator becomes the key, and only the part after it is split again by the second
@@ -246,20 +246,20 @@ namespace QUATEVIA.API.Joins
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static PageRecord ParseSubStay(string text) {
+        private static PageRecord ParseTraLine(string text) {
             // The resolved value must be a PageRecord, or the cast throws InvalidCastException. A
             // null result passes through as null.
             return (PageRecord)ResolveValue(text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static SummaryRecord ParsePatientStay(string text) {
+        private static SummaryRecord ParseAnoLine(string text) {
             // The cast throws if the looked-up value is not a SummaryRecord.
             return (SummaryRecord)LookupFirstValue(text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private static ReportRecord ParseStay(string text) {
+        private static ReportRecord ParseRapssLine(string text) {
             // The cast throws if the looked-up value is not a ReportRecord.
             return (ReportRecord)LookupSecondValue(text);
         }

@@ -125,16 +125,16 @@ namespace QUATEVIA.API.Joins
             // Reduces each sequence group to a single maximum so that the join below tests each
             // record against its own group maximum.
             var ranges = traRecords
-                .GroupBy(GetSequenceValue)
+                .GroupBy(GetTraEntryNumber)
                 .Select(MaxSequenceByKey);
 
             var exportRows = traRecords
-                .Join(ranges, GetRecordSequence, GetEntryNumber, PairWithRange)
+                .Join(ranges, GetTraEntryNumberForMaximum, GetEntryNumber, PairWithRange)
                 .Where(IsSousSeqMax)
                 .Select(ToExportRow);
 
             var entries = exportRows
-                .Join(rapssRecords, GetExportEntry, GetSummaryCount, PairExportWithSummary)
+                .Join(rapssRecords, GetExportEntry, GetRapssEntryNumber, PairExportWithSummary)
                 .Where(IsSequenceMatch)
                 .Select(CreateEntryRecord);
 
@@ -150,16 +150,16 @@ namespace QUATEVIA.API.Joins
         private void MatchEpisodes()
         {
             var groups = rapssRecords
-                .GroupBy(MakeModeKey)
+                .GroupBy(MakeEntrySequenceKey)
                 .Select(BuildGroupSummary);
 
             var summaries = rapssRecords
-                .Join(groups, GetAdmissionCode, GetGroupSequenceNumber, PairWithGroup)
-                .Where(IsSameDestination)
+                .Join(groups, GetRapssEntryNumberForGroups, GetGroupEntryNumber, PairWithGroup)
+                .Where(IsLastSubSequenceOfSequence)
                 .Select(CreateSummaryRow);
 
             var subStays = summaries
-                .Join(traRecords, GetSummarySequenceNumber, GetSubStayDuration, PairWithSubStay)
+                .Join(traRecords, GetDetailRowEntryNumber, GetTraEntryNumberForSequences, PairWithSubStay)
                 .Where(IsSubStaySequenceMatch)
                 .Select(CreateSubStayRecord);
 
@@ -169,18 +169,18 @@ namespace QUATEVIA.API.Joins
         private void SortRecords()
         {
             var exportRows = traRecords
-                .Join(rapssRecords, GetSubStayDays, GetEntryCode, PairSubStayWithStay)
+                .Join(rapssRecords, GetTraEntryNumberForStays, GetRapssEntryNumberForStays, PairSubStayWithStay)
                 .Where(IsStayMatch)
                 .Select(CreateExportRow);
 
             // An inner join drops any export row that has no anonymised patient record, and emits
             // one row per match when keys repeat.
             var records = exportRows
-                .Join(anoRecords, GetExportSequenceNumber, GetPatientProvenance, CreatePatientStayRecord);
+                .Join(anoRecords, GetExportSequenceNumber, GetAnoStayNumber, CreatePatientStayRecord);
 
             rpssRecords = records
                 .OrderBy(GetStayEntrySequence)
-                .ThenBy(GetStayEntryMode)
+                .ThenBy(GetStaySequenceKey)
                 .ToArray();
         }
     }
