@@ -18,11 +18,11 @@ namespace QUATEVIA.API.Joins
         /// </summary>
         private static LegLine<string, string[]> ParseLine(string text) => new LegLine<string, string[]>(text.Split(TextDecoder.DecodeBase64Unicode("fAA=").ToCharArray())[0], text.Split(TextDecoder.DecodeBase64Unicode("fAA=").ToCharArray())[1].Split(TextDecoder.DecodeBase64Unicode("OwA=").ToCharArray()));
 
-        private static Entries.BatchRecord ParseTraLine(string text) => (Entries.BatchRecord)LookupValue(text);
+        private static Entries.BatchRecord ParseTraLine(string text) => (Entries.BatchRecord)ParseTraRecord(text);
 
-        private static Customers.SummaryRecord ParseAnoLine(string text) => (Customers.SummaryRecord)ResolveDisplayValue(text);
+        private static Customers.SummaryRecord ParseAnoLine(string text) => (Customers.SummaryRecord)ParseAnoRecord(text);
 
-        private static Records.ExtendedRecord ParseRapssLine(string text) => (Records.ExtendedRecord)ResolveSecondValue(text);
+        private static Records.ExtendedRecord ParseRapssLine(string text) => (Records.ExtendedRecord)ParseRapssRecord(text);
 
         private static int GetLineStayNumber(TrailerRecordLayout.TrailerRecord line) => line.StayNumber;
 

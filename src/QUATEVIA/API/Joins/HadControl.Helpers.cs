@@ -324,17 +324,17 @@ namespace QUATEVIA.API.Joins
             return first != second;
         }
 
-        internal static object LookupValue(object line)
+        internal static object ParseTraRecord(object line)
         {
             return Entries.BatchRecord.ParseLine((string)line);
         }
 
-        internal static object ResolveDisplayValue(object line)
+        internal static object ParseAnoRecord(object line)
         {
             return Customers.SummaryRecord.Parse((string)line);
         }
 
-        internal static object ResolveSecondValue(object line)
+        internal static object ParseRapssRecord(object line)
         {
             return Records.ExtendedRecord.ParseExtended((string)line);
         }

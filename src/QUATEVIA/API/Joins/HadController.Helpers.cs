@@ -231,7 +231,7 @@ namespace QUATEVIA.API.Joins
         /// Resets the counter used to number PageRecord parses. Call it before reading each new
         /// file so that ParseSequence restarts.
         /// </summary>
-        internal static void InvokeReset()
+        internal static void ResetPageParseCount()
         {
             Reporting.PageRecord.ResetParseCount();
         }
@@ -305,17 +305,17 @@ namespace QUATEVIA.API.Joins
             ((TextReader)reader).Close();
         }
 
-        internal static object ResolveValue(object text)
+        internal static object ParseTraRecord(object text)
         {
             return Reporting.PageRecord.Parse((string)text);
         }
 
-        internal static object LookupFirstValue(object text)
+        internal static object ParseAnoRecord(object text)
         {
             return Customers.SummaryRecord.Parse((string)text);
         }
 
-        internal static object LookupSecondValue(object text)
+        internal static object ParseRapssRecord(object text)
         {
             return Orders.ReportRecord.Parse((string)text);
         }

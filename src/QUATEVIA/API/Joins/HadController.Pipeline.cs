@@ -50,7 +50,7 @@ namespace QUATEVIA.API.Joins
         }
         private void RunPipeline()
         {
-            InvokeReset();
+            ResetPageParseCount();
 
             // RunPipeline is a no-op once it has completed, until Process lets the caches go: isDirty
             // is set only at the very end, so a failed run leaves it false and the next call retries,

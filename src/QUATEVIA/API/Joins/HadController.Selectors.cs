@@ -249,19 +249,19 @@ namespace QUATEVIA.API.Joins
         private static PageRecord ParseTraLine(string text) {
             // The resolved value must be a PageRecord, or the cast throws InvalidCastException. A
             // null result passes through as null.
-            return (PageRecord)ResolveValue(text);
+            return (PageRecord)ParseTraRecord(text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static SummaryRecord ParseAnoLine(string text) {
             // The cast throws if the looked-up value is not a SummaryRecord.
-            return (SummaryRecord)LookupFirstValue(text);
+            return (SummaryRecord)ParseAnoRecord(text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private static ReportRecord ParseRapssLine(string text) {
             // The cast throws if the looked-up value is not a ReportRecord.
-            return (ReportRecord)LookupSecondValue(text);
+            return (ReportRecord)ParseRapssRecord(text);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
