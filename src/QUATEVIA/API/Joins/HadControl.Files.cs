@@ -69,11 +69,11 @@ namespace QUATEVIA.API.Joins
             }
             if (stayReferences == null)
             {
-                AlimenteLignes();
+                AlimenteSejours();
             }
             if (sequenceReferences == null)
             {
-                AlimenteLeg();
+                AlimenteSequences();
             }
             if (rpssRecords == null)
             {

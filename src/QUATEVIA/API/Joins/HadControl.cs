@@ -29,7 +29,7 @@ namespace QUATEVIA.API.Joins
         #endregion
 
         #region Méthodes privées
-        private void AlimenteLignes()
+        private void AlimenteSejours()
         {
             // Séquence maximale par fin de sous-séquence
             var groupes = ((Entries.BatchRecord[])this.traRecords).GroupBy(GetTraStayNumber).Select(BuildMaxSequenceGroup);
@@ -51,7 +51,7 @@ namespace QUATEVIA.API.Joins
             this.stayReferences = lignes.ToArray();
         }
 
-        private void AlimenteLeg()
+        private void AlimenteSequences()
         {
             // Grouping on a key pair gives one bound per group; the later filter keeps only
             // records inside those bounds.
