@@ -191,8 +191,8 @@ namespace QUATEVIA.API.Joins
         private static JoinedPair<Ordering.FullRecord, Keys.LineRecord> PairForSexCheck(Ordering.FullRecord record, Keys.LineRecord line) => new JoinedPair<Ordering.FullRecord, Keys.LineRecord>(record, line);
 
         /// <summary>
-        /// This compares the record's Tag with the line's SEXE, which are crossed members.
-        /// EntryModeDiffers makes the reverse crossing.
+        /// The record's Tag holds the sex, as the line's SEXE does; EntryModeDiffers likewise
+        /// compares the record's Status with the line's MODENT_PROV.
         /// </summary>
         private static bool SexDiffers(JoinedPair<Ordering.FullRecord, Keys.LineRecord> pair) => (string)pair.a.Tag != (string)pair.b.SEXE;
 
